@@ -1,0 +1,32 @@
+using System;
+using System.Runtime.InteropServices;
+using IBM.Data.DB2;
+using IBM.Data.Tools.db2vutlx;
+
+namespace IBM.Data.Tools.Debugger
+{
+    [ComVisible(false)]
+    public class ExceptionHandlers
+    {
+        public static void HandleDB2Exception(d who, DB2Exception what, int where)
+        {
+            for (var i = 0; i < what.Errors.Count; i++)
+            {
+                var e = what.Errors[i];
+                var msg = i + ": " +
+                          e.Message + " " +
+                          e.NativeError + " " +
+                          e.Source + " " +
+                          e.SQLState;
+                who.a(where, msg, 0);
+            }
+
+            who.a(where, what.ToString(), 0);
+        }
+
+        public static void HandleException(d who, Exception what, int where)
+        {
+            who.a(where, what.ToString(), 0);
+        }
+    }
+}

@@ -1,0 +1,81 @@
+using System;
+using EnvDTE;
+using IBM.Data.Tools.db2vutlx;
+using IBM.Data.Tools.Extension.Common;
+using IBM.Data.Tools.db2vcxml;
+
+namespace IBM.Data.Tools.Debugger.Unified.Client
+{   
+   /// <summary>  
+   /// The factory for creating routing for the IBM Client Interface for .NET.
+   /// </summary>
+   [System.Runtime.InteropServices.ComVisible(false)]
+   public class RouterFactory
+   {
+      const db2vutlx.d.a traceDebugger = db2vutlx.d.a.i ;
+      const string fileName = "RouterFactoryUD.cs";
+
+      static d CreateRouterTrace = new d();
+      
+      [System.Runtime.InteropServices.ComVisible(false)] 
+		private struct FileMarks 
+		{
+			public const int CreateRouterEnter = 1;
+			public const int CreateRouterExit = 2;
+			public const int CreateRouterBuild = 3;
+		}
+
+      /// <summary>
+      /// Initializes a new instance of the <see cref="RouterFactory"/>
+      /// </summary>
+      public RouterFactory()
+      {
+         string toolsDir = ExtensionUtil.ToolsLocation;
+      }
+      
+      /// <summary>
+      /// Creates a <see cref="CommandComposer"/>.
+      /// </summary>
+      /// <param name="debuggingSettings">The debugger configuration.</param>
+      /// <param name="processor">The command processor.</param>
+      /// <returns>The <see cref="CommandComposer"/>.</returns>
+      public CommandComposer CreateCommandComposer(DebuggingSettings debuggingSettings, IController processor) 
+      {
+         CommandComposer cmdComposer;
+
+         CreateRouterTrace.a("", traceDebugger, 4, "", FileMarks.CreateRouterEnter);
+
+         if (debuggingSettings == null)
+         {
+            throw new ArgumentException(Resources.GetException(ResStrings.RF_00001));
+         }
+         else
+         {
+            if (processor == null)
+            {
+               throw new ArgumentException(Resources.GetException(ResStrings.RF_00001));
+            }
+            else 
+            {
+               CreateRouterTrace.a(0, debuggingSettings.ToString());
+               
+               cmdComposer = null;;
+               try
+               {
+		  RouterThread routingThread = new RouterThread(processor, debuggingSettings);
+		  cmdComposer = routingThread.CmdComposer;
+		  routingThread.start();
+		  
+		  CreateRouterTrace.a(FileMarks.CreateRouterExit, (cmdComposer != null ? 1 : 0));
+               }
+               catch (Exception e)
+               {
+                  CreateRouterTrace.a(0, e.ToString(), 0);
+                  throw;
+               }
+            }
+         }
+         return cmdComposer;
+      }
+    }   
+}   
