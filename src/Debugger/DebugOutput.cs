@@ -51,6 +51,11 @@ namespace IBM.Data.Tools.Debugger
 			OutputDebugString( String.Format( resourceId.LoadString(), arguments ) + ( fileName.Length * currentFileNumber ).ToString() );
 		}
 
+		public static void OutputSeparatorDebugString()
+		{
+			OutputDebugString( new String( '-', 60 ) );
+		}
+
 		public static void AddDebugOutput( IDebugOutput output )
 		{
 			AddDebugOutputTrace.a( fileName, traceDebugger, 2, fileName,

@@ -140,7 +140,7 @@ namespace IBM.Data.Tools.Debugger
                 {
                     exceptionMessage = ResourceIDs.UserPrivilegeError.ToString();
                 }
-                else if (messageToken != null)
+                else if (messageToken != "")
                 {
                     exceptionMessage = ResourceIDs.DebuggerProtocolError.FormatString(new string[] { rc.ToString(), messageCode ?? "", messageToken ?? "" });
                 }

@@ -90,5 +90,90 @@ namespace IBM.Data.Tools.Debugger
         public static ResourceID SessionManagerConnectionNotValidInProject;
         public static ResourceID SessionManagerNotSupported;
 
+        // Members the other files use, filled like the rest by the static constructor.
+        public static ResourceID BeginGroupTraceGeneric;
+        public static ResourceID Caret_Return;
+        public static ResourceID Colon;
+        public static ResourceID DaemonCommandErrorPrefix;
+        public static ResourceID DaemonDiedUnexpectedly;
+        public static ResourceID DaemonStartedLinePrefix;
+        public static ResourceID DaemonTimeoutInStart;
+        public static ResourceID Daemon_Host;
+        public static ResourceID E_APPENDED_DESCRIPTION;
+        public static ResourceID E_CANNOT_START_SESSION_MANAGER;
+        public static ResourceID E_CANNOT_START_SESSION_MANAGER_REMOTELY;
+        public static ResourceID E_DEBUGGER_COMMAND_TIMEOUT;
+        public static ResourceID E_NO_CONNECTION_AVAILABLE;
+        public static ResourceID E_PING_SESSION_MANAGER;
+        public static ResourceID E_SESSION_MANAGER_HOST_MISMATCH;
+        public static ResourceID E_SESSION_MANAGER_START_TIMEOUT;
+        public static ResourceID FailedExceptionPrefix;
+        public static ResourceID FailedToLocateDB2Java;
+        public static ResourceID FailedToLocateSessionManager;
+        public static ResourceID Settings_DefaultDaemonHost;
+        public static ResourceID Settings_LocalHost;
+        public static ResourceID Title_Errors;
+        public static ResourceID Trace_RemoteDaemonManager_BuildEndSessionManagerCommand;
+        public static ResourceID Trace_RemoteDaemonManager_BuildLookupSessionManagerCommand;
+        public static ResourceID Trace_RemoteDaemonManager_BuildPingSessionManagerCommand;
+        public static ResourceID Trace_RemoteDaemonManager_BuildRunSessionManagerCommand;
+        public static ResourceID Trace_RemoteDaemonManager_CloseConnection;
+        public static ResourceID Trace_RemoteDaemonManager_CloseConnection_Closed;
+        public static ResourceID Trace_RemoteDaemonManager_CloseConnection_Closing;
+        public static ResourceID Trace_RemoteDaemonManager_CloseConnection_Closing2;
+        public static ResourceID Trace_RemoteDaemonManager_CreateCommand;
+        public static ResourceID Trace_RemoteDaemonManager_CreateConnection;
+        public static ResourceID Trace_RemoteDaemonManager_EndSessionManager;
+        public static ResourceID Trace_RemoteDaemonManager_ExecuteCommandAndWait;
+        public static ResourceID Trace_RemoteDaemonManager_ExecuteCommandAndWait_Executing;
+        public static ResourceID Trace_RemoteDaemonManager_LookupSessionManager;
+        public static ResourceID Trace_RemoteDaemonManager_LookupSessionManagerCommand;
+        public static ResourceID Trace_RemoteDaemonManager_LookupSessionManager_Port;
+        public static ResourceID Trace_RemoteDaemonManager_LookupSessionManager_Result;
+        public static ResourceID Trace_RemoteDaemonManager_LookupSessionManager_Succeeded;
+        public static ResourceID Trace_RemoteDaemonManager_OpenConnectionAndBeginTransaction;
+        public static ResourceID Trace_RemoteDaemonManager_OpenConnectionAndBeginTransaction_CheckingConnection;
+        public static ResourceID Trace_RemoteDaemonManager_OpenConnectionAndBeginTransaction_CreatingConnection;
+        public static ResourceID Trace_RemoteDaemonManager_PingSessionManager;
+        public static ResourceID Trace_RemoteDaemonManager_PingSessionManager_Input;
+        public static ResourceID Trace_RemoteDaemonManager_RemoteDaemonManager_contructor;
+        public static ResourceID Trace_RemoteDaemonManager_RollbackAndClose;
+        public static ResourceID Trace_RemoteDaemonManager_RollbackAndClose_rolling;
+        public static ResourceID Trace_RemoteDaemonManager_RunSessionManager;
+        public static ResourceID Trace_RemoteDaemonManager_RunSessionManagerThread;
+        public static ResourceID Trace_RemoteDaemonManager_RunSessionManagerThread_Aborting;
+        public static ResourceID Trace_RemoteDaemonManager_RunSessionManagerThread_Failed;
+        public static ResourceID Trace_RemoteDaemonManager_RunSessionManagerThread_OpeningConnection;
+        public static ResourceID Trace_RemoteDaemonManager_RunSessionManagerThread_PingFailed;
+        public static ResourceID Trace_RemoteDaemonManager_RunSessionManagerThread_Pinging;
+        public static ResourceID Trace_RemoteDaemonManager_RunSessionManagerThread_Started;
+        public static ResourceID Trace_RemoteDaemonManager_RunSessionManagerThread_Waiting;
+        public static ResourceID Trace_RemoteDaemonManager_Start;
+        public static ResourceID Trace_RemoteDaemonManager_StartSessionManager;
+        public static ResourceID Trace_RemoteDaemonManager_StartSessionManagerThread;
+        public static ResourceID Trace_RemoteDaemonManager_StartSessionManager_Failed;
+        public static ResourceID Trace_RemoteDaemonManager_StartSessionManager_NotRunning;
+        public static ResourceID Trace_RemoteDaemonManager_StartSessionManager_Started;
+        public static ResourceID Trace_RemoteDaemonManager_StartSessionManager_Starting;
+        public static ResourceID Trace_RemoteDaemonManager_StartSessionManager_Succeeded;
+        public static ResourceID Trace_RemoteDaemonManager_StartSessionManager_Unexpected;
+        public static ResourceID Trace_RemoteDaemonManager_Stop;
+        public static ResourceID Trace_RemoteDaemonManager_closeConnection;
+        public static ResourceID Z_IBM_DEBUGGER_CONNECTION;
+
+        public static string Z_CLASS_IN_NAMESPACE(string className, string namespaceName)
+        {
+            return Z_CLASS_IN_NAMESPACE_FORMAT.FormatString(new object[] { className, namespaceName });
+        }
+        private static ResourceID Z_CLASS_IN_NAMESPACE_FORMAT;
+
+        // Every field is a ResourceID named after itself.
+        static ResourceIDs()
+        {
+            foreach (System.Reflection.FieldInfo field in typeof(ResourceIDs).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                if (field.FieldType == typeof(ResourceID))
+                    field.SetValue(null, new ResourceID(field.Name));
+        }
+
     }
 }

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using System.Threading;
 using System.Text;
 using System.Runtime.InteropServices;
-using IBM.Data.Tools.db2vutlx.d;
+using static IBM.Data.Tools.db2vutlx.d;
 using IBM.Data.Tools.db2vutlx;
 using IBM.Data.Tools.Provider.Common;
 
@@ -56,6 +56,25 @@ namespace IBM.Data.Tools.Debugger
             m_status = TaskStatus.Completed;
 			OnCompleted(this, new EventArgs());
         }
+
+        // Hidden strings (DESIGN.md): a member given a string answers it, one given only a number answers "".
+        internal static string b(string text, int id) { return text; }
+        internal static string getFunctionTraceName(int id) { return ""; }
+        internal static readonly string name = "";
+        internal static readonly string source = "";
+        internal static readonly string sm_blnBrkCmdLineArgsFilled1 = "";
+        internal static readonly string sm_blnBrkCmdLineArgsFilled2 = "";
+    }
+
+    /// <summary>Hidden strings (DESIGN.md): answers the string it is given.</summary>
+    internal static class ExceptionFormatter
+    {
+        internal static string Message(string text, int id) { return text; }
+    }
+
+    public interface IDebugOutput
+    {
+        void outputDebugString(string message);
     }
 
     public class XmlSanitizer
@@ -154,7 +173,7 @@ namespace Microsoft.VisualStudio.Shell.Interop
         [PreserveSig()]
         int GetClassObjectOfClsid(ref System.Guid clsid, uint dwFlags, IntPtr lpReserved, ref System.Guid riid, out IntPtr ppvClassObject);
         [PreserveSig()]
-        int GetTypeLibOfClsid(System.Guid clsid, [Out] out Microsoft.VisualStudio.OLE.Interop.ITypeLib pptLib);
+        int GetTypeLibOfClsid(System.Guid clsid, [Out] out System.Runtime.InteropServices.ComTypes.ITypeLib pptLib);
     }
 
     [ComImport, Guid("44569501-2ad0-4966-9bac-12b799a1ced6"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]

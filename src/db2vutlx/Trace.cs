@@ -1,0 +1,151 @@
+using System;
+
+namespace IBM.Data.Tools.db2vutlx
+{
+    /// <summary>The package's one trace writer: every tracer name below hands its records on to <see cref="Write"/>,
+    /// which writes them to System.Diagnostics.Trace.</summary>
+    public class d
+    {
+        public enum a { i, METHODENTRY, Database, DBGR_TRACEAREAID, EXT_TD_CODES_CLIENT_DEBUGGER, Debugger, DebugAddin, DEBUGGER, debuggerService }
+
+        public static void Write(string kind, params object[] parts)
+        {
+            System.Diagnostics.Trace.WriteLine(kind + ": " + string.Join(" ", Array.ConvertAll(parts ?? new object[0], p => Convert.ToString(p))));
+        }
+
+        public d(params object[] entry) { if (entry.Length > 0) Write("entry", entry); }
+        public void b(params object[] args) { Write("data", args); }
+        public void c(params object[] args) { Write("text", args); }
+    }
+
+    public class b : d { public b(params object[] entry) : base(entry) { } }
+
+    public enum Tc { tcDebugger }
+    public class Trace : d
+    {
+        public enum TraceArea { Debugger }
+        public Trace(params object[] entry) : base(entry) { }
+        public void Stmt(params object[] args) { Write("stmt", args); }
+        public void Exit(params object[] args) { Write("exit", args); }
+    }
+
+    public class Tracer : d
+    {
+        public enum Component { Debugger, DB2PSMD_TRACE }
+        public Tracer(params object[] entry) : base(entry) { }
+    }
+
+    public class TraceRouter : d
+    {
+        public enum Component { Debugger }
+        public TraceRouter(params object[] entry) : base(entry) { }
+        public void Entry(params object[] args) { Write("entry", args); }
+    }
+
+    public class D : d
+    {
+        public const long TRC_COMPONENT_DEBUGGER = 9;
+        public const int COMMON_TRACE_POINT_START = 1;
+        public const int COMMON_ERROR_GENERAL = -1;
+        public D(params object[] entry) : base(entry) { }
+        public void Text(params object[] args) { Write("text", args); }
+    }
+
+    public enum TraceComponent { Debugger }
+    public enum DB2DebugTraceComponent { Debugger }
+    public class DB2Trace : d
+    {
+        public enum componentTrace { DEBUGGER }
+        public DB2Trace(params object[] entry) : base(entry) { }
+    }
+
+    public enum VsaiTraceComponent { Debugger }
+    public class VsaiTracePoint : d { public VsaiTracePoint(params object[] entry) : base(entry) { } }
+    public static class VsaiDB2Trace
+    {
+        public enum MethodNames { AdviseDebugEvents, ExecuteCommandDebug, LaunchDebugger, OnModeChange, Run, RunProcedureDialog, RunScript, SetDataSet, ShowResultsInDataGrid, StartDebugger, TaskAdded, TaskCompleted, TaskManagerShuttingDown, TaskMessageAdded, TaskRemovePending, TaskRemoved, TaskResultSetAdded }
+        public enum DataNames { EXCEPTION }
+        public enum TraceScope { DEBUGGER }
+        public static void TraceEntry(params object[] args) { d.Write("entry", args); }
+        public static void TraceData(params object[] args) { d.Write("data", args); }
+        public static void TraceExit(params object[] args) { d.Write("exit", args); }
+        public static void FncEntry(params object[] args) { d.Write("entry", args); }
+        public static void FncData(params object[] args) { d.Write("data", args); }
+        public static void FncRetcode(params object[] args) { d.Write("exit", args); }
+    }
+
+    public enum Traces { Debugger }
+    public class CodeLogging : d { public CodeLogging(params object[] entry) : base(entry) { } }
+
+    public static class LogSettings { public enum Component { Debugger } }
+    public class Logger : d
+    {
+        public Logger(params object[] entry) : base(entry) { }
+        public void FunctionData(params object[] args) { Write("data", args); }
+        public void FunctionExit(params object[] args) { Write("exit", args); }
+        public void FunctionError(params object[] args) { Write("error", args); }
+    }
+
+    public static class TraceLog { public enum Component { Debugger } }
+    public class AutoLog : d { public AutoLog(params object[] entry) : base(entry) { } }
+
+    public class Db2vutlxTrace : d
+    {
+        public enum Category { Db2 }
+        public Db2vutlxTrace(params object[] entry) : base(entry) { }
+        public void WriteEntry(params object[] args) { Write("entry", args); }
+        public void WriteExit(params object[] args) { Write("exit", args); }
+        public void WriteInfo(params object[] args) { Write("info", args); }
+        public void WriteError(params object[] args) { Write("error", args); }
+    }
+    public class Db2vutlxMethodTrace : Db2vutlxTrace { public Db2vutlxMethodTrace(params object[] entry) : base(entry) { } }
+}
+
+namespace IBM.Data.Tools
+{
+    /// <summary>The call form <c>d.a(...)</c>: its name is taken by the nested enum, so it stands here, in the namespace
+    /// that holds every caller.</summary>
+    public static class dTraceCalls
+    {
+        public static void a(this IBM.Data.Tools.db2vutlx.d trace, params object[] args) { IBM.Data.Tools.db2vutlx.d.Write("trace", args); }
+    }
+}
+
+namespace IBM.Data.Tools.Debugger.Helper
+{
+    /// <summary>The package's tracer under this name hands on to <see cref="IBM.Data.Tools.db2vutlx.d"/>.</summary>
+    public static class Db2vUtlxWrapper
+    {
+        public class Trace : IBM.Data.Tools.db2vutlx.d
+        {
+            public enum ArgType { Char }
+            public void d(params object[] args) { Write("trace", args); }
+        }
+    }
+}
+
+namespace IBM.Data.Tools.Task.Common
+{
+    public enum DiagLevels { Process }
+    public class EtwTrace : IBM.Data.Tools.db2vutlx.d
+    {
+        public EtwTrace(params object[] entry) : base(entry) { }
+        /// <summary>Hidden string (DESIGN.md): answers the string it is given.</summary>
+        public static string getTraceString(string text, int id) { return text; }
+        public void echo(params object[] args) { Write("text", args); }
+    }
+}
+
+namespace IBM.Data.Tools.Debugger
+{
+    public static class Debug { public static void D(string text) { IBM.Data.Tools.db2vutlx.d.Write("debug", text); } }
+
+    [AttributeUsage(AttributeTargets.Method)]
+    public class DB2TraceFunctionAttribute : Attribute
+    {
+        public bool TraceDebugger { get; set; }
+        public bool TraceVerboseDebugger { get; set; }
+        public bool TraceErrorDebugger { get; set; }
+        public bool TraceWarnDebugger { get; set; }
+    }
+}
