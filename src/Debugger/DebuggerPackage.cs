@@ -531,7 +531,7 @@ namespace IBM.Data.Tools.Debugger
                     if (ErrorHandler.Failed(hr))
                         throw Marshal.GetExceptionForHR(hr);
 
-                    if (hr == 1)
+                    if (hr == VSConstants.S_OK)
                     {
                         // protocol already exists
                         return;
@@ -604,7 +604,7 @@ namespace IBM.Data.Tools.Debugger
 
             try
             {
-                DebugOutput.AddDebugOutput(this);
+                DebugOutput.RemoveDebugOutput(this);
             }
             catch (Exception e)
             {
@@ -1063,10 +1063,5 @@ namespace IBM.Data.Tools.Debugger
             WriteDebugMessage(Message);
         }
         #endregion
-    }
-
-    [Guid(CommandConstants.PropPageGuidString)]
-    internal class DB2SQLDebuggerPropertyPage : object
-    {
     }
 }
