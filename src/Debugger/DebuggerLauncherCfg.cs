@@ -46,7 +46,7 @@ namespace IBM.Data.Tools.Debugger
         private static string s_sessionManagerConnectionNameVariableName = "sessionManagerConnectionName";
         private static string s_sessionManagerHostNameVariableName = "sessionManagerHostName";
         private static string s_sessionManagerPortVariableName = "sessionManagerPort";
-        private static Guid s_projectFlavorGuid = new Guid("{e8178a53-d3bb-41c0-9a74-7976eb770488}");
+        private static Guid s_projectFlavorGuid = new Guid(DebuggerGuids.ProjectFactory);
         private static string fileName = "DebuggerLauncherCfg.cs";      // Used in trace output
 
         // Trace component used for all trace output of this class

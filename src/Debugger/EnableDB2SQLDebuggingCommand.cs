@@ -26,7 +26,7 @@ namespace IBM.Data.Tools.Debugger
 			var guidDataProject = new Guid("{B52F9803-4B3F-4097-9FBC-8A42E6B65C4B}");
 
 			s_subtypeEnabledProjectVariableName = "DB2SQLDebuggingEnabled";
-			s_ourFlavorGuid = new Guid("{00000000-0000-0000-0000-000000000000}");
+			s_ourFlavorGuid = new Guid(DebuggerGuids.ProjectFactory);
 			s_flavorableProjectTypes = new List<Guid>();
 
 			s_flavorableProjectTypes.Add(guidVSDotNetDatabaseProject);
