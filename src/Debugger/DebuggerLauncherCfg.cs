@@ -224,7 +224,7 @@ namespace IBM.Data.Tools.Debugger
                     VSProviderFactory providerFactory = new VSProviderFactory();
 
                     VSConnection vsConnection = null;
-                    vsConnection = providerFactory.CreateConnection(serverName, connectionString);
+                    vsConnection = providerFactory.CreateConnection(connectionString, serverName);
 
                     if (vsConnection != null)
                     {
@@ -716,9 +716,6 @@ namespace IBM.Data.Tools.Debugger
                             node = doc.CreateElement(s_settingsElementName);
                             this.connectionMap.SaveToXML(node);
                             pbstrXMLFragment = node.InnerXml;
-
-                            if (fClearDirty != 0)
-                                this.isDirty = false;
                         }
                         break;
 
