@@ -1,6 +1,7 @@
-// Stand-in for the vendor's DB2Exception, DB2Error and DB2ErrorCollection (IBM.Data.DB2): the error the server
-// (PostgreSQL, through Npgsql) reports, with its SQLSTATE ("" when it did not reach the server). NativeError is -1 for an error the server raised
-// (its SQL code is negative, as for any error) and 0 for a failure on the way to the server.
+// Stand-in for the vendor's DB2Exception, DB2Error and DB2ErrorCollection (IBM.Data.DB2): the error the
+// server (PostgreSQL, through Npgsql) reports, with its SQLSTATE ("" when it did not reach the server).
+// NativeError is -1 for an error the server raised (its SQL code is negative, as for any error) and 0 for a
+// failure on the way to the server; Source is the server routine that raised it.
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -44,7 +45,7 @@ namespace IBM.Data.DB2
             Message = server?.MessageText ?? e.Message;
             SQLState = server?.SqlState ?? "";
             NativeError = server != null ? -1 : 0;
-            Source = e.Source;
+            Source = server?.Routine ?? e.Source;
         }
 
         public string Message { get; }
