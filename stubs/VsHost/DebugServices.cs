@@ -1,0 +1,128 @@
+// Stands in for Visual Studio's debugger services: SVsShellDebugger (IVsDebugger), SVsDebuggableProtocol, and the
+// automation model's DTE with DTE.Debugger (members the package calls only). The debug engine itself is not here
+// yet: LaunchDebugTargets records the targets and hands them to Engine, which a later host part fills in.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.InteropServices;
+using Microsoft.VisualStudio;
+using Microsoft.VisualStudio.Shell.Interop;
+
+namespace VsHost
+{
+    sealed class VsDebugger
+    {
+        readonly Dictionary<uint, IVsDebuggerEvents> sinks = new Dictionary<uint, IVsDebuggerEvents>();
+        uint nextCookie = 1;
+        public DBGMODE Mode = DBGMODE.DBGMODE_Design;
+        public readonly List<VsDebugTargetInfo> Launched = new List<VsDebugTargetInfo>();
+        public Func<VsDebugTargetInfo[], int> Engine;
+
+        public int GetMode(DBGMODE[] mode)
+        {
+            mode[0] = Mode;
+            return 0;
+        }
+
+        public int AdviseDebuggerEvents(IVsDebuggerEvents sink, out uint cookie)
+        {
+            sinks[cookie = nextCookie++] = sink;
+            return 0;
+        }
+
+        public int UnadviseDebuggerEvents(uint cookie) { return sinks.Remove(cookie) ? 0 : VSConstants.E_INVALIDARG; }
+
+        public int LaunchDebugTargets(uint count, IntPtr targets)
+        {
+            var infos = new VsDebugTargetInfo[count];
+            for (int i = 0; i < count; i++)
+            {
+                infos[i] = Marshal.PtrToStructure<VsDebugTargetInfo>(targets + i * Marshal.SizeOf<VsDebugTargetInfo>());
+                Host.Say("debugger", "launch " + infos[i].dlo + " exe='" + infos[i].bstrExe + "' args='" + infos[i].bstrArg
+                    + "' engine=" + infos[i].clsidCustom.ToString("B") + " options='" + infos[i].bstrOptions + "'");
+            }
+            Launched.AddRange(infos);
+            if (Engine == null)
+            {
+                Host.Say("debugger", "no debug engine in the host");
+                return VSConstants.E_NOTIMPL;
+            }
+            return Engine(infos);
+        }
+
+        // Called by the host (and its engine) when the debugger changes mode; the advised sinks hear of it.
+        public void SetMode(DBGMODE mode)
+        {
+            Mode = mode;
+            Host.Say("debugger", "mode " + mode);
+            foreach (IVsDebuggerEvents sink in sinks.Values.ToList()) sink.OnModeChange(mode);
+        }
+    }
+
+    sealed class DebuggableProtocol
+    {
+        readonly HashSet<string> protocols = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+
+        public int IsProtocolDebuggable(string protocol) { return protocols.Contains(protocol) ? 0 : 1; }
+
+        public int AddDebuggableProtocol(string protocol)
+        {
+            protocols.Add(protocol);
+            Host.Say("debugger", "debuggable protocol added: " + protocol);
+            return 0;
+        }
+
+        public int RemoveDebuggableProtocol(string protocol)
+        {
+            Host.Say("debugger", "debuggable protocol removed: " + protocol);
+            return protocols.Remove(protocol) ? 0 : 1;
+        }
+    }
+
+    // DTE: named commands and the debugger. Solution, Documents, Windows ... are left out until the package needs them.
+    sealed class Dte
+    {
+        public readonly Dictionary<string, Action<string>> Commands = new Dictionary<string, Action<string>>(StringComparer.OrdinalIgnoreCase);
+        readonly object debugger = ComFace.Of(new DteDebugger(), typeof(EnvDTE.Debugger));
+
+        public void ExecuteCommand(string name, string args)
+        {
+            Action<string> command;
+            Host.Say("dte", "command " + name + " " + args);
+            if (!Commands.TryGetValue(name, out command))
+                throw new COMException("Command \"" + name + "\" is not available.", VSConstants.E_INVALIDARG);
+            command(args);
+        }
+
+        public EnvDTE.Debugger get_Debugger() { return (EnvDTE.Debugger)debugger; }
+    }
+
+    sealed class DteDebugger
+    {
+        public readonly List<EnvDTE.Breakpoint> Breakpoints = new List<EnvDTE.Breakpoint>();
+
+        public EnvDTE.dbgDebugMode get_CurrentMode()
+        {
+            switch (Host.Debugger.Mode & ~DBGMODE.DBGMODE_EncMask)
+            {
+                case DBGMODE.DBGMODE_Run: return EnvDTE.dbgDebugMode.dbgRunMode;
+                case DBGMODE.DBGMODE_Break: return EnvDTE.dbgDebugMode.dbgBreakMode;
+                default: return EnvDTE.dbgDebugMode.dbgDesignMode;
+            }
+        }
+
+        public void Stop(bool waitForDesignMode) { Host.Debugger.SetMode(DBGMODE.DBGMODE_Design); }
+
+        public void TerminateAll() { Host.Debugger.SetMode(DBGMODE.DBGMODE_Design); }
+
+        public EnvDTE.Breakpoints get_Breakpoints() { return (EnvDTE.Breakpoints)ComFace.Of(new BreakpointList(Breakpoints), typeof(EnvDTE.Breakpoints)); }
+    }
+
+    sealed class BreakpointList
+    {
+        readonly List<EnvDTE.Breakpoint> items;
+        public BreakpointList(List<EnvDTE.Breakpoint> items) { this.items = items; }
+        public System.Collections.IEnumerator GetEnumerator() { return items.ToList().GetEnumerator(); }
+        public int get_Count() { return items.Count; }
+    }
+}
