@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell.Interop;
@@ -37,7 +38,7 @@ namespace VsHost
             var infos = new VsDebugTargetInfo[count];
             for (int i = 0; i < count; i++)
             {
-                infos[i] = Marshal.PtrToStructure<VsDebugTargetInfo>(targets + i * Marshal.SizeOf<VsDebugTargetInfo>());
+                infos[i] = Read(targets + i * Marshal.SizeOf<VsDebugTargetInfo>());
                 Host.Say("debugger", "launch " + infos[i].dlo + " exe='" + infos[i].bstrExe + "' args='" + infos[i].bstrArg
                     + "' engine=" + infos[i].clsidCustom.ToString("B") + " options='" + infos[i].bstrOptions + "'");
             }
@@ -48,6 +49,23 @@ namespace VsHost
                 return VSConstants.E_NOTIMPL;
             }
             return Engine(infos);
+        }
+
+        // Field by field: Mono's PtrToStructure cannot turn the BSTR fields back into strings.
+        static VsDebugTargetInfo Read(IntPtr p)
+        {
+            object info = new VsDebugTargetInfo();
+            foreach (FieldInfo f in typeof(VsDebugTargetInfo).GetFields())
+            {
+                IntPtr at = p + (int)Marshal.OffsetOf<VsDebugTargetInfo>(f.Name);
+                IntPtr bstr = f.FieldType == typeof(string) ? Marshal.ReadIntPtr(at) : IntPtr.Zero;
+                if (f.FieldType == typeof(string)) f.SetValue(info, bstr == IntPtr.Zero ? null : Marshal.PtrToStringBSTR(bstr));
+                else if (f.FieldType == typeof(Guid)) f.SetValue(info, Marshal.PtrToStructure<Guid>(at));
+                else if (f.FieldType == typeof(IntPtr)) f.SetValue(info, Marshal.ReadIntPtr(at));
+                else if (f.FieldType == typeof(int)) f.SetValue(info, Marshal.ReadInt32(at));
+                else f.SetValue(info, f.FieldType.IsEnum ? Enum.ToObject(f.FieldType, Marshal.ReadInt32(at)) : (object)(uint)Marshal.ReadInt32(at));
+            }
+            return (VsDebugTargetInfo)info;
         }
 
         // Called by the host (and its engine) when the debugger changes mode; the advised sinks hear of it.

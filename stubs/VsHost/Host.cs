@@ -33,6 +33,7 @@ namespace VsHost
         public static VsDebugger Debugger;
         public static Dte Dte;
         public static Extensibility Extensibility;
+        public static Proffer Proffered;
 
         public static void Start()
         {
@@ -50,6 +51,7 @@ namespace VsHost
             AddService(new MonitorSelection(), typeof(SVsShellMonitorSelection), typeof(IVsMonitorSelection));
             AddService(Debugger = new VsDebugger(), typeof(SVsShellDebugger), typeof(IVsDebugger));
             AddService(new DebuggableProtocol(), typeof(SVsDebuggableProtocol), typeof(IVsDebuggableProtocol));
+            AddService(Proffered = new Proffer(), typeof(SProfferService), typeof(IProfferService));
             AddService(Dte = new Dte(), typeof(SDTE), typeof(EnvDTE._DTE), typeof(EnvDTE.DTE));
         }
 
@@ -75,6 +77,14 @@ namespace VsHost
             object s;
             return services.TryGetValue(key, out s) ? s : null;
         }
+
+        // The name of the service interface with this GUID, for what the host prints.
+        public static string NameOf(Guid guid)
+        {
+            Type type = new[] { typeof(IVsShell), typeof(EnvDTE._DTE) }
+                .SelectMany(a => a.Assembly.GetExportedTypes()).FirstOrDefault(t => t.IsInterface && t.GUID == guid);
+            return type == null ? guid.ToString("B") : type.Name;
+        }
     }
 
     // OLE IServiceProvider the package is sited with.
@@ -84,9 +94,11 @@ namespace VsHost
         {
             ppvObject = IntPtr.Zero;
             object service = Host.Find(guidService);
+            var provider = Host.Proffered.Provider(guidService);
+            if (service == null && provider != null) return provider.QueryService(ref guidService, ref riid, out ppvObject);
             if (service == null)
             {
-                Host.Say("host", "no service " + guidService.ToString("B"));
+                Host.Say("host", "no service " + Host.NameOf(guidService));
                 return unchecked((int)0x80004002); // E_NOINTERFACE
             }
             ppvObject = Marshal.GetIUnknownForObject(service);

@@ -105,6 +105,34 @@ namespace VsHost
         }
     }
 
+    // Services a package offers to everybody (AddService with promote): queries for them go to the package.
+    sealed class Proffer
+    {
+        readonly Dictionary<uint, KeyValuePair<Guid, Microsoft.VisualStudio.OLE.Interop.IServiceProvider>> proffered =
+            new Dictionary<uint, KeyValuePair<Guid, Microsoft.VisualStudio.OLE.Interop.IServiceProvider>>();
+        uint nextCookie = 1;
+
+        public int ProfferService(ref Guid service, Microsoft.VisualStudio.OLE.Interop.IServiceProvider provider, out uint cookie)
+        {
+            proffered[cookie = nextCookie++] = new KeyValuePair<Guid, Microsoft.VisualStudio.OLE.Interop.IServiceProvider>(service, provider);
+            Host.Say("proffer", "service offered " + Host.NameOf(service));
+            return 0;
+        }
+
+        public int RevokeService(uint cookie)
+        {
+            if (!proffered.ContainsKey(cookie)) return unchecked((int)0x80070057);
+            Host.Say("proffer", "service revoked " + Host.NameOf(proffered[cookie].Key));
+            proffered.Remove(cookie);
+            return 0;
+        }
+
+        public Microsoft.VisualStudio.OLE.Interop.IServiceProvider Provider(Guid service)
+        {
+            return proffered.Values.Where(p => p.Key == service).Select(p => p.Value).FirstOrDefault();
+        }
+    }
+
     sealed class LocalRegistry
     {
         public int CreateInstance(Guid clsid, object outer, ref Guid riid, uint flags, out IntPtr ppv)
