@@ -22,6 +22,8 @@ namespace VsHost
         public int CreateToolWindow(uint flags, uint id, object pane, ref Guid clsidTool, ref Guid persistenceSlot, ref Guid autoActivate,
             Microsoft.VisualStudio.OLE.Interop.IServiceProvider sp, string caption, int[] defaultPosition, out IVsWindowFrame frame)
         {
+            // As VS does, the pane is sited first; its window is then hosted by the frame (see WindowFrame.Show).
+            (pane as IVsWindowPane)?.SetSite(Host.Services);
             var f = new WindowFrame(pane, caption, persistenceSlot);
             Frames.Add(f);
             frame = (IVsWindowFrame)ComFace.Of(f, typeof(IVsWindowFrame), typeof(IVsWindowFrame2));
@@ -61,7 +63,8 @@ namespace VsHost
         }
     }
 
-    // A tool window's frame: shows the pane's WinForms control in a form of its own.
+    // A tool window's frame: shows the pane's WinForms control in a form of its own (the control itself, not
+    // IVsWindowPane.CreatePaneWindow, whose reparenting goes through user32, which Mono lacks).
     sealed class WindowFrame
     {
         readonly object pane;
