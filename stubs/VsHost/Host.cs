@@ -34,6 +34,7 @@ namespace VsHost
         public static Dte Dte;
         public static Extensibility Extensibility;
         public static Proffer Proffered;
+        public static MonitorSelection Selection;
 
         public static void Start()
         {
@@ -48,7 +49,7 @@ namespace VsHost
             AddService(Solution = new Solution(), typeof(SVsSolution), typeof(IVsSolution));
             AddService(OutputWindow = new OutputWindow(), typeof(SVsOutputWindow), typeof(IVsOutputWindow));
             AddService(Statusbar = new Statusbar(), typeof(SVsStatusbar), typeof(IVsStatusbar));
-            AddService(new MonitorSelection(), typeof(SVsShellMonitorSelection), typeof(IVsMonitorSelection));
+            AddService(Selection = new MonitorSelection(), typeof(SVsShellMonitorSelection), typeof(IVsMonitorSelection));
             AddService(Debugger = new VsDebugger(), typeof(SVsShellDebugger), typeof(IVsDebugger));
             AddService(new DebuggableProtocol(), typeof(SVsDebuggableProtocol), typeof(IVsDebuggableProtocol));
             AddService(Proffered = new Proffer(), typeof(SProfferService), typeof(IProfferService));
