@@ -97,7 +97,7 @@ namespace VsHost
                     break;
                 case "toolwindow":
                     string set = (string)packageType.Assembly.GetType("IBM.Data.Tools.Debugger.CommandConstants", true)
-                        .GetField("ShowDebuggerTaskStatusCommandSetString").GetValue(null);
+                        .GetField("ShowDebuggerTaskStatusCommandSetString", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
                     Command(new Guid(set), 354);
                     break;
                 case "automation":
