@@ -53,7 +53,6 @@ namespace VsHost
             Host.Shell.SetProperty((int)__VSSPROPID.VSSPROPID_IsInCommandLineMode, cmdline);
             packageType = Assembly.LoadFrom(dll).GetType(typeName, true);
             Host.Shell.Install(packageType);
-            // COM classes registered by their own installers (the project-subtype factory, once written) go here: Host.RegisterClass.
 
             int failed = 0;
             while (queue.Count > 0)

@@ -81,6 +81,11 @@ namespace VsHost
                 Type objectType = o.ObjectType;
                 Host.RegisterClass(objectType.GUID, () => Activator.CreateInstance(objectType));
             }
+            foreach (var f in type.GetCustomAttributes<Microsoft.VisualStudio.Shell.ProvideProjectFactoryAttribute>())
+            {
+                Type factoryType = f.FactoryType;
+                Host.RegisterClass(factoryType.GUID, () => Activator.CreateInstance(factoryType));
+            }
             package = (IVsPackage)Activator.CreateInstance(type);
             loaded[guid] = package;
             int hr = package.SetSite(Host.Services);
