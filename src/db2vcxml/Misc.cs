@@ -1,0 +1,83 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml;
+
+namespace IBM.Data.Tools.db2vcxml
+{
+    /// <summary>Element names and XPaths of the unified debugger's session requests and replies.</summary>
+    public static class Tag
+    {
+        public const string SESSION_INITIALIZE = "dbgr_SessionInitialize";
+        public const string RETURN_CODE = "//@rc";
+        public const string RETURN_INFO = "//@rcInfo";
+        public const string ERROR = "//dbgr_Error";
+    }
+
+    /// <summary>Attribute names of the unified debugger's session requests.</summary>
+    public static class Attr
+    {
+        public const string CLIENTID = "clientID";
+    }
+
+    public static class FileUtil
+    {
+        /// <summary>The user's application-data folder of the debugger.</summary>
+        public static string getAppDataLocation()
+        {
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Debugger");
+        }
+    }
+
+    /// <summary>The session-manager configuration of the user, kept in an XML file in the application-data folder.</summary>
+    public static class cd
+    {
+        private static string file { get { return Path.Combine(FileUtil.getAppDataLocation(), "SessionManager.xml"); } }
+
+        private static string get(string name)
+        {
+            if (!File.Exists(file))
+                return "";
+            XmlDocument doc = new XmlDocument();
+            doc.Load(file);
+            return doc.DocumentElement.GetAttribute(name);
+        }
+
+        private static void set(string name, string value)
+        {
+            XmlDocument doc = new XmlDocument();
+            if (File.Exists(file))
+                doc.Load(file);
+            else
+            {
+                Directory.CreateDirectory(FileUtil.getAppDataLocation());
+                doc.AppendChild(doc.CreateElement("SessionManager"));
+            }
+            doc.DocumentElement.SetAttribute(name, value ?? "");
+            doc.Save(file);
+        }
+
+        private static ushort port()
+        {
+            ushort result;
+            return ushort.TryParse(get("Port"), out result) ? result : DebuggingSettings.DefaultDaemonPort;
+        }
+
+        public static void getConnectionName(out string name) { name = get("ConnectionName"); }
+        public static void setConnectionName(string name) { set("ConnectionName", name); }
+        public static void getPort(out ushort value) { value = port(); }
+        public static void setPort(ushort value) { set("Port", value.ToString()); }
+        public static void getDebugDaemonHost(out string host) { host = get("DebugDaemonHost"); }
+        public static void setDebugDaemonHost(string host) { set("DebugDaemonHost", host); }
+        public static void getDebugDaemonPort(out ushort value) { value = port(); }
+    }
+
+    /// <summary>The dialog font of the IDE, given to the package's forms.</summary>
+    public static class al
+    {
+        public static void o(out string fontName) { fontName = SystemFonts.MessageBoxFont.Name; }
+        public static void a(out float fontSize) { fontSize = SystemFonts.MessageBoxFont.Size; }
+        public static void a(Control control) { control.Font = SystemFonts.MessageBoxFont; }
+    }
+}
