@@ -6,13 +6,16 @@ using System.Xml;
 
 namespace IBM.Data.Tools.db2vcxml
 {
-    /// <summary>Element names and XPaths of the unified debugger's session requests and replies.</summary>
+    /// <summary>
+    /// Element names and XPaths of the unified debugger's session requests and of the replies of its procedures
+    /// (&lt;dbgr_CommandReply rc="N"&gt;&lt;Error&gt;...&lt;/Error&gt;&lt;/dbgr_CommandReply&gt;).
+    /// </summary>
     public static class Tag
     {
         public const string SESSION_INITIALIZE = "dbgr_SessionInitialize";
-        public const string RETURN_CODE = "//@rc";
-        public const string RETURN_INFO = "//@rcInfo";
-        public const string ERROR = "//dbgr_Error";
+        public const string RETURN_CODE = "/dbgr_CommandReply/@rc";
+        public const string RETURN_INFO = "/dbgr_CommandReply/@rcInfo";
+        public const string ERROR = "/dbgr_CommandReply/Error";
     }
 
     /// <summary>Attribute names of the unified debugger's session requests.</summary>
@@ -79,5 +82,22 @@ namespace IBM.Data.Tools.db2vcxml
         public static void o(out string fontName) { fontName = SystemFonts.MessageBoxFont.Name; }
         public static void a(out float fontSize) { fontSize = SystemFonts.MessageBoxFont.Size; }
         public static void a(Control control) { control.Font = SystemFonts.MessageBoxFont; }
+    }
+}
+
+namespace IBM.Data.Tools.db2vcxml
+{
+    /// <summary>The parameter names of the routine debugger's session procedures (db2vdbtk.CommandBuilder).</summary>
+    public static class CPs
+    {
+        public const string InPIPShmKey = "InPIPShmKey";
+        public const string InPIPTimeOut = "InPIPTimeOut";
+        public const string InPIXmlData = "InPIXmlData";
+        public const string InPIBinData = "InPIBinData";
+        public const string OUTPXmlData = "OUTPXmlData";
+        public const string OUTPBinData = "OUTPBinData";
+        public const string OUTPIRcMessages = "OUTPIRcMessages";
+        public const string OUTPIRC = "OUTPIRC";
+        public const string RETURN = "RETURN";
     }
 }
