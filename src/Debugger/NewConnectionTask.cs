@@ -72,7 +72,7 @@ namespace IBM.Data.Tools.Debugger
                 bool cancelled;
 
                 // Create the connection.
-                if (m_invariantName != null && m_invariantName.Equals("IBM.Data.DB2"))
+                if (m_invariantName != null && m_invariantName.Equals("IBM.Data.Informix"))
                 {
                     newConnection = new IfxConnection(m_connectionString);
                 }

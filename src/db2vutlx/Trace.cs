@@ -57,6 +57,9 @@ namespace IBM.Data.Tools.db2vutlx
     {
         public enum componentTrace { DEBUGGER }
         public DB2Trace(params object[] entry) : base(entry) { }
+        public void traceMsg(params object[] args) { Write("text", args); }
+        public void traceError(params object[] args) { Write("error", args); }
+        public void traceExit(params object[] args) { Write("exit", args); }
     }
 
     public enum VsaiTraceComponent { Debugger }
@@ -75,7 +78,14 @@ namespace IBM.Data.Tools.db2vutlx
     }
 
     public enum Traces { Debugger }
-    public class CodeLogging : d { public CodeLogging(params object[] entry) : base(entry) { } }
+    public class CodeLogging : d
+    {
+        public CodeLogging(params object[] entry) : base(entry) { }
+        public void TraceInformation(params object[] args) { Write("text", args); }
+        public void TraceError(params object[] args) { Write("error", args); }
+        public void Assert(params object[] args) { Write("assert", args); }
+        public void Exit(params object[] args) { Write("exit", args); }
+    }
 
     public static class LogSettings { public enum Component { Debugger } }
     public class Logger : d
