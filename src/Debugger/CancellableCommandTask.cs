@@ -35,6 +35,7 @@ namespace IBM.Data.Tools.Debugger
     {
       m_status = TaskStatus.Cancelled;
       if (null != m_listener) m_listener.abandon();
+      OnCancelled(this, new EventArgs());
       return true;
     }
 
