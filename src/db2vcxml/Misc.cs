@@ -1,7 +1,5 @@
 using System;
-using System.Drawing;
 using System.IO;
-using System.Windows.Forms;
 using System.Xml;
 
 namespace IBM.Data.Tools.db2vcxml
