@@ -14,7 +14,6 @@ namespace IBM.Data.Tools.db2utlx.DB2UtL { }
 namespace IBM.Data.Tools.db2utlx.StringUtil { }
 namespace IBM.Data.Tools.db2vc2cs { }
 namespace IBM.Data.Tools.db2vcmui.nongui.utilities { }
-namespace IBM.Data.Tools.db2vcutl { }
 namespace IBM.Data.Tools.db2vdbax { }
 namespace IBM.Data.Tools.db2vsutl.Client { }
 namespace IBM.Data.Tools.db2vtask { }

@@ -45,7 +45,7 @@ namespace IBM.Data.Tools.Debugger
 			OutputDebugString( resourceId.LoadString() + ( fileName.Length * currentFileNumber ).ToString() );
 		}
 
-		public static void OutputFormattedDebugString( ResourceID resourceId, object[] arguments )
+		public static void OutputFormattedDebugString( ResourceID resourceId, params object[] arguments )
 		{
 			const int currentFileNumber = 13;
 			OutputDebugString( String.Format( resourceId.LoadString(), arguments ) + ( fileName.Length * currentFileNumber ).ToString() );

@@ -43,7 +43,7 @@ namespace IBM.Data.Tools.Debugger
             return conv_type_in.ToString();
         }
 
-        internal string FormatString(object[] p)
+        internal string FormatString(params object[] p)
          {
             string result = LoadString();
             return string.Format(result, p);

@@ -273,7 +273,7 @@ namespace IBM.Data.Tools.Debugger
         }
         
         [ComVisible(false)]
-        public enum ConditionHandlerType
+        public enum HandlerType
         {
             NA = -1,
             Continue = 0,

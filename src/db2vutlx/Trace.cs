@@ -16,6 +16,15 @@ namespace IBM.Data.Tools.db2vutlx
         public d(params object[] entry) { if (entry.Length > 0) Write("entry", entry); }
         public void b(params object[] args) { Write("data", args); }
         public void c(params object[] args) { Write("text", args); }
+        public void SRC_FileName1(params object[] args) { Write("entry", args); }
+        public void SRC_MsgL_InNN(params object[] args) { Write("text", args); }
+        public void SRC_MsgL_InNS(params object[] args) { Write("text", args); }
+        public void SRC_MsgL_InNB(params object[] args) { Write("text", args); }
+        public void SRC_MsgL_OutB(params object[] args) { Write("exit", args); }
+        public void SRC_MsgL_Obj(params object[] args) { Write("data", args); }
+        public void SRC_MsgL_Call(params object[] args) { Write("text", args); }
+        public void SRC_DBG_PreCondX(params object[] args) { Write("assert", args); }
+        public void SRC_Msg_1L_4SD_NR(params object[] args) { Write("error", args); }
     }
 
     public class b : d { public b(params object[] entry) : base(entry) { } }
@@ -48,6 +57,8 @@ namespace IBM.Data.Tools.db2vutlx
         public const int COMMON_TRACE_POINT_START = 1;
         public const int COMMON_ERROR_GENERAL = -1;
         public D(params object[] entry) : base(entry) { }
+        public void ParamEnter(params object[] args) { Write("data", args); }
+        public void Exit(params object[] args) { Write("exit", args); }
         public void Text(params object[] args) { Write("text", args); }
     }
 
@@ -60,10 +71,19 @@ namespace IBM.Data.Tools.db2vutlx
         public void traceMsg(params object[] args) { Write("text", args); }
         public void traceError(params object[] args) { Write("error", args); }
         public void traceExit(params object[] args) { Write("exit", args); }
+        public void logMethodExit(params object[] args) { Write("exit", args); }
+        public void logMessage(params object[] args) { Write("text", args); }
+        public void logData(params object[] args) { Write("data", args); }
+        public void logDetail(params object[] args) { Write("text", args); }
     }
 
     public enum VsaiTraceComponent { Debugger }
-    public class VsaiTracePoint : d { public VsaiTracePoint(params object[] entry) : base(entry) { } }
+    public class VsaiTracePoint : d
+    {
+        public VsaiTracePoint(params object[] entry) : base(entry) { }
+        public void Trace(params object[] args) { Write("trace", args); }
+        public void TraceInfo(params object[] args) { Write("text", args); }
+    }
     public static class VsaiDB2Trace
     {
         public enum MethodNames { AdviseDebugEvents, ExecuteCommandDebug, LaunchDebugger, OnModeChange, Run, RunProcedureDialog, RunScript, SetDataSet, ShowResultsInDataGrid, StartDebugger, TaskAdded, TaskCompleted, TaskManagerShuttingDown, TaskMessageAdded, TaskRemovePending, TaskRemoved, TaskResultSetAdded }
@@ -143,6 +163,7 @@ namespace IBM.Data.Tools.Task.Common
         /// <summary>Hidden string (DESIGN.md): answers the string it is given.</summary>
         public static string getTraceString(string text, int id) { return text; }
         public void echo(params object[] args) { Write("text", args); }
+        public void exit(params object[] args) { Write("exit", args); }
     }
 }
 

@@ -29,6 +29,13 @@ namespace IBM.Data.Tools.Debugger.Unified
     const string fileName = "Debugger.cs";
     const VsaiTraceComponent traceDebugger = VsaiTraceComponent.Debugger;
 
+    // Parameter names of the session-manager procedures: end (ESM) and look up (SMLU)
+    public const string ESM_COM_GROUPNAME_PARAM = "groupname";
+    public const string ESM_COM_USERNAME_PARAM = "username";
+    public const string ESM_COM_RESULT_PARAM = "result";
+    public const string SMLU_GROUPNAME_PARAM = "groupname";
+    public const string SMLU_USERNAME_PARAM = "username";
+
     // The reference count
     uint m_RefCount;
 

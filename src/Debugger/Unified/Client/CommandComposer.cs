@@ -967,7 +967,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             }
             lock(mRequestQueue)
             {
-                return mRequestQueue.Count > 0;
+                return mRequestQueue.Count == 0;
             }
         }
 

@@ -225,7 +225,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 				if (xmlNoReports != null)
 				{
 					if (String.Compare (
-						bool.TrueString, xmlNoReports.Value.ToString (), true) == 0)
+						bool.TrueString, xmlNoReports.InnerText, true) == 0)
 						mHasMoreReports = true;
 					else				
 						mHasMoreReports = false;

@@ -88,7 +88,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
                m_connection.DbConnectionInst = null;
                m_connection = null;
             }
-            else if ( ( m_connection.DbConnectionInst.State | ConnectionState.Open ) == ConnectionState.Open )
+            else if ( ( m_connection.DbConnectionInst.State & ConnectionState.Open ) == ConnectionState.Open )
             {
                // Close the connection once its state changes
                dbg.Text( D.COMMON_TRACE_POINT_START,
@@ -296,7 +296,8 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
             {
                dbg.Text(D.COMMON_ERROR_GENERAL, dex.ToString(), 0);
 
-               // Wait for the runner thread to finish
+               // Start the runner thread and wait for it to finish
+               StartSessionManagerThread(config);
                int result = WaitHandle.WaitAny(new WaitHandle[] { sessionManagerStartedEvent, sessionManagerFailedEvent }, -1, false);
 
                if (result == 0)
@@ -460,7 +461,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
                         try
                         {
                            dbg.ParamEnter(0, pingReply);
-                           CheckReply(reply);
+                           CheckReply(pingReply);
 
                            // The session manager was started successfully
                            started = true;
