@@ -23,7 +23,6 @@ namespace IBM.Data.Tools.Extension.Common.Exception { }
 namespace IBM.Data.Tools.Native.DB2 { }
 namespace IBM.Data.Tools.Network.Framework { }
 namespace IBM.Data.Tools.Payload { }
-namespace IBM.Data.Tools.Provider.Package.Common { }
 namespace IBM.Data.Tools.Utilities { }
 namespace IBM.Data.Tools.Utilities.Control { }
 namespace IBM.Data.Tools.Widgets { }
