@@ -17,7 +17,6 @@ namespace IBM.Data.Tools.db2vcmui.nongui.utilities { }
 namespace IBM.Data.Tools.db2vcutl { }
 namespace IBM.Data.Tools.db2vdbax { }
 namespace IBM.Data.Tools.db2vsutl.Client { }
-namespace IBM.Data.Tools.db2vtask { }
 namespace IBM.Data.Tools.db2vutlx.ES { }
 namespace IBM.Data.Tools.Extension.Common.Exception { }
 namespace IBM.Data.Tools.Native.DB2 { }
@@ -25,4 +24,3 @@ namespace IBM.Data.Tools.Network.Framework { }
 namespace IBM.Data.Tools.Payload { }
 namespace IBM.Data.Tools.Utilities { }
 namespace IBM.Data.Tools.Utilities.Control { }
-namespace IBM.Data.Tools.Widgets { }

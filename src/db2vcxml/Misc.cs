@@ -75,14 +75,6 @@ namespace IBM.Data.Tools.db2vcxml
         public static void setDebugDaemonHost(string host) { set("DebugDaemonHost", host); }
         public static void getDebugDaemonPort(out ushort value) { value = port(); }
     }
-
-    /// <summary>The dialog font of the IDE, given to the package's forms.</summary>
-    public static class al
-    {
-        public static void o(out string fontName) { fontName = SystemFonts.MessageBoxFont.Name; }
-        public static void a(out float fontSize) { fontSize = SystemFonts.MessageBoxFont.Size; }
-        public static void a(Control control) { control.Font = SystemFonts.MessageBoxFont; }
-    }
 }
 
 namespace IBM.Data.Tools.db2vcxml
