@@ -289,6 +289,26 @@ namespace IBM.Data.Tools.Debugger
 
         static private d RunProcedureOptionsDialogTrace = new d();
 
+        static internal bool RunProcedureOptionsDialog(VSConnection vsConn, string procedureName, string schemaName, string uniqueName, string version, out ProcedureOptions procedureOptions)
+        {
+            RunProcedureOptionsDialogTrace = new d(0, d.a.METHODENTRY, 3, fileName, "g_RunProcedureOptionsDialog");
+            procedureOptions = null;
+
+            ProcedureRunOptionsDlg runOptDlg = new ProcedureRunOptionsDlg(ProcParamDataView.MODE.DEBUG, vsConn, schemaName, uniqueName, procedureName);
+            ProcParamDataView view = runOptDlg.ProcedureRuntOptionWidget;
+            if (runOptDlg.ShowDialog() == DialogResult.OK)
+            {
+                procedureOptions = new ProcedureOptions();
+                procedureOptions.command = view.vsCmd;
+                procedureOptions.prescript = view.Prescript.Text;
+                procedureOptions.postscript = view.Postscript.Text;
+                procedureOptions.commitAfterExecute = view.CommitAfterExecute.Checked;
+            }
+
+            RunProcedureOptionsDialogTrace.unwind(0);
+            return procedureOptions != null;
+        }
+
         static internal void startDaemonManager(ref IDaemonManager daemonManager)
         {
             System.Diagnostics.ProcessStartInfo processStartInfo = new System.Diagnostics.ProcessStartInfo();

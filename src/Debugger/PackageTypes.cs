@@ -52,6 +52,9 @@ namespace IBM.Data.Tools.Debugger
     [Guid("f1a3ac4b-6a0e-4f5c-9f3e-3b8d1f2f6a04")]
     public interface IDebugLaunchUnified
     {
+        void LaunchDebugger(VSProc vsProc, string procedureName, string procedureSchema, string specificName, string version);
+        void QueryStatusDebug(VSProc vsProc, string procedureName, string procedureSchema, string specificName, out bool visible, out bool enabled);
+        void QueryStatusDebug(string procedureName, string procedureSchema, string specificName, out bool visible, out bool enabled);
     }
 
     /// <summary>Hands the package to the project-subtype factory that ProjectFactoryWrapper creates.</summary>

@@ -16,6 +16,8 @@ namespace IBM.Data.Tools.db2vutlx
         public d(params object[] entry) { if (entry.Length > 0) Write("entry", entry); }
         public void b(params object[] args) { Write("data", args); }
         public void c(params object[] args) { Write("text", args); }
+        public void report(params object[] args) { Write("report", args); }
+        public void unwind(params object[] args) { Write("exit", args); }
     }
 
     public class b : d { public b(params object[] entry) : base(entry) { } }
@@ -40,6 +42,10 @@ namespace IBM.Data.Tools.db2vutlx
         public enum Component { Debugger }
         public TraceRouter(params object[] entry) : base(entry) { }
         public void Entry(params object[] args) { Write("entry", args); }
+        public void Info(params object[] args) { Write("info", args); }
+        public void Error(params object[] args) { Write("error", args); }
+        public void Data(params object[] args) { Write("data", args); }
+        public void Exit(params object[] args) { Write("exit", args); }
     }
 
     public class D : d

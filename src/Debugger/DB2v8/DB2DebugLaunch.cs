@@ -29,6 +29,9 @@ using ErrorHandler=Microsoft.VisualStudio.ErrorHandler;
 
 namespace IBM.Data.Tools.Debugger.DB2v8
 {
+  using ITask = IBM.Data.Tools.db2vtask.ITask;
+  using Thread = System.Threading.Thread;
+
   /// <summary>
   /// Provides an implementation of the IDebugLaunch interface, 
   /// to launch the Stored Procedure Builder Routine Debugger 
@@ -149,7 +152,7 @@ namespace IBM.Data.Tools.Debugger.DB2v8
 			catch (System.Exception ex)
 			{
 			  LaunchDebuggerTrace.Error(0, ex.ToString(), 0);
-			  DebuggerPackage.s_Instance.ReportException(ex , IBM.Data.Tools.Debugger.DB2v8.ResourceIDs.StepIntoExceptionCaption );
+			  DebuggerPackage.s_Instance.ReportException(ex , IBM.Data.Tools.Debugger.ResourceIDs.StepIntoExceptionCaption );
 			}
 			finally
 			{
@@ -456,7 +459,7 @@ namespace IBM.Data.Tools.Debugger.DB2v8
 
 			try
 			{
-				IVsDebugger debugger = DebuggerPackage.s_Instance.GetService(typeof(IVsDebugger)) as IVsDebugger;
+				IVsDebugger debugger = DebuggerPackage.s_Instance.GetService<IVsDebugger>();
 
 				if (debugger == null)
 				{
@@ -780,7 +783,7 @@ namespace IBM.Data.Tools.Debugger.DB2v8
 
 					if (m_dwDebuggerEventsCookie != 0)
 					{
-						IVsDebugger debugger = DebuggerPackage.s_Instance.GetService(typeof(IVsDebugger)) as IVsDebugger;
+						IVsDebugger debugger = DebuggerPackage.s_Instance.GetService<IVsDebugger>();
 
 						if (debugger != null)
 						{

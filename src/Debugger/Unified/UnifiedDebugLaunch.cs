@@ -453,7 +453,7 @@ namespace IBM.Data.Tools.Debugger.Unified
 	        {
 		        System.Net.IPAddress ipAddress = System.Net.IPAddress.Parse(sHost);
 	        }
-	        catch (System.Net.Sockets.SocketException se)
+	        catch (System.FormatException se)
 	        {
 		        string message = CNLS.loadString(Resources.DebugInvalidTCPIP);
 		        message = string.Format(message,sHost,sPort);
@@ -1098,6 +1098,7 @@ namespace IBM.Data.Tools.Debugger.Unified
 		    {
 			    VSCommand cmd = m_procedureOptions.command;
 			    cmd.DbCommandInst.Connection = m_spConnection;
+			    m_spTransaction = m_spConnection.BeginTransaction();
 			    cmd.DbCommandInst.Transaction = m_spTransaction;
 			    cmd.DbCommandInst.CommandTimeout = 0;
 
