@@ -388,8 +388,6 @@ namespace IBM.Data.Tools.db2psmd {
             StartCommandBatchTrace.a(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.StartCommandBatchEnter);
             commandXmlDoc = new XmlDocument();
-            commandXmlDoc.CreateXmlDeclaration("", "", "");
-            commandXmlDoc.CreateDocumentType("", null, null, null);
             binStream = new MemoryStream();
             XmlElement di = commandXmlDoc.CreateElement("commands");
             rootNode = commandXmlDoc.AppendChild(di);
@@ -484,27 +482,27 @@ namespace IBM.Data.Tools.db2psmd {
             RegisterRoutineTrace.a(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.RegisterRoutineEnter);
             XmlNode regNode = addToRoot("registerRoutine");
-            regNode.SelectSingleNode("/Debugger/registerRoutine/@rid").InnerText = RID;
-            regNode.SelectSingleNode("/Debugger/registerRoutine/@schema").Value = Schema;
-            regNode.SelectSingleNode("/Debugger/registerRoutine/@name").Value = Name;
-            regNode.SelectSingleNode("/Debugger/registerRoutine/@specific").Value = Specific;
-            regNode.SelectSingleNode("/Debugger/registerRoutine/@type").Value = Type.ToString();
+            regNode.SelectSingleNode("@rid").InnerText = RID;
+            regNode.SelectSingleNode("@schema").Value = Schema;
+            regNode.SelectSingleNode("@name").Value = Name;
+            regNode.SelectSingleNode("@specific").Value = Specific;
+            regNode.SelectSingleNode("@type").Value = Type.ToString();
             RegisterRoutineTrace.a(35, 0);
         }
     
         public void registerVariable(string RID, int Line, string Name, int VID) {
             XmlNode regVarNode = addToRoot("registerVariable");
-            regVarNode.SelectSingleNode("/Debugger/registerVariable/@vid").InnerText = VID.ToString();
-            regVarNode.SelectSingleNode("/Debugger/registerVariable/@rid").Value = RID;
-            regVarNode.SelectSingleNode("/Debugger/registerVariable/@line").Value = Line.ToString();
-            regVarNode.SelectSingleNode("/Debugger/registerVariable/@name").Value = Name;
+            regVarNode.SelectSingleNode("@vid").InnerText = VID.ToString();
+            regVarNode.SelectSingleNode("@rid").Value = RID;
+            regVarNode.SelectSingleNode("@line").Value = Line.ToString();
+            regVarNode.SelectSingleNode("@name").Value = Name;
         }
     
         public void unregisterRoutine(string RID) {
             UnregisterRoutineTrace.a(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.UnregisterRoutineEnter);
             XmlNode unregNode = addToRoot("unregisterRoutine");
-            unregNode.SelectSingleNode("/Debugger/unregisterRoutine/@rid").Value = RID;
+            unregNode.SelectSingleNode("@rid").Value = RID;
             UnregisterRoutineTrace.a(37, 0);
         }
     
@@ -582,10 +580,10 @@ namespace IBM.Data.Tools.db2psmd {
             AddLineBreakpointTrace.a(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.AddLineBreakpointEnter);
             XmlNode addNode = addToRoot("addLineBreakpoint");
-            addNode.SelectSingleNode("/Debugger/addLineBreakpoint/@rid").Value = RID;
-            addNode.SelectSingleNode("/Debugger/addLineBreakpoint/@line").Value = Line.ToString();
-            addNode.SelectSingleNode("/Debugger/addLineBreakpoint/@enabled").Value = (IsEnabled ? "true" : "false");
-            addNode.SelectSingleNode("/Debugger/addLineBreakpoint/@bid").InnerText = BID.ToString();
+            addNode.SelectSingleNode("@rid").Value = RID;
+            addNode.SelectSingleNode("@line").Value = Line.ToString();
+            addNode.SelectSingleNode("@enabled").Value = (IsEnabled ? "true" : "false");
+            addNode.SelectSingleNode("@bid").InnerText = BID.ToString();
             AddLineBreakpointTrace.a(61, 0);
         }
     
@@ -593,10 +591,10 @@ namespace IBM.Data.Tools.db2psmd {
             AddVariableBreakpointTrace.a(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.AddVariableBreakpointEnter);
             XmlNode addNode = addToRoot("addVariableBreakpoint");
-            addNode.SelectSingleNode("/Debugger/addVariableBreakpoint/@rid").Value = RID;
-            addNode.SelectSingleNode("/Debugger/addVariableBreakpoint/@vid").Value = VID.ToString();
-            addNode.SelectSingleNode("/Debugger/addVariableBreakpoint/@enabled").Value = (IsEnabled ? "true" : "false");
-            addNode.SelectSingleNode("/Debugger/addVariableBreakpoint/@bid").InnerText = BID.ToString();
+            addNode.SelectSingleNode("@rid").Value = RID;
+            addNode.SelectSingleNode("@vid").Value = VID.ToString();
+            addNode.SelectSingleNode("@enabled").Value = (IsEnabled ? "true" : "false");
+            addNode.SelectSingleNode("@bid").InnerText = BID.ToString();
             AddVariableBreakpointTrace.a(59, 0);
         }
     

@@ -147,7 +147,7 @@ namespace IBM.Data.Tools.db2psmd
 
       Invoke0Trace.enter(Marks.placeHolder, traceDebugger, 4, Marks.placeHolder, 8);
       try {
-        xmlNodeList = reportXmlDoc.SelectNodes("/Report");
+        xmlNodeList = reportXmlDoc.SelectNodes("/Report/*");
 
         SPFullName = null;
 
@@ -167,7 +167,7 @@ namespace IBM.Data.Tools.db2psmd
               line = report.InnerText;
               SPFullName = report.SelectSingleNode("./@sFullName").Value;
               hourMicrosec = report.SelectSingleNode("./@sHourMicrosec").Value;
-              indicator = report.SelectSingleNode("./@sIndicatorUlongValue").Value;
+              indicator = report.SelectSingleNode("./@sIndicatorULongValue").Value;
 
               if (controller != null) {
                 controller.atBreak(int.Parse(levelNumber), SPFullName, int.Parse(line), int.Parse(indicator), hourMicrosec);
@@ -203,12 +203,12 @@ namespace IBM.Data.Tools.db2psmd
             case "DefinitionReport":
               xmlNodeList2 = report.SelectNodes("./Row");
               foreach (XmlNode n in xmlNodeList2) {
-                Type = n.SelectSingleNode("./SPTYPE").Value;
+                Type = n.SelectSingleNode("./SPTYPE").InnerText;
                 routineType = (RoutineType)Enum.Parse(typeof(RoutineType), Type);
-                iid = n.SelectSingleNode("./IROUTINEID").Value;
-                SPOwner = n.SelectSingleNode("./SPOWNER").Value;
-                SPName = n.SelectSingleNode("./SPNAME").Value;
-                SPSpecName = n.SelectSingleNode("./SPSPECNAME").Value;
+                iid = n.SelectSingleNode("./IROUTINEID").InnerText;
+                SPOwner = n.SelectSingleNode("./SPOWNER").InnerText;
+                SPName = n.SelectSingleNode("./SPNAME").InnerText;
+                SPSpecName = n.SelectSingleNode("./SPSPECNAME").InnerText;
                 if (controller != null) {
                   controller.addRoutine(iid, SPName, SPOwner, SPSpecName, routineType);
                 }

@@ -186,7 +186,7 @@ namespace IBM.Data.Tools.db2psmd
             commandProcessInfo.ErrorDialog = false;
             commandProcessInfo.ErrorDialogParentHandle = IntPtr.Zero;
 	        
-            commandProcessInfo.FileName = @"\" + launcherName + @"\";
+            commandProcessInfo.FileName = launcherName;
 	        
             commandProcessInfo.RedirectStandardError = true;
             commandProcessInfo.RedirectStandardInput = true;

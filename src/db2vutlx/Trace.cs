@@ -16,6 +16,11 @@ namespace IBM.Data.Tools.db2vutlx
         public d(params object[] entry) { if (entry.Length > 0) Write("entry", entry); }
         public void b(params object[] args) { Write("data", args); }
         public void c(params object[] args) { Write("text", args); }
+        public void _meth(params object[] args) { Write("entry", args); }
+        public void _exit(params object[] args) { Write("exit", args); }
+        public void _assert(params object[] args) { Write("assert", args); }
+        public void _text(params object[] args) { Write("text", args); }
+        public void _error(params object[] args) { Write("error", args); }
     }
 
     public class b : d { public b(params object[] entry) : base(entry) { } }
@@ -27,12 +32,25 @@ namespace IBM.Data.Tools.db2vutlx
         public Trace(params object[] entry) : base(entry) { }
         public void Stmt(params object[] args) { Write("stmt", args); }
         public void Exit(params object[] args) { Write("exit", args); }
+        public void Entry(params object[] args) { Write("entry", args); }
+        public void Assert(params object[] args) { Write("assert", args); }
+        public void Text(params object[] args) { Write("text", args); }
+        public void Exception(params object[] args) { Write("error", args); }
     }
 
     public class Tracer : d
     {
         public enum Component { Debugger, DB2PSMD_TRACE }
         public Tracer(params object[] entry) : base(entry) { }
+        public void enter(params object[] args) { Write("entry", args); }
+        public void exit(params object[] args) { Write("exit", args); }
+        public void data(params object[] args) { Write("data", args); }
+        public void catching(params object[] args) { Write("error", args); }
+        public void point(params object[] args) { Write("assert", args); }
+        public void functionEntry(params object[] args) { Write("entry", args); }
+        public void functionExit(params object[] args) { Write("exit", args); }
+        public void dataIndent(params object[] args) { Write("data", args); }
+        public void functionText(params object[] args) { Write("text", args); }
     }
 
     public class TraceRouter : d

@@ -1,0 +1,24 @@
+using System;
+using System.IO;
+
+namespace IBM.Data.Tools.Extension.Common
+{
+    public static class ExtensionUtil
+    {
+        /// <summary>The folder the package is installed in (the folder of this assembly), ending in a separator.</summary>
+        public static string ToolsLocation
+        {
+            get { return Path.GetDirectoryName(typeof(ExtensionUtil).Assembly.Location) + Path.DirectorySeparatorChar; }
+        }
+    }
+
+    public static class PlatformUtil
+    {
+        /// <summary>The database client's install folder: DB2PATH, as the client's installer sets it; else the tools folder.</summary>
+        public static string GetPlatformDirectory()
+        {
+            string path = Environment.GetEnvironmentVariable("DB2PATH");
+            return String.IsNullOrEmpty(path) ? ExtensionUtil.ToolsLocation : path;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace IBM.Data.Tools.db2vutlx
+{
+    public static partial class DBGR
+    {
+        /// <summary>Hidden string (DESIGN.md): given only a number, answers "".</summary>
+        public static string _(int id) { return ""; }
+    }
+}
