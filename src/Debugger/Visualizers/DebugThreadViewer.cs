@@ -69,7 +69,7 @@ namespace IBM.Data.Tools.Debugger.Visualizers
 				    if (File.Exists(sExpression))
 						ShowImage(sExpression);
 				}
-				while (!File.Exists(sExpression));
+				while (!File.Exists(sExpression) && oThread.IsAlive);
 		    }
 		    catch (Exception e)
 		    {
@@ -94,7 +94,7 @@ namespace IBM.Data.Tools.Debugger.Visualizers
 		    		if (File.Exists(sExpression))
 						ShowBinary(sExpression);
 				}
-				while (!File.Exists(sExpression));
+				while (!File.Exists(sExpression) && oThread.IsAlive);
 		    }
 		    catch (Exception e1)
 		    {
@@ -118,7 +118,7 @@ namespace IBM.Data.Tools.Debugger.Visualizers
 				    if (File.Exists(sExpression))
 						ShowText(sExpression);
 				}
-				while (!File.Exists(sExpression));
+				while (!File.Exists(sExpression) && oThread.IsAlive);
 		    }
 		    catch (Exception e)
 		    {
@@ -142,7 +142,7 @@ namespace IBM.Data.Tools.Debugger.Visualizers
 				    if (File.Exists(sExpression))
 						ShowXml(sExpression);
 				}
-				while (!File.Exists(sExpression));
+				while (!File.Exists(sExpression) && oThread.IsAlive);
 		    }
 		    catch (Exception e)
 		    {
@@ -167,7 +167,7 @@ namespace IBM.Data.Tools.Debugger.Visualizers
 				    if (File.Exists(sExpression))
 						ShowMovie(sExpression);
 				}
-				while (!File.Exists(sExpression));
+				while (!File.Exists(sExpression) && oThread.IsAlive);
 		    }
 		    catch (Exception e)
 		    {

@@ -773,7 +773,7 @@ namespace IBM.Data.Tools.Debugger.Visualizers
             RadioButton radioButton = sender as RadioButton;
             if (radioButton != null && radioButton.Checked)
             {
-                this.initFileFormat(rdbAif, "aiff");
+                this.initFileFormat(rdbAif, "aif");
             }
         }//END_SUB
 
@@ -782,7 +782,7 @@ namespace IBM.Data.Tools.Debugger.Visualizers
             RadioButton radioButton = sender as RadioButton;
             if (radioButton != null && radioButton.Checked)
             {
-                this.initFileFormat(rdbIff, "aif");
+                this.initFileFormat(rdbIff, "iff");
             }
         }//END_SUB
 
