@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using Microsoft.VisualStudio.Data;
+using IBM.Data.Tools.Provider.Common;
 
 namespace IBM.Data.Tools.db2vcnui
 {
@@ -44,6 +45,20 @@ namespace IBM.Data.Tools.db2vcnui
                 }
             }
             return false;
+        }
+
+        /// <summary>The view hierarchy of the Server Explorer connection that a provider connection stands for.</summary>
+        public static bool s_GetDataViewHierarchy(DataProviderManager providerManager, DataExplorerConnectionManager connectionManager,
+                                                  DataConnectionFactory connectionFactory, VSConnection vsConnection, out DataViewHierarchyAccessor viewHierarchy)
+        {
+            Guid providerGuid;
+            DataExplorerConnection connection;
+            viewHierarchy = null;
+            if (!ProviderGuidFromProviderName(providerManager, vsConnection.DataConn.InvariantName, out providerGuid)
+                || !FindDataExplorerConnection(connectionManager, connectionFactory, providerGuid, vsConnection.DataConn.ConnString, out connection))
+                return false;
+            viewHierarchy = new DataViewHierarchyAccessor(connection);
+            return true;
         }
 
         /// <summary>Gives a connection string the password Server Explorer keeps for its connection.</summary>
