@@ -3,6 +3,9 @@ using IBM.Data.Tools.Debugger;
 using IBM.Data.Tools.Debugger.Unified;
 using Xunit;
 
+// The package keeps process-wide state (debug outputs, the package instance, the server stand-in): tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Debugger.Tests
 {
     public class FoundationTests
