@@ -816,7 +816,7 @@ namespace IBM.Data.Tools.Debugger
             if (prj.Globals.get_VariableExists(WaitForEventTask.b("", 1)))
             {
                 string reasonToGetOut = null;
-                reasonToGetOut = (string)prj.Globals.get_VariableValue(WaitForEventTask.b("", 1));
+                reasonToGetOut = (string)prj.Globals[WaitForEventTask.b("", 1)];
 
                 if (reasonToGetOut.CompareTo(WaitForEventTask.b("", 1)) == 0)
                     boolFlavorEnabled = false;

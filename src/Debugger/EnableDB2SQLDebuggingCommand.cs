@@ -225,8 +225,8 @@ namespace IBM.Data.Tools.Debugger
 					throw Marshal.GetExceptionForHR(VSConstants.OLE_E_PROMPTSAVECANCELLED);
 			}
 
-			project.Globals.set_VariableValue(s_subtypeEnabledProjectVariableName, flavored ? "true" : "false");
-			project.Globals.set_VariablePersists(s_subtypeEnabledProjectVariableName, true);
+			project.Globals[s_subtypeEnabledProjectVariableName] = flavored ? "true" : "false";
+			project.Globals.VariablePersists[s_subtypeEnabledProjectVariableName] = true;
 
 			if (flavored && project != null)
 			{
@@ -263,9 +263,9 @@ namespace IBM.Data.Tools.Debugger
 			if (project == null || project.Globals == null)
 				return false;
 
-			if (project.Globals.get_VariableExists(s_subtypeEnabledProjectVariableName))
+			if (project.Globals.VariableExists[s_subtypeEnabledProjectVariableName])
 			{
-				var projectIsFlavored = project.Globals.get_VariableValue(s_subtypeEnabledProjectVariableName) as string;
+				var projectIsFlavored = project.Globals[s_subtypeEnabledProjectVariableName] as string;
 
 				if (String.Compare(projectIsFlavored, "false") == 0)
 					flavored = false;

@@ -418,10 +418,10 @@ namespace IBM.Data.Tools.Debugger.Unified
                 //  If the guidPortSupplier member is Guid.Empty, the debugger automatically uses the Local Windows Debugger port supplier.
                 vtarg2.bstrPortName = null;
                 vtarg2.bstrOptions = null;
-                vtarg2.hStdInput = 0;
-                vtarg2.hStdOutput = 0;
-                vtarg2.hStdError = 0;
-                vtarg2.fSendToOutputWindow = 0; // Send remote stdout/stderr to the Output window.  Default false.
+                vtarg2.hStdInput = IntPtr.Zero;
+                vtarg2.hStdOutput = IntPtr.Zero;
+                vtarg2.hStdError = IntPtr.Zero;
+                vtarg2.fSendToOutputWindow = false; // Send remote stdout/stderr to the Output window.  Default false.
                 vtarg2.dwProcessId = 0;	// Default 0, as we're creating a new process.
                 vtarg2.pUnknown = null;
                 vtarg2.guidProcessLanguage = Guid.Empty;
