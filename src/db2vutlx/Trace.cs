@@ -54,6 +54,8 @@ namespace IBM.Data.Tools.db2vutlx
         public enum Component { Debugger, DB2PSMD_TRACE }
         public Tracer(params object[] entry) : base(entry) { }
         public void enter(params object[] args) { Write("entry", args); }
+        public void WriteLine(params object[] args) { Write("text", args); }
+        public void Exit(params object[] args) { Write("exit", args); }
         public void exit(params object[] args) { Write("exit", args); }
         public void data(params object[] args) { Write("data", args); }
         public void catching(params object[] args) { Write("error", args); }
