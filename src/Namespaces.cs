@@ -13,17 +13,14 @@ namespace IBM.Data.Tools.db2utlx.CStruct { }
 namespace IBM.Data.Tools.db2utlx.DB2UtL { }
 namespace IBM.Data.Tools.db2utlx.StringUtil { }
 namespace IBM.Data.Tools.db2vc2cs { }
-namespace IBM.Data.Tools.db2vcmui.nongui.utilities { }
 namespace IBM.Data.Tools.db2vcutl { }
 namespace IBM.Data.Tools.db2vdbax { }
 namespace IBM.Data.Tools.db2vsutl.Client { }
 namespace IBM.Data.Tools.db2vtask { }
 namespace IBM.Data.Tools.db2vutlx.ES { }
 namespace IBM.Data.Tools.Extension.Common.Exception { }
-namespace IBM.Data.Tools.Native.DB2 { }
 namespace IBM.Data.Tools.Network.Framework { }
 namespace IBM.Data.Tools.Payload { }
-namespace IBM.Data.Tools.Provider.Package.Common { }
 namespace IBM.Data.Tools.Utilities { }
 namespace IBM.Data.Tools.Utilities.Control { }
 namespace IBM.Data.Tools.Widgets { }

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
+using System.Xml;
+using IBM.Data.Tools.db2vcxml;
+using IBM.Data.Tools.Provider.Common;
 using Microsoft.VisualStudio.Data;
 
 namespace IBM.Data.Tools.db2vcnui
@@ -108,6 +111,47 @@ namespace IBM.Data.Tools.db2vcnui
             DataExplorerConnection connection;
             return ProviderGuidFromProviderName(providerManager, serverName, out providerGuid)
                 && FindDataExplorerConnection(connectionManager, connectionFactory, providerGuid, connectionString, out connection);
+        }
+
+        /// <summary>Gives the connection string in a connection XML (db2vcxml.ConnectionXml) its stored password.</summary>
+        public static bool CorrectConnectionStringInConnectionXml(DataExplorerConnectionManager connectionManager, DataProviderManager providerManager,
+                                                                  DataConnectionFactory connectionFactory, ref string connectionXml)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.XmlResolver = null;
+            doc.LoadXml(connectionXml);
+            XmlElement root = doc.DocumentElement;
+            XmlElement connectionString = root[ConnectionXml.ConnectionString];
+            if (connectionString == null)
+                return false;
+            string text = connectionString.InnerText;
+            if (!ConnectionStringWithPasswordFromConnectionStringWithoutPassword(connectionManager, providerManager, connectionFactory,
+                                                                                 root.GetAttribute(ConnectionXml.InvariantName), ref text))
+                return false;
+            connectionString.InnerText = text;
+            connectionXml = doc.OuterXml;
+            return true;
+        }
+
+        /// <summary>The data view of the Server Explorer connection a provider connection stands for.</summary>
+        public static bool GetViewHierarchy(DataProviderManager providerManager, DataExplorerConnectionManager connectionManager,
+                                            DataConnectionFactory connectionFactory, VSConnection connection, out DataViewHierarchyAccessor hierarchy)
+        {
+            hierarchy = null;
+            Guid providerGuid;
+            DataExplorerConnection explorerConnection;
+            if (connection == null
+                || !ProviderGuidFromProviderName(providerManager, connection.DataConn.InvariantName, out providerGuid)
+                || !FindDataExplorerConnection(connectionManager, connectionFactory, providerGuid, connection.DataConn.ConnString, out explorerConnection))
+                return false;
+            hierarchy = new DataViewHierarchyAccessor(explorerConnection);
+            return true;
+        }
+
+        public static bool s_GetDataViewHierarchy(DataProviderManager providerManager, DataExplorerConnectionManager connectionManager,
+                                                  DataConnectionFactory connectionFactory, VSConnection connection, out DataViewHierarchyAccessor hierarchy)
+        {
+            return GetViewHierarchy(providerManager, connectionManager, connectionFactory, connection, out hierarchy);
         }
 
         /// <summary>The names of the Server Explorer connections of the providers given.</summary>

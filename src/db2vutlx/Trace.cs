@@ -97,7 +97,13 @@ namespace IBM.Data.Tools.db2vutlx
     }
 
     public static class TraceLog { public enum Component { Debugger } }
-    public class AutoLog : d { public AutoLog(params object[] entry) : base(entry) { } }
+    public class AutoLog : d
+    {
+        public AutoLog(params object[] entry) : base(entry) { }
+        public void TraceInfo(params object[] args) { Write("info", args); }
+        public void TraceError(params object[] args) { Write("error", args); }
+        public void TraceExit(params object[] args) { Write("exit", args); }
+    }
 
     public class Db2vutlxTrace : d
     {

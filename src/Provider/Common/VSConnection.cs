@@ -85,6 +85,11 @@ namespace IBM.Data.Tools.Provider.Common
 
         public bool IsFeatureSupported(ProviderFeature feature) { return ListOfFeatures.IsFeatureSupported(feature); }
 
+        private readonly Guid m_connGuid = Guid.NewGuid();
+
+        /// <summary>This connection's identity, naming the designer documents opened on it.</summary>
+        public Guid GetConnGuid() { return m_connGuid; }
+
         public VSProc ProceduresFolderProvider { get { return new VSProc(this); } }
 
         public bool DebugOn

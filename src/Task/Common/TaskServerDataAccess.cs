@@ -67,8 +67,49 @@ namespace IBM.Data.Tools.Task.Common
         }
     }
 
+    /// <summary>Runs a script on the server, statement by statement: the statements end at lines holding only the
+    /// script terminator (VSSettings), else the script is one statement.</summary>
+    public class TaskExecuteScript : Task
+    {
+        private readonly string m_script;
+        private readonly Core m_connection;
+
+        internal TaskExecuteScript(string script, string title, TaskManager manager, Core connection) : base(manager)
+        {
+            m_script = script;
+            m_connection = connection;
+            SetTaskTitle(title);
+        }
+
+        protected override void Execute()
+        {
+            string terminator;
+            string[] statements = { m_script };
+            if (Utilities.Common.VSSettings.GetScriptTerminators(out terminator))
+                statements = System.Text.RegularExpressions.Regex.Split(m_script,
+                    @"^[ \t]*" + System.Text.RegularExpressions.Regex.Escape(terminator) + @"[ \t]*\r?$", System.Text.RegularExpressions.RegexOptions.Multiline);
+            VSConnection connection = new VSProviderFactory().CreateConnection(m_connection.ConnString, m_connection.InvariantName);
+            try
+            {
+                foreach (string statement in statements)
+                    if (statement.Trim().Length > 0)
+                        connection.CreateCommand(statement.Trim()).ExecuteCommand();
+            }
+            finally
+            {
+                connection.DbConnectionInst.Close();
+            }
+        }
+    }
+
     public class TaskServerDataAccess
     {
+        public TaskExecuteScript createTaskExecuteScript(string script, string title, TaskManager manager, Core connection)
+        {
+            return new TaskExecuteScript(script, title, manager, connection);
+        }
+
+
         public TaskExecuteRoutine createTaskExecuteProcedure(RuntimeSettingsRoutine settings, TaskManager manager, VSConnection connection, bool unused = false)
         {
             return new TaskExecuteRoutine(settings, manager, connection);

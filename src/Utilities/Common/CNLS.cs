@@ -9,5 +9,16 @@ namespace IBM.Data.Tools.Utilities.Common
         public static string loadString(string name, string[] args) { return string.Format(loadString(name), args); }
 
         public static string loadString(int id) { return ""; }
+
+        public static void loadStringControlText(string name, System.Windows.Forms.Control control) { control.Text = loadString(name); }
+
+        // Message names (each holds its own name, as ResourceIDs do).
+        public static readonly string DebuggerPreparationHelpKeyword = "DebuggerPreparationHelpKeyword";
+        public static readonly string DebuggerPreparationDebuggerStoredProceduresTitle = "DebuggerPreparationDebuggerStoredProceduresTitle";
+        public static readonly string DebuggerPreparationDebuggerStoredProceduresNotFoundFormSPListLabel = "DebuggerPreparationDebuggerStoredProceduresNotFoundFormSPListLabel";
+        public static readonly string DebuggerPreparationDebuggerStoredProceduresNotFoundFormActionLabel = "DebuggerPreparationDebuggerStoredProceduresNotFoundFormActionLabel";
+        public static readonly string DebuggerPreparationDebuggerStoredProceduresNotFoundCreateProceduresButton = "DebuggerPreparationDebuggerStoredProceduresNotFoundCreateProceduresButton";
+        public static readonly string DebuggerPreparationDebuggerStoredProceduresNotFoundGenerateScriptButton = "DebuggerPreparationDebuggerStoredProceduresNotFoundGenerateScriptButton";
+        public static readonly string DebuggerPreparationDebuggerStoredProceduresNotFoundCancelDebugging = "DebuggerPreparationDebuggerStoredProceduresNotFoundCancelDebugging";
     }
 }
