@@ -231,7 +231,7 @@ internal class DebugProject : IVsUIHierarchy, IVsProject, IDebugProject {
                                                            pitemid));
       }
 
-      pdwPriority[0] = VSDOCUMENTPRIORITY.DP_CanAddAsNormal;
+      pdwPriority[0] = VSDOCUMENTPRIORITY.DP_Standard;
     }
     }
     catch(Exception e) {
@@ -859,8 +859,8 @@ internal class DebugProject : IVsUIHierarchy, IVsProject, IDebugProject {
     Db2vutlxMethodTrace trace = new Db2vutlxMethodTrace(DebuggerResources.DebugProject_45, 
                                                         Db2vutlxTrace.Category.Db2, 10,
                                                         fileName, 0);
-    trace.WriteExit(0, VSConstants.OLECMDERR_E_NOTSUPPORTED);
-    return VSConstants.OLECMDERR_E_NOTSUPPORTED;
+    trace.WriteExit(0, (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_NOTSUPPORTED);
+    return (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_NOTSUPPORTED;
   }
 
   public int QueryStatusCommand(uint itemid, ref Guid pguidCmdGroup, uint cCmds, OLECMD[] prgCmds, IntPtr pCmdText) {

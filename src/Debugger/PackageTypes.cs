@@ -89,7 +89,7 @@ namespace IBM.Data.Tools.Debugger
 
     public static class DebuggerConstants
     {
-        public static readonly Guid VSHierarchy_IVsProjectGuid = typeof(IVsProject).GUID;
+        public static readonly string VSHierarchy_IVsProjectGuid = typeof(IVsProject).GUID.ToString();
     }
 
     public static class DB2VSPackage
