@@ -49,6 +49,20 @@ namespace IBM.Data.Tools.db2vcnui
             return false;
         }
 
+        /// <summary>The view hierarchy of the Server Explorer connection that a provider connection stands for.</summary>
+        public static bool s_GetDataViewHierarchy(DataProviderManager providerManager, DataExplorerConnectionManager connectionManager,
+                                                  DataConnectionFactory connectionFactory, VSConnection vsConnection, out DataViewHierarchyAccessor viewHierarchy)
+        {
+            Guid providerGuid;
+            DataExplorerConnection connection;
+            viewHierarchy = null;
+            if (!ProviderGuidFromProviderName(providerManager, vsConnection.DataConn.InvariantName, out providerGuid)
+                || !FindDataExplorerConnection(connectionManager, connectionFactory, providerGuid, vsConnection.DataConn.ConnString, out connection))
+                return false;
+            viewHierarchy = new DataViewHierarchyAccessor(connection);
+            return true;
+        }
+
         /// <summary>Gives a connection string the password Server Explorer keeps for its connection.</summary>
         public static bool ConnectionStringWithPasswordFromConnectionStringWithoutPassword(DataExplorerConnectionManager connectionManager,
                                                       DataProviderManager providerManager, DataConnectionFactory connectionFactory,
@@ -133,25 +147,10 @@ namespace IBM.Data.Tools.db2vcnui
             return true;
         }
 
-        /// <summary>The data view of the Server Explorer connection a provider connection stands for.</summary>
         public static bool GetViewHierarchy(DataProviderManager providerManager, DataExplorerConnectionManager connectionManager,
                                             DataConnectionFactory connectionFactory, VSConnection connection, out DataViewHierarchyAccessor hierarchy)
         {
-            hierarchy = null;
-            Guid providerGuid;
-            DataExplorerConnection explorerConnection;
-            if (connection == null
-                || !ProviderGuidFromProviderName(providerManager, connection.DataConn.InvariantName, out providerGuid)
-                || !FindDataExplorerConnection(connectionManager, connectionFactory, providerGuid, connection.DataConn.ConnString, out explorerConnection))
-                return false;
-            hierarchy = new DataViewHierarchyAccessor(explorerConnection);
-            return true;
-        }
-
-        public static bool s_GetDataViewHierarchy(DataProviderManager providerManager, DataExplorerConnectionManager connectionManager,
-                                                  DataConnectionFactory connectionFactory, VSConnection connection, out DataViewHierarchyAccessor hierarchy)
-        {
-            return GetViewHierarchy(providerManager, connectionManager, connectionFactory, connection, out hierarchy);
+            return s_GetDataViewHierarchy(providerManager, connectionManager, connectionFactory, connection, out hierarchy);
         }
 
         /// <summary>The names of the Server Explorer connections of the providers given.</summary>
