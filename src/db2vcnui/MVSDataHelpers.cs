@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
-using Microsoft.VisualStudio.Data;
+using System.Xml;
+using IBM.Data.Tools.db2vcxml;
 using IBM.Data.Tools.Provider.Common;
+using Microsoft.VisualStudio.Data;
 
 namespace IBM.Data.Tools.db2vcnui
 {
@@ -123,6 +125,32 @@ namespace IBM.Data.Tools.db2vcnui
             DataExplorerConnection connection;
             return ProviderGuidFromProviderName(providerManager, serverName, out providerGuid)
                 && FindDataExplorerConnection(connectionManager, connectionFactory, providerGuid, connectionString, out connection);
+        }
+
+        /// <summary>Gives the connection string in a connection XML (db2vcxml.ConnectionXml) its stored password.</summary>
+        public static bool CorrectConnectionStringInConnectionXml(DataExplorerConnectionManager connectionManager, DataProviderManager providerManager,
+                                                                  DataConnectionFactory connectionFactory, ref string connectionXml)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.XmlResolver = null;
+            doc.LoadXml(connectionXml);
+            XmlElement root = doc.DocumentElement;
+            XmlElement connectionString = root[ConnectionXml.ConnectionString];
+            if (connectionString == null)
+                return false;
+            string text = connectionString.InnerText;
+            if (!ConnectionStringWithPasswordFromConnectionStringWithoutPassword(connectionManager, providerManager, connectionFactory,
+                                                                                 root.GetAttribute(ConnectionXml.InvariantName), ref text))
+                return false;
+            connectionString.InnerText = text;
+            connectionXml = doc.OuterXml;
+            return true;
+        }
+
+        public static bool GetViewHierarchy(DataProviderManager providerManager, DataExplorerConnectionManager connectionManager,
+                                            DataConnectionFactory connectionFactory, VSConnection connection, out DataViewHierarchyAccessor hierarchy)
+        {
+            return s_GetDataViewHierarchy(providerManager, connectionManager, connectionFactory, connection, out hierarchy);
         }
 
         /// <summary>The names of the Server Explorer connections of the providers given.</summary>
