@@ -1,2 +1,0 @@
-namespace IBM.Data.Tools.Debugger.IDE { public class StoredProcedure { public StoredProcedure(string a, string b, string c){} public StoredProcedure(object a){} } [System.Runtime.InteropServices.Guid("11111111-1111-1111-1111-111111111111")] public interface ICheckDebugSupport {} }
-namespace IBM.Data.Tools.ModelExtension.Common { public static class MExtensionFactory { public static void AddCounter(object o){} public static int GetDesignerCounter(object o)=>0; } }
