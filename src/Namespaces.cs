@@ -6,7 +6,6 @@ namespace IBM.Data.Tools.Common.VisualStudio.Util { }
 namespace IBM.Data.Tools.DataASPCore { }
 namespace IBM.Data.Tools.DB2GenDeploy { }
 namespace IBM.Data.Tools.Debugger.ClientSocket { }
-namespace IBM.Data.Tools.Debugger.Tools { }
 namespace IBM.Data.Tools.Debugger.Unified.Report { }
 namespace IBM.Data.Tools.Debugger.Unified.VS8 { }
 namespace IBM.Data.Tools.db2utlx.CStruct { }

@@ -1,6 +1,10 @@
 using System.Data.Common;
 using System.Xml;
 using IBM.Data.Tools.Provider.Common;
+using IBM.Data.Tools.db2vcnui;
+using Microsoft.VisualStudio.Data;
+using Microsoft.VisualStudio.Shell;
+using IBM.Data.Tools.Debugger.Tools;
 
 namespace IBM.Data.Tools.VSCache
 {
@@ -30,6 +34,17 @@ namespace IBM.Data.Tools.VSCache
             coll.AppendChild(document.CreateElement("specificName")).InnerText = specificName;
             document.AppendChild(coll);
             return document.OuterXml;
+        }
+
+        /// <summary>The connection XML (VSConnection.GetXml) of the Server Explorer connection of that name.</summary>
+        public string GetConnectionInfoString(string connectionName)
+        {
+            string connectionString, invariantName;
+            if (!MVSDataHelpers.getServerNameAndConnString((DataConnectionFactory)Package.GetGlobalService(typeof(DataConnectionFactory)),
+                    (DataExplorerConnectionManager)Package.GetGlobalService(typeof(DataExplorerConnectionManager)),
+                    (DataProviderManager)Package.GetGlobalService(typeof(DataProviderManager)), connectionName, out connectionString, out invariantName))
+                throw new VSCacheException(connectionName);
+            return new VSProviderFactory().CreateConnection(connectionString, invariantName).GetXml();
         }
     }
 }

@@ -29,9 +29,11 @@ namespace IBM.Data.Tools.Provider.Common
         }
     }
 
-    public class VSProviderObject<T> : VSDbProviderObjectBase
+    public abstract class VSProviderObject<T> : VSDbProviderObjectBase
     {
         internal VSProviderObject(VSConnection connection) : base(connection) { }
+
+        public abstract string GetRoutineSource(string schema, string specificName, string name);
     }
 
     /// <summary>The procedures of a connection, described from the server's catalog (SYSCAT.ROUTINES, SYSCAT.ROUTINEPARMS).</summary>
@@ -61,7 +63,7 @@ namespace IBM.Data.Tools.Provider.Common
         public string GetXmlIdsDbObjectDetailsDeep(string schema, string name, string version) { return Describe(schema, name, true); }
 
         /// <summary>Writes the routine's source to a local file and gives its path, null when there is no such routine.</summary>
-        public string GetRoutineSource(string schema, string specificName, string name)
+        public override string GetRoutineSource(string schema, string specificName, string name)
         {
             XmlDocument doc = Load(schema, SupportsSpecificName() ? specificName : name, true);
             if (doc == null)
