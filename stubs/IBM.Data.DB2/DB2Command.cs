@@ -82,8 +82,10 @@ namespace IBM.Data.DB2
             m_prepared = true;
         }
 
+        // Calls on one connection from several threads run one after the other, as the vendor's client serializes them.
         public override int ExecuteNonQuery()
         {
+            lock ((object)m_connection ?? this)
             using (DbDataReader reader = ExecuteDbDataReader(CommandBehavior.Default))
             {
                 while (reader.NextResult())

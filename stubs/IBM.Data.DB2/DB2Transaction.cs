@@ -22,7 +22,11 @@ namespace IBM.Data.DB2
 
         public override IsolationLevel IsolationLevel => Inner.IsolationLevel;
 
-        public override void Commit() => DB2Exception.Run(Inner.Commit);
+        public override void Commit()
+        {
+            lock (m_connection)
+                DB2Exception.Run(Inner.Commit);
+        }
 
         public override void Rollback() => DB2Exception.Run(Inner.Rollback);
     }

@@ -3,16 +3,134 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
+using IBM.Data.DB2;
 using IBM.Data.Tools.db2psmd;
 using IBM.Data.Tools.db2vcxml;
 using IBM.Data.Tools.db2vdbg;
 using IBM.Data.Tools.Debugger;
+using IBM.Data.Tools.Extension.Common;
+using IBM.Data.Tools.Provider.Common;
 using Xunit;
 
 namespace Debugger.Tests
 {
+    // The router tests run against the database stand-in started by stubs/db2server/start.sh.
     public class RoutineDebuggerTests
     {
+        const string ConnectionString = "Server=127.0.0.1:50000;Database=SAMPLE;UID=db2admin";
+        // The server's own view, to read the debugger engine's state and post the reports the debugged routine would.
+        const string EngineConnectionString = "Server=127.0.0.1:50000;Database=SAMPLE;UID=postgres";
+
+        // The debug engine's side: records each callback by name and arguments.
+        class Controller : IController
+        {
+            public readonly List<string> Calls = new List<string>();
+            void Add(string call, params object[] args) { lock (Calls) Calls.Add(call + "(" + string.Join(",", args) + ")"); }
+            public bool Has(string call) { lock (Calls) return Calls.Contains(call); }
+            public void atSessionStart() { Add("atSessionStart"); }
+            public void atSessionEnd() { Add("atSessionEnd"); }
+            public void atBreak(int level, string fullName, int line, int indicator, string hourMicrosec) { Add("atBreak", level, fullName, line); }
+            public void atBreakpoint(int level, string fullName, int address, int line, int indicator, string hourMicrosec) { Add("atBreakpoint", level, fullName, line); }
+            public void atLine(int level, string fullName, int line, int indicator, string hourMicrosec) { Add("atLine", level, fullName, line); }
+            public void atException(int level, string fullName, int line, int indicator, string hourMicrosec, string sqlMessage) { Add("atException", fullName, line); }
+            public void clearCallStack() { Add("clearCallStack"); }
+            public void addCallStackFrame(int level, string fullName, int line) { Add("addCallStackFrame", level, fullName, line); }
+            public void addRoutine(string rid, string name, string owner, string specificName, RoutineType type) { Add("addRoutine", rid, name, owner, specificName, type); }
+            public void SessionTimeout() { Add("SessionTimeout"); }
+            public void defineBitVariable(int varRowId, string rid, int bytes, string name, string type, int scale, VariableType varType, int segments) { Add("defineBitVariable", name); }
+            public void defineTextVariable(int varRowId, string rid, int bytes, string name, string type, int scale, VariableType varType, int segments, int segSize) { Add("defineTextVariable", name); }
+            public void defineLargeBitVariable(int varRowId, string rid, int bytes, string name, string type, int scale, VariableType varType, int segments) { Add("defineLargeBitVariable", name); }
+            public void defineLargeTextVariable(int varRowId, string rid, int bytes, string name, string type, int scale, VariableType varType, int segments) { Add("defineLargeTextVariable", name); }
+            public void updateBitVariable(int state, string rid, int varRowId, byte[] value, int bytes) { Add("updateBitVariable", varRowId); }
+            public void updateTextVariable(int state, string rid, int varRowId, string value) { Add("updateTextVariable", varRowId, value); }
+            public void updateLargeBitVariable(int state, string rid, int varRowId, int segSize, int lobBytes, byte[] value) { Add("updateLargeBitVariable", varRowId); }
+            public void updateLargeTextVariable(int state, string rid, int varRowId, int segSize, int scale, string value) { Add("updateLargeTextVariable", varRowId, value); }
+            public void updateVariableToNull(int state, string rid, int varRowId) { Add("updateVariableToNull", rid, varRowId); }
+            public void updateVariableVisibility(int state, string rid, int varRowId, bool visible) { Add("updateVariableVisibility", rid, varRowId, visible); }
+        }
+
+        static object Scalar(string sql, params object[] values)
+        {
+            using (DB2Connection connection = new DB2Connection(EngineConnectionString))
+            {
+                connection.Open();
+                DB2Command command = new DB2Command(sql) { Connection = connection };
+                foreach (object value in values)
+                    command.Parameters.Add(new DB2Parameter { Value = value });
+                return command.ExecuteScalar();
+            }
+        }
+
+        static bool SessionOnServer(double key)
+        {
+            return Convert.ToInt64(Scalar("SELECT count(*) FROM dbgengine.routine_sessions WHERE session_key = ?", key)) == 1;
+        }
+
+        static void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 200 && !condition(); i++)
+                Thread.Sleep(50);
+            Assert.True(condition());
+        }
+
+        // Has the debug engine create a router for a new session, as the launcher hands it the settings; waits until
+        // the session has started.
+        static IRouter StartRouter(Controller controller, out double key)
+        {
+            DebuggingSettings settings = new DebuggingSettings();
+            settings.setConnectionXml(new VSProviderFactory().CreateConnection(ConnectionString, "IBM.Data.DB2").GetXml());
+            int session = new Random().Next(1, int.MaxValue);
+            settings.setSessionID(session);
+            settings.setStartEventName(Guid.NewGuid().ToString("n"));
+            settings.setStopEventName(Guid.NewGuid().ToString("n"));
+            EventWaitHandle started = new EventWaitHandle(false, EventResetMode.ManualReset, settings.getStartEventName());
+
+            string template = Path.Combine(ExtensionUtil.ToolsLocation, "Debugger", "YourCommands.xml");
+            IRouter router = new RouterFactory(template).CreateRouter(settings.asXML(), controller, 0);
+            Assert.True(started.WaitOne(10000));
+            key = session;
+            Assert.True(SessionOnServer(key));
+            return router;
+        }
+
+        [Fact]
+        public void RouterSendsQueuedBatchesHandsReportsToTheControllerAndEndsTheSessionOnShutdown()
+        {
+            Controller controller = new Controller();
+            double key;
+            IRouter router = StartRouter(controller, out key);
+            router.startCommandBatch();
+            router.registerRoutine("12", "APP", "ADD_ONE", "SQL0001", RoutineType.SP);
+            router.addLineBreakPoint("12", 3, true, 7, 0, default(PassCountMode));
+            router.endCommandBatch();
+            Scalar("SELECT dbgengine.routine_post_report(?, ?)", key,
+                "<Report><DefinitionReport><Row><SPTYPE>SP</SPTYPE><IROUTINEID>12</IROUTINEID><SPOWNER>APP</SPOWNER>" +
+                "<SPNAME>ADD_ONE</SPNAME><SPSPECNAME>SQL0001</SPSPECNAME></Row></DefinitionReport></Report>");
+            Scalar("SELECT dbgengine.routine_post_report(?, ?)", key, "<Report><RoutineReport/></Report>");
+
+            WaitFor(() => controller.Has("SessionTimeout()"));
+            Assert.Equal(new[] { "atSessionStart()", "addRoutine(12,ADD_ONE,APP,SQL0001,SP)", "SessionTimeout()" }, controller.Calls);
+            WaitFor(() => Convert.ToInt64(Scalar("SELECT count(*) FROM dbgengine.routine_commands WHERE session_key = ?", key)) == 2);
+            string batch = (string)Scalar("SELECT xml_data FROM dbgengine.routine_commands WHERE session_key = ? ORDER BY id DESC LIMIT 1", key);
+            Assert.Contains("<registerRoutine rid=\"12\" schema=\"APP\" name=\"ADD_ONE\" specific=\"SQL0001\" type=\"SP\" />", batch);
+            Assert.Contains("<addLineBreakpoint rid=\"12\" bid=\"3\" line=\"7\" enabled=\"true\" />", batch);
+
+            router.shutdown(false);
+            WaitFor(() => controller.Has("atSessionEnd()"));
+            WaitFor(() => !SessionOnServer(key));
+        }
+
+        [Fact]
+        public void RouterAbortEndsTheSessionOnTheServer()
+        {
+            Controller controller = new Controller();
+            double key;
+            IRouter router = StartRouter(controller, out key);
+            router.shutdown(true);
+            WaitFor(() => !SessionOnServer(key));
+            WaitFor(() => controller.Has("atSessionEnd()"));
+        }
         class Output : IDebugOutput
         {
             public readonly List<string> Lines = new List<string>();

@@ -5,10 +5,10 @@ namespace IBM.Data.Tools.Extension.Common
 {
     public static class ExtensionUtil
     {
-        /// <summary>The folder the package is installed in (the folder of this assembly), ending in a separator.</summary>
+        /// <summary>The folder the package is installed in (where this assembly was loaded from), ending in a separator.</summary>
         public static string ToolsLocation
         {
-            get { return Path.GetDirectoryName(typeof(ExtensionUtil).Assembly.Location) + Path.DirectorySeparatorChar; }
+            get { return Path.GetDirectoryName(new Uri(typeof(ExtensionUtil).Assembly.CodeBase).LocalPath) + Path.DirectorySeparatorChar; }
         }
     }
 
