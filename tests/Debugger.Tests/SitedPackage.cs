@@ -1,0 +1,40 @@
+using System;
+using System.Threading;
+using System.Windows.Forms;
+using IBM.Data.Tools.Debugger;
+using Microsoft.VisualStudio;
+using Microsoft.VisualStudio.Shell.Interop;
+using VsHost;
+
+namespace Debugger.Tests
+{
+    /// <summary>The package as Visual Studio loads it: created and sited by the host's services, once per test run.</summary>
+    static class SitedPackage
+    {
+        static IVsPackage s_package;
+
+        public static DebuggerPackage Load()
+        {
+            if (s_package == null)
+            {
+                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                Host.Start();
+                Host.Shell.Install(typeof(DebuggerPackage));
+                Guid guid = typeof(DebuggerPackage).GUID;
+                ErrorHandler.ThrowOnFailure(Host.Shell.LoadPackage(ref guid, out s_package));
+            }
+            return DebuggerPackage.s_Instance;
+        }
+
+        /// <summary>Lets the window messages and posted work of the UI thread run for a while.</summary>
+        public static void Pump(int milliseconds = 200)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            do
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            } while (DateTime.Now < end);
+        }
+    }
+}
