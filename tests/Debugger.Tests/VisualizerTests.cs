@@ -11,6 +11,7 @@ using Xunit;
 
 namespace Debugger.Tests
 {
+    [Collection("Windows")]
     public class VisualizerTests
     {
         // The debugger's side: the variable the user opens a custom viewer on.
@@ -83,7 +84,7 @@ namespace Debugger.Tests
             byte[] text = Encoding.UTF8.GetBytes("first line\nzweite Zeile äö");
             byte[] xml = Encoding.UTF8.GetBytes("<a><b>1</b></a>");
             string closedProgress = "";
-            Form[] forms = new Form[5];
+            Form[] forms = new Form[6];
 
             DB2DebugCustomViewer image = new DB2DebugCustomViewer();
             forms[0] = Open(image, 0, image.getImageVisualizer);
@@ -119,6 +120,13 @@ namespace Debugger.Tests
             new DebugThreadViewer(html).ShowXml(ValueFile(Encoding.UTF8.GetBytes("<p>x<br></p>")));
             Assert.Equal("<p>x<br></p>", Find(forms[4], "txtValue").Text);
             closedProgress += Close(forms[4]);
+
+            DB2DebugCustomViewer video = new DB2DebugCustomViewer();
+            forms[5] = Open(video, 5, video.getVideoVisualizer);
+            Assert.False(Find(forms[5], "audioBox").Enabled || Find(forms[5], "videoBox").Enabled);
+            new DebugThreadViewer(video).ShowMovie(ValueFile(new byte[] { 1, 2, 3 }));      // the value is there: a format may be chosen
+            Assert.True(Find(forms[5], "audioBox").Enabled && Find(forms[5], "videoBox").Enabled);
+            closedProgress += Close(forms[5]);
 
             // closing a window stops its polling thread: its progress stays as it was
             Thread.Sleep(2500);

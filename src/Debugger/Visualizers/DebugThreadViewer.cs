@@ -157,6 +157,7 @@ namespace IBM.Data.Tools.Debugger.Visualizers
 				string sExpression = DB2DebugCustomViewer.getVarValueSource();
 				DebugThreadViewer tc = new DebugThreadViewer(dB2DebugCustomViewer.getVideoVisualizer());
 				oThread = new Thread(new ThreadStart(tc.ShowMovieVisualizer));
+				oThread.SetApartmentState(ApartmentState.STA);
 				oThread.Start();
 				do
 				{

@@ -119,7 +119,7 @@ namespace IBM.Data.Tools.Debugger.Visualizers
             htmlCode.Append("<body>");
             htmlCode.Append("<object id=\"vlc\" width=\"100%\" height=\"100%\" classid=\"clsid:9BE31822-FDAD-461B-AD51-BE1D1C159921\"");
             htmlCode.Append(" codebase=\"http://download.videolan.org/pub/videolan/vlc/0.9.4/win32/axvlc-0.9.4.cab\"> <param name=\"RunCode_Flag\" value=\"0\"/>");
-            htmlCode.Append(" <embed type=\"application/x-vlc-plugin\" version=\"VideoLAN.VLCPlugin.1\" autoplay=\"yes\" src=\"" + ext + "." + ext + "\"");
+            htmlCode.Append(" <embed type=\"application/x-vlc-plugin\" version=\"VideoLAN.VLCPlugin.1\" autoplay=\"yes\" src=\"" + System.IO.Path.GetFileName(DB2DebugCustomViewer.getImageSourceLocation() + "." + ext + "." + ext) + "\"");
             htmlCode.Append(" id=\"vlc\" width=\"100%\" height=\"100%\">");
             htmlCode.Append(" </embed>");
             htmlCode.Append(" </object>");

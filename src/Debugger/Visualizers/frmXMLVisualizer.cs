@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Xml;
+using System.Xml.Linq;
 using System.Windows.Forms;
 using System.Drawing;
 using IBM.Data.Tools.Utilities.Common;
@@ -58,13 +59,7 @@ namespace IBM.Data.Tools.Debugger.Visualizers
             {
                 try
                 {
-                    XmlDocument doc = new XmlDocument();
-                    doc.LoadXml(text);
-                    StringWriter sw = new StringWriter();
-                    XmlTextWriter xw = new XmlTextWriter(sw);
-                    xw.Formatting = Formatting.Indented;
-                    doc.Save(xw);
-                    text = sw.ToString();
+                    text = XDocument.Parse(text).ToString();
                 }
                 catch (XmlException) { }
             }
