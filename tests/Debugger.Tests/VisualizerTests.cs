@@ -63,7 +63,7 @@ namespace Debugger.Tests
         static Form Open(DB2DebugCustomViewer viewer, uint id, Func<Form> form)
         {
             Assert.Equal(0, ((IDebugCustomViewer)viewer).DisplayValue(IntPtr.Zero, id, null, new Variable("LOB")));
-            WaitFor(() => form() != null && form().Visible && Find(form(), "lblProgress").Text.EndsWith(":."));
+            WaitFor(() => form() != null && form().Visible && Find(form(), "lblProgress").Text.StartsWith("Progress:."));
             return form();
         }
 
@@ -76,6 +76,8 @@ namespace Debugger.Tests
             return Find(form, "lblProgress").Text + "|";
         }
 
+        // The viewers' folder, value-file and name-file names are hidden (DB2DebugCustomViewer.cs:152-174), so the polling
+        // never sees a file: the test hands the value file to the step the polling takes once it is there (ShowXxx).
         [Fact]
         public void EachViewerOpensItsWindowWaitsWithProgressShowsTheValueAndStopsWhenClosed()
         {
