@@ -1,11 +1,14 @@
 // Stands in for Visual Studio's debugger services: SVsShellDebugger (IVsDebugger), SVsDebuggableProtocol, and the
-// automation model's DTE with DTE.Debugger (members the package calls only). The debug engine itself is not here
-// yet: LaunchDebugTargets records the targets and hands them to Engine, which a later host part fills in.
+// automation model's DTE with DTE.Debugger (members the package calls only). A target the debugger creates a
+// process for (DLO_CreateProcess) is started as a process: Run mode until it exits, then Design mode. Other
+// targets go to Engine, which a later host part fills in.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Threading;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell.Interop;
 
@@ -36,13 +39,32 @@ namespace VsHost
         public int LaunchDebugTargets(uint count, IntPtr targets)
         {
             var infos = new VsDebugTargetInfo[count];
+            for (int i = 0; i < count; i++) infos[i] = Read<VsDebugTargetInfo>(targets + i * Marshal.SizeOf<VsDebugTargetInfo>());
+            return Launch(infos);
+        }
+
+        // IVsDebugger2: targets with a list of engines.
+        public int LaunchDebugTargets2(uint count, IntPtr targets)
+        {
+            var infos = new VsDebugTargetInfo[count];
             for (int i = 0; i < count; i++)
             {
-                infos[i] = Read(targets + i * Marshal.SizeOf<VsDebugTargetInfo>());
-                Host.Say("debugger", "launch " + infos[i].dlo + " exe='" + infos[i].bstrExe + "' args='" + infos[i].bstrArg
-                    + "' engine=" + infos[i].clsidCustom.ToString("B") + " options='" + infos[i].bstrOptions + "'");
+                var t = Read<VsDebugTargetInfo2>(targets + i * Marshal.SizeOf<VsDebugTargetInfo2>());
+                var engines = Enumerable.Range(0, (int)t.dwDebugEngineCount).Select(e => Marshal.PtrToStructure<Guid>(t.pDebugEngines + 16 * e).ToString("B"));
+                Host.Say("debugger", "engines " + string.Join(", ", engines) + ", process id " + t.dwProcessId);
+                infos[i] = new VsDebugTargetInfo { dlo = (DEBUG_LAUNCH_OPERATION)t.dlo, grfLaunch = t.LaunchFlags, bstrExe = t.bstrExe, bstrArg = t.bstrArg,
+                    bstrCurDir = t.bstrCurDir, bstrOptions = t.bstrOptions, clsidCustom = t.guidLaunchDebugEngine };
             }
+            return Launch(infos);
+        }
+
+        public int Launch(VsDebugTargetInfo[] infos)
+        {
+            foreach (VsDebugTargetInfo info in infos)
+                Host.Say("debugger", "launch " + info.dlo + " exe='" + info.bstrExe + "' args='" + info.bstrArg + "' dir='" + info.bstrCurDir
+                    + "' engine=" + info.clsidCustom.ToString("B") + " options='" + info.bstrOptions + "'");
             Launched.AddRange(infos);
+            if (infos.All(i => i.dlo == DEBUG_LAUNCH_OPERATION.DLO_CreateProcess)) return Run(infos);
             if (Engine == null)
             {
                 Host.Say("debugger", "no debug engine in the host");
@@ -51,21 +73,52 @@ namespace VsHost
             return Engine(infos);
         }
 
-        // Field by field: Mono's PtrToStructure cannot turn the BSTR fields back into strings.
-        static VsDebugTargetInfo Read(IntPtr p)
+        // The programs run as processes; the debugger is in Run mode until the last one exits.
+        int Run(VsDebugTargetInfo[] infos)
         {
-            object info = new VsDebugTargetInfo();
-            foreach (FieldInfo f in typeof(VsDebugTargetInfo).GetFields())
+            var ui = SynchronizationContext.Current;
+            int running = infos.Length;
+            foreach (VsDebugTargetInfo info in infos)
             {
-                IntPtr at = p + (int)Marshal.OffsetOf<VsDebugTargetInfo>(f.Name);
+                Process process;
+                try
+                {
+                    process = Process.Start(new ProcessStartInfo(info.bstrExe, info.bstrArg ?? "") { UseShellExecute = false, WorkingDirectory = info.bstrCurDir ?? "" });
+                }
+                catch (Exception e)
+                {
+                    Host.Say("debugger", "cannot start '" + info.bstrExe + "': " + e.Message);
+                    return Marshal.GetHRForException(e);
+                }
+                process.EnableRaisingEvents = true;
+                process.Exited += (s, e) => ui.Post(_ =>
+                {
+                    Host.Say("debugger", "process " + process.Id + " exited with code " + process.ExitCode);
+                    if (--running == 0) SetMode(DBGMODE.DBGMODE_Design);
+                }, null);
+                Host.Say("debugger", "process " + process.Id + " started");
+            }
+            SetMode(DBGMODE.DBGMODE_Run);
+            return 0;
+        }
+
+        // Field by field: Mono's PtrToStructure cannot turn the BSTR fields back into strings.
+        static T Read<T>(IntPtr p) where T : struct
+        {
+            object info = new T();
+            foreach (FieldInfo f in typeof(T).GetFields())
+            {
+                IntPtr at = p + (int)Marshal.OffsetOf<T>(f.Name);
                 IntPtr bstr = f.FieldType == typeof(string) ? Marshal.ReadIntPtr(at) : IntPtr.Zero;
                 if (f.FieldType == typeof(string)) f.SetValue(info, bstr == IntPtr.Zero ? null : Marshal.PtrToStringBSTR(bstr));
                 else if (f.FieldType == typeof(Guid)) f.SetValue(info, Marshal.PtrToStructure<Guid>(at));
                 else if (f.FieldType == typeof(IntPtr)) f.SetValue(info, Marshal.ReadIntPtr(at));
+                else if (f.FieldType == typeof(bool)) f.SetValue(info, Marshal.ReadInt32(at) != 0);
+                else if (f.FieldType == typeof(object)) continue;
                 else if (f.FieldType == typeof(int)) f.SetValue(info, Marshal.ReadInt32(at));
                 else f.SetValue(info, f.FieldType.IsEnum ? Enum.ToObject(f.FieldType, Marshal.ReadInt32(at)) : (object)(uint)Marshal.ReadInt32(at));
             }
-            return (VsDebugTargetInfo)info;
+            return (T)info;
         }
 
         // Called by the host (and its engine) when the debugger changes mode; the advised sinks hear of it.

@@ -35,6 +35,7 @@ namespace VsHost
         public static Extensibility Extensibility;
         public static Proffer Proffered;
         public static MonitorSelection Selection;
+        public static RegisterProjectTypes ProjectTypes;
 
         public static void Start()
         {
@@ -42,7 +43,7 @@ namespace VsHost
             AddService(new ActivityLog(), typeof(SVsActivityLog), typeof(IVsActivityLog));
             AddService(Shell = new Shell(), typeof(SVsShell), typeof(IVsShell));
             AddService(new LocalRegistry(), typeof(SLocalRegistry), typeof(ILocalRegistry));
-            AddService(new RegisterProjectTypes(), typeof(SVsRegisterProjectTypes), typeof(IVsRegisterProjectTypes));
+            AddService(ProjectTypes = new RegisterProjectTypes(), typeof(SVsRegisterProjectTypes), typeof(IVsRegisterProjectTypes));
             AddService(new TaskSchedulerService(), typeof(SVsTaskSchedulerService), typeof(IVsTaskSchedulerService), typeof(IVsTaskSchedulerService2));
             AddService(Extensibility = new Extensibility(), typeof(EnvDTE.IVsExtensibility));
             AddService(UIShell = new UIShell(), typeof(SVsUIShell), typeof(IVsUIShell));
@@ -50,7 +51,7 @@ namespace VsHost
             AddService(OutputWindow = new OutputWindow(), typeof(SVsOutputWindow), typeof(IVsOutputWindow));
             AddService(Statusbar = new Statusbar(), typeof(SVsStatusbar), typeof(IVsStatusbar));
             AddService(Selection = new MonitorSelection(), typeof(SVsShellMonitorSelection), typeof(IVsMonitorSelection));
-            AddService(Debugger = new VsDebugger(), typeof(SVsShellDebugger), typeof(IVsDebugger));
+            AddService(Debugger = new VsDebugger(), typeof(SVsShellDebugger), typeof(IVsDebugger), typeof(IVsDebugger2));
             AddService(new DebuggableProtocol(), typeof(SVsDebuggableProtocol), typeof(IVsDebuggableProtocol));
             AddService(Proffered = new Proffer(), typeof(SProfferService), typeof(IProfferService));
             AddService(Dte = new Dte(), typeof(SDTE), typeof(EnvDTE._DTE), typeof(EnvDTE.DTE));
@@ -66,6 +67,8 @@ namespace VsHost
         // What VS's local registry knows: CLSID -> creator. The package's [ProvideObject] types come in at load;
         // a class registered by its own installer (e.g. the project-subtype factory) is added here by the caller.
         public static void RegisterClass(Guid clsid, Func<object> create) { classes[clsid] = create; }
+
+        public static bool IsRegistered(Guid clsid) { return classes.ContainsKey(clsid); }
 
         public static object CreateClass(Guid clsid)
         {
@@ -122,6 +125,13 @@ namespace VsHost
 
         public static object Of(object target, params Type[] faces) { return new ComFace(target, faces).GetTransparentProxy(); }
 
+        // The plain object behind a face (the object itself if it is none).
+        public static object TargetOf(object o)
+        {
+            var face = RemotingServices.IsTransparentProxy(o) ? RemotingServices.GetRealProxy(o) as ComFace : null;
+            return face == null ? o : face.target;
+        }
+
         public string TypeName { get; set; }
 
         // An interface of the same IID counts as the same interface (the package declares corrected copies).
@@ -136,6 +146,8 @@ namespace VsHost
             var call = (IMethodCallMessage)msg;
             var method = (MethodInfo)call.MethodBase;
             object[] args = call.Args;
+            if (method.DeclaringType == typeof(object) && method.Name == "Equals") // a face is equal to itself
+                return new ReturnMessage(TargetOf(args[0]) == target, args, args.Length, call.LogicalCallContext, call);
             MethodInfo impl = method.DeclaringType == typeof(object) ? method
                 : target.GetType().GetMethods().FirstOrDefault(m => m.Name == method.Name && m.GetParameters().Length == args.Length);
             if (impl == null)

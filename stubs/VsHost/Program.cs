@@ -7,6 +7,13 @@
 //   cmd <guid>:<id>              IOleCommandTarget.QueryStatus, then Exec when enabled (a menu click)
 //   toolwindow                   the "debugger task status" command (CommandConstants.ShowDebuggerTaskStatusCommandSetString, 354)
 //   automation <name> [method args...]   IVsPackage.GetAutomationObject, then optionally a method on it
+//   answer <Yes|No|OK|Cancel...>  the button the user clicks in the next message box (default: the box's default)
+//   open <projectfile>           open a project (its subtypes aggregated, flavour settings loaded) and select it
+//   save                         save the projects (project file and user file)
+//   f5                           Debug.Start on the startup project's active configuration; waits for design mode
+//   propertypage                 the package's property page (CommandConstants.PropPageGuidString) for the active configuration
+//   propertypage-apply [name=value | button ...]   set the page's controls, then Apply
+//   viewer <kind> <name> <valuefile>   the custom viewer for a variable (kind: image, binary, text, xml, html, video)
 //   screenshot <file.png>        capture the open forms
 //   close                        shut down: close the solution, IVsPackage.QueryClose + Close
 // Run under an X display (xvfb-run -a).
@@ -28,7 +35,7 @@ namespace VsHost
 {
     static class Program
     {
-        static readonly string[] Actions = { "load", "cmd", "toolwindow", "automation", "screenshot", "close" };
+        static readonly string[] Actions = { "load", "cmd", "toolwindow", "automation", "answer", "open", "save", "f5", "propertypage", "propertypage-apply", "viewer", "screenshot", "close" };
         static Type packageType;
         static IVsPackage package;
 
@@ -72,12 +79,14 @@ namespace VsHost
                 }
                 Pump();
             }
-            return failed == 0 ? 0 : 1;
+            Environment.Exit(failed == 0 ? 0 : 1); // windows still open on their own threads end with the IDE
+            return 0;
         }
 
         static int Usage(string why)
         {
-            Console.Error.WriteLine(why + "\nusage: VsHost.exe [--package <dll>] [--type <class>] [--cmdline] load | cmd <guid>:<id> | toolwindow | automation <name> [method args...] | screenshot <file.png> | close ...");
+            Console.Error.WriteLine(why + "\nusage: VsHost.exe [--package <dll>] [--type <class>] [--cmdline] load | cmd <guid>:<id> | toolwindow | automation <name> [method args...]"
+                + " | answer <button> | open <projectfile> | save | f5 | propertypage | propertypage-apply [name=value|button ...] | viewer <kind> <name> <valuefile> | screenshot <file.png> | close ...");
             return 2;
         }
 
@@ -95,9 +104,28 @@ namespace VsHost
                     Command(new Guid(parts[0]), parts[1].StartsWith("0x") ? Convert.ToUInt32(parts[1], 16) : uint.Parse(parts[1]));
                     break;
                 case "toolwindow":
-                    string set = (string)packageType.Assembly.GetType("IBM.Data.Tools.Debugger.CommandConstants", true)
-                        .GetField("ShowDebuggerTaskStatusCommandSetString", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
-                    Command(new Guid(set), 354);
+                    Command(new Guid(PackageConstant("ShowDebuggerTaskStatusCommandSetString")), 354);
+                    break;
+                case "answer":
+                    Host.UIShell.Answers.Enqueue((DialogResult)Enum.Parse(typeof(DialogResult), args[0], true));
+                    break;
+                case "open":
+                    Host.Solution.OpenProject(args[0]);
+                    break;
+                case "save":
+                    ErrorHandler.ThrowOnFailure(Host.Solution.SaveSolutionElement((uint)__VSSLNSAVEOPTIONS.SLNSAVEOPT_SaveIfDirty, null, 0));
+                    break;
+                case "f5":
+                    F5();
+                    break;
+                case "propertypage":
+                    PropertyPageFrame.Open(new Guid(PackageConstant("PropPageGuidString")), StartupProject().Active);
+                    break;
+                case "propertypage-apply":
+                    PropertyPageFrame.Apply(args);
+                    break;
+                case "viewer":
+                    Viewer.Show(packageType.Assembly.GetType("IBM.Data.Tools.Debugger.Visualizers.DB2DebugCustomViewer", true), args[0], args[1], args[2]);
                     break;
                 case "automation":
                     Automation(args);
@@ -108,10 +136,45 @@ namespace VsHost
                 case "close":
                     Close();
                     break;
-                // Later host actions go here: open a project and press F5, the project property page, the custom viewer.
                 default:
                     throw new ArgumentException("unknown action " + action);
             }
+        }
+
+        static string PackageConstant(string name)
+        {
+            return (string)packageType.Assembly.GetType("IBM.Data.Tools.Debugger.CommandConstants", true)
+                .GetField(name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
+        }
+
+        static HostProject StartupProject()
+        {
+            HostProject project = Host.Solution.StartupProject;
+            if (project == null) throw new InvalidOperationException("no project is open");
+            return project;
+        }
+
+        // Debug.Start: the active configuration's flavour is asked for its IVsDebuggableProjectCfg (else the base
+        // configuration launches); the host then waits until the debugger is back in design mode.
+        static void F5()
+        {
+            HostConfig cfg = StartupProject().Active;
+            var debuggable = (IVsDebuggableProjectCfg)cfg.Face;
+            if (cfg.Flavour != null)
+            {
+                Guid iid = typeof(IVsDebuggableProjectCfg).GUID;
+                IntPtr p;
+                int hr = cfg.Flavour.get_CfgType(ref iid, out p);
+                Host.Say("f5", "flavour get_CfgType(IVsDebuggableProjectCfg) hr=0x" + hr.ToString("X8"));
+                if (hr == 0 && p != IntPtr.Zero)
+                {
+                    debuggable = (IVsDebuggableProjectCfg)Marshal.GetObjectForIUnknown(p);
+                    Marshal.Release(p);
+                }
+            }
+            Host.Say("f5", cfg.Name + ": DebugLaunch on " + ComFace.TargetOf(debuggable).GetType().FullName);
+            Host.Say("f5", "DebugLaunch hr=0x" + debuggable.DebugLaunch(0).ToString("X8"));
+            for (int i = 0; i < 600 && Host.Debugger.Mode != DBGMODE.DBGMODE_Design; i++) Pump();
         }
 
         static void Command(Guid group, uint id)

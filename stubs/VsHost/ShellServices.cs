@@ -86,11 +86,27 @@ namespace VsHost
                 Type factoryType = f.FactoryType;
                 Host.RegisterClass(factoryType.GUID, () => Activator.CreateInstance(factoryType));
             }
+            // What regasm registered for the package's assembly: its public COM-visible classes (e.g. the custom viewer).
+            foreach (Type c in type.Assembly.GetExportedTypes().Where(t => t.IsClass && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null
+                && t.GetCustomAttribute<ComVisibleAttribute>()?.Value == true && t.GetCustomAttribute<GuidAttribute>() != null))
+                if (!Host.IsRegistered(c.GUID)) Host.RegisterClass(c.GUID, () => Activator.CreateInstance(c));
             package = (IVsPackage)Activator.CreateInstance(type);
             loaded[guid] = package;
             int hr = package.SetSite(Host.Services);
             if (hr < 0) loaded.Remove(guid);
             return hr;
+        }
+
+        // VS loads the package that registered a project type when a project of that type opens.
+        public bool LoadPackageForProjectType(Guid projectType)
+        {
+            foreach (Type type in installed.Values.Where(t => t.GetCustomAttributes<Microsoft.VisualStudio.Shell.ProvideProjectFactoryAttribute>().Any(f => f.FactoryType.GUID == projectType)))
+            {
+                Guid guid = type.GUID;
+                IVsPackage package;
+                return LoadPackage(ref guid, out package) == 0;
+            }
+            return false;
         }
 
         // A managed package's strings are its own resources (UseManagedResourcesOnly), keyed by the resource number.
@@ -164,6 +180,11 @@ namespace VsHost
             Factories[cookie = nextCookie++] = new KeyValuePair<Guid, IVsProjectFactory>(projectType, factory);
             Host.Say("projecttypes", "registered " + projectType.ToString("B"));
             return 0;
+        }
+
+        public IVsProjectFactory Find(Guid projectType)
+        {
+            return Factories.Values.Where(f => f.Key == projectType).Select(f => f.Value).FirstOrDefault();
         }
 
         public int UnregisterProjectType(uint cookie)

@@ -18,6 +18,7 @@ namespace VsHost
     {
         public readonly List<WindowFrame> Frames = new List<WindowFrame>();
         public string ErrorInfo;
+        public readonly Queue<DialogResult> Answers = new Queue<DialogResult>(); // the user's next clicks (host action "answer")
 
         public int CreateToolWindow(uint flags, uint id, object pane, ref Guid clsidTool, ref Guid persistenceSlot, ref Guid autoActivate,
             Microsoft.VisualStudio.OLE.Interop.IServiceProvider sp, string caption, int[] defaultPosition, out IVsWindowFrame frame)
@@ -38,13 +39,13 @@ namespace VsHost
             return 0;
         }
 
-        // Answers with the box's default button, as a user pressing Enter would.
+        // Answers with the user's next click if one is given, else with the box's default button, as Enter would.
         public int ShowMessageBox(uint role, ref Guid comp, string title, string text, string helpFile, uint helpContext,
             OLEMSGBUTTON buttons, OLEMSGDEFBUTTON defaultButton, OLEMSGICON icon, int sysAlert, out int result)
         {
             int[][] answers = { new[] { 1 }, new[] { 1, 2 }, new[] { 3, 4, 5 }, new[] { 6, 7, 2 }, new[] { 6, 7 }, new[] { 4, 2 } };
             int[] choice = answers[(int)buttons];
-            result = choice[Math.Min((int)defaultButton, choice.Length - 1)];
+            result = Answers.Count > 0 ? (int)Answers.Dequeue() : choice[Math.Min((int)defaultButton, choice.Length - 1)];
             Host.Say("messagebox", (title ?? "") + ": " + text + " -> " + (DialogResult)result);
             return 0;
         }
