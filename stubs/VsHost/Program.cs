@@ -160,7 +160,13 @@ namespace VsHost
         {
             HostConfig cfg = StartupProject().Active;
             var debuggable = (IVsDebuggableProjectCfg)cfg.Face;
-            if (cfg.Flavour != null)
+            if (cfg.Flavour != null && Type.GetType("Mono.Runtime") != null)
+            {
+                // Mono aborts building a COM wrapper for IVsDebuggableProjectCfg (get_UpdateSequenceNumber's struct
+                // array: marshal-ilgen.c:2780), which get_CfgType hands out; the flavour is asked directly, as QueryInterface.
+                debuggable = cfg.Flavour as IVsDebuggableProjectCfg ?? debuggable;
+            }
+            else if (cfg.Flavour != null)
             {
                 Guid iid = typeof(IVsDebuggableProjectCfg).GUID;
                 IntPtr p;
