@@ -5,7 +5,6 @@
 // configurations persisted through IPersistXMLFragment). Members the package calls only; each answers from the file.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -87,7 +86,6 @@ namespace VsHost
         public string Name { get { return Path.GetFileNameWithoutExtension(FileName); } }
         public string UserFile { get { return FileName + ".user"; } }
         public HostConfig Active { get { return Configs[0]; } }
-        public bool Dirty;
 
         // ProjectTypeGuids lists the subtypes outermost first; the last GUID is the base project type.
         Guid[] TypeGuids { get { return typeGuids.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(g => new Guid(g)).ToArray(); } }
@@ -151,7 +149,6 @@ namespace VsHost
             SetProperty(null, "ProjectTypeGuids", typeGuids);
             doc.Save(FileName);
             user.Save(UserFile);
-            Dirty = false;
             Host.Say("project", "saved " + FileName + " and " + Path.GetFileName(UserFile));
         }
 
@@ -220,7 +217,6 @@ namespace VsHost
         {
             Host.Say("project", "type GUIDs " + typeGuids + " -> " + guids);
             typeGuids = guids;
-            Dirty = true;
             return 0;
         }
 
@@ -235,7 +231,6 @@ namespace VsHost
         {
             XmlElement group = Groups(config).Last();
             (Child(group, name) ?? (XmlElement)group.AppendChild(doc.CreateElement(name, group.NamespaceURI))).InnerText = value;
-            Dirty = true;
         }
 
         internal IEnumerable<string> PropertyNames(HostConfig config)
@@ -365,7 +360,7 @@ namespace VsHost
         public DteGlobals(HostProject project) { this.project = project; }
 
         public object get_VariableValue(string name) { object v; return project.Globals.TryGetValue(name, out v) ? v : null; }
-        public void set_VariableValue(string name, object value) { project.Globals[name] = value; project.Dirty = true; Host.Say("project", "global " + name + " = " + value); }
+        public void set_VariableValue(string name, object value) { project.Globals[name] = value; Host.Say("project", "global " + name + " = " + value); }
         public bool get_VariableExists(string name) { return project.Globals.ContainsKey(name); }
         public bool get_VariablePersists(string name) { return project.Persisted.Contains(name); }
 

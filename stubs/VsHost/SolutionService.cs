@@ -26,9 +26,13 @@ namespace VsHost
         public HostProject OpenProject(string file)
         {
             if (!IsOpen) CreateSolution(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(file)), System.IO.Path.GetFileNameWithoutExtension(file), 0);
-            var project = new HostProject(file, nextItem++);
-            Projects.Add((IVsHierarchy)project.Hierarchy);
-            Each(s => s.OnAfterOpenProject((IVsHierarchy)project.Hierarchy, 0));
+            HostProject project = Projects.Select(Project).FirstOrDefault(p => p != null && p.FileName == System.IO.Path.GetFullPath(file));
+            if (project == null)
+            {
+                project = new HostProject(file, nextItem++);
+                Projects.Add((IVsHierarchy)project.Hierarchy);
+                Each(s => s.OnAfterOpenProject((IVsHierarchy)project.Hierarchy, 0));
+            }
             Host.Selection.Hierarchy = (IVsHierarchy)project.Hierarchy;
             Host.Selection.ItemId = VSConstants.VSITEMID_ROOT;
             return project;
