@@ -123,7 +123,15 @@ namespace VsHost
         {
             Host.Say("solution", "saved " + (hierarchy == null ? "solution '" + Name + "'" : Caption(hierarchy)) + " options " + (__VSSLNSAVEOPTIONS)options);
             foreach (HostProject p in (hierarchy == null ? Projects : new List<IVsHierarchy> { hierarchy }).Select(Project).Where(p => p != null))
-                p.Save();
+                try
+                {
+                    p.Save();
+                }
+                catch (Exception e) // a flavour's failure reaches the caller as the HRESULT it became at the COM boundary
+                {
+                    Host.Say("solution", "saving " + p.Name + " failed: " + e.Message);
+                    return System.Runtime.InteropServices.Marshal.GetHRForException(e);
+                }
             return 0;
         }
 
