@@ -231,7 +231,7 @@ namespace IBM.Data.Tools.Debugger
 			if (flavored && project != null)
 			{
 				var configuration = project.ConfigurationManager.ActiveConfiguration;
-				configuration.Properties.Item("ConfigurationPropertyName").Value = false;
+				configuration.Properties.Item("EnableSQLServerDebugging").Value = false;
 			}
 
 		    ErrorHandler.ThrowOnFailure(aggregatableProject.SetAggregateProjectTypeGuids(typeGuids));
