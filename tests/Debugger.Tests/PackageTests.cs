@@ -1,15 +1,163 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows.Forms;
 using IBM.Data.Tools.Debugger;
+using Microsoft.VisualStudio;
+using Microsoft.VisualStudio.OLE.Interop;
+using Microsoft.VisualStudio.Shell.Interop;
+using VsHost;
 using Xunit;
 
 namespace Debugger.Tests
 {
+    /// <summary>The package as Visual Studio loads it (issue 6): its start, commands, task window, output and debug state.</summary>
     public class PackageTests
     {
+        /// <summary>Runs the host as its own process with the actions given and answers what it printed.</summary>
+        internal static string RunHost(params string[] actions)
+        {
+            string dir = Path.GetDirectoryName(new Uri(typeof(Host).Assembly.CodeBase).LocalPath);
+            var start = new ProcessStartInfo("mono", "VsHost.exe " + string.Join(" ", actions))
+            {
+                WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
+            };
+            using (Process host = Process.Start(start))
+            {
+                string output = host.StandardOutput.ReadToEnd() + host.StandardError.ReadToEnd();
+                host.WaitForExit();
+                return output;
+            }
+        }
+
         [Fact]
-        public void PackageLoadsItsServices()
+        public void PackageLoadsRegistersItselfAndClosingUndoesIt()
+        {
+            string output = RunHost("load", "close");
+            string[] registered =
+            {
+                "debuggable protocol added: DB2SQL", "registered {6d7439a7-afd5-49f8-bdc8-42ceec53b260}",
+                "service offered " + typeof(IDebugEnvironment).GUID.ToString("B"), "package loaded"
+            };
+            string[] undone =
+            {
+                "debuggable protocol removed: DB2SQL", "unregistered {6d7439a7-afd5-49f8-bdc8-42ceec53b260}",
+                "service revoked " + typeof(IDebugEnvironment).GUID.ToString("B"), "package closed"
+            };
+            foreach (string line in registered.Concat(undone))
+                Assert.Contains(line, output);
+            Assert.True(output.IndexOf(registered[0]) < output.IndexOf(undone[0]));
+        }
+
+        [Fact]
+        public void PackageServicesAnswerThroughTheHost()
+        {
+            SitedPackage.Load();
+            Guid service = typeof(IDebugEnvironment).GUID, iid = VSConstants.IID_IUnknown;
+            IntPtr unknown;
+            ErrorHandler.ThrowOnFailure(Host.Services.QueryService(ref service, ref iid, out unknown));
+            Assert.IsType<DebugEnvironment>(Marshal.GetObjectForIUnknown(unknown));
+            Marshal.Release(unknown);
+        }
+
+        [Fact]
+        public void TaskWindowShowsTheQueuedTasksInTurnAndCancelCancelsTheRunningOne()
         {
             DebuggerPackage package = SitedPackage.Load();
-            Assert.NotNull(package.GetService<IDebugEnvironment>());
+            Guid set = new Guid(CommandConstants.ShowDebuggerTaskStatusCommandSetString);
+            ErrorHandler.ThrowOnFailure(((IOleCommandTarget)package).Exec(ref set, 354, 0, IntPtr.Zero, IntPtr.Zero));
+            WindowFrame frame = Host.UIShell.Frames.Single(f => f.Form != null && f.Form.Text == (string)ResourceIDs.DebuggerTaskStatusTitle);
+            Assert.Equal(0, frame.IsVisible());
+
+            var pane = (DebuggerTaskStatusWindowPane)package.GetService<ITaskManager>();
+            var control = (DebuggerTaskStatusWindowControl)pane.Window;
+            var first = new WaitForEventTask("first", new ManualResetEvent(false));
+            var second = new WaitForEventTask("second", new ManualResetEvent(true));
+            string shownWhileRunning = null;
+            var user = new System.Windows.Forms.Timer { Interval = 100 };
+            user.Tick += (s, e) =>
+            {
+                user.Stop();
+                pane.AddTask(second);
+                shownWhileRunning = control.TaskDescription;
+                control.Controls["cancelButton"].Select();
+                ((Button)control.Controls["cancelButton"]).PerformClick();
+            };
+            user.Start();
+            pane.AddTask(first); // runs first until the user cancels it
+
+            Assert.Equal("first - TaskStatusRunning", shownWhileRunning);
+            Assert.Same(TaskStatus.Cancelled, first.status);
+            Assert.Same(TaskStatus.Completed, second.status);
+            Assert.Equal("second - TaskStatusCompleted", control.TaskDescription);
+        }
+
+        [Fact]
+        public void DebugMessagesReachTheDebugPaneAndErrorsTheUIShell()
+        {
+            DebuggerPackage package = SitedPackage.Load();
+            DebugOutput.OutputDebugString("a debug message");
+            Assert.Contains("a debug message", Host.OutputWindow.Panes[VSConstants.OutputWindowPaneGuid.DebugPane_guid].Text.ToString());
+
+            string boxText = null;
+            var closer = new System.Windows.Forms.Timer { Interval = 200 };
+            closer.Tick += (s, e) =>
+            {
+                Form box = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f != Host.MainWindow && f.Modal);
+                if (box == null) return;
+                closer.Stop();
+                boxText = box.Text;
+                box.Close();
+            };
+            closer.Start();
+            package.ReportException(new NoConnectionAvailableException(), ResourceIDs.DebugProjectCaption);
+            Assert.Equal("NoConnectionAvailable", Host.UIShell.ErrorInfo);
+            Assert.Equal("DebugProjectCaption", boxText);
+        }
+
+        class Listener : IDebugEnvironmentEvents
+        {
+            public readonly List<DebugState> States = new List<DebugState>();
+            public void DebugModeChanged(DebugState newState) { States.Add(newState); }
+        }
+
+        [Fact]
+        public void DebugStateChangesReachListenersAndAnimateTheStatusBarWithTheDebuggerMode()
+        {
+            var environment = (DebugEnvironment)SitedPackage.Load().GetService<IDebugEnvironment>();
+            Listener first = new Listener(), second = new Listener();
+            Assert.Equal(VSConstants.S_OK, environment.AdviseDebugEnvironmentEvents(first));
+            Assert.Equal(VSConstants.S_FALSE, environment.AdviseDebugEnvironmentEvents(first));
+            environment.AdviseDebugEnvironmentEvents(second);
+
+            environment.ChangeDebugState(DebugState.OUT_OF_DESIGN);
+            Host.Debugger.SetMode(DBGMODE.DBGMODE_Run);
+            bool animatingWhileRunning = Host.Statusbar.Animating;
+            Host.Debugger.SetMode(DBGMODE.DBGMODE_Design);
+            environment.UnadviseDebugEnvironmentEvents(second);
+            environment.ChangeDebugState(DebugState.IN_DESIGN);
+            environment.UnadviseDebugEnvironmentEvents(first);
+
+            Assert.True(animatingWhileRunning);
+            Assert.False(Host.Statusbar.Animating);
+            Assert.Equal(new[] { DebugState.InDebugger, DebugState.NotInDebugger }, first.States.ToArray());
+            Assert.Equal(new[] { DebugState.InDebugger }, second.States.ToArray());
+        }
+
+        [Fact]
+        public void AutomationObjectsAreHandedOutByNameOnly()
+        {
+            IVsPackage package = SitedPackage.Load();
+            object launch;
+            ErrorHandler.ThrowOnFailure(package.GetAutomationObject("IBM.Data.Tools.Debugger.IDB2DebugLaunch", out launch));
+            Assert.IsAssignableFrom<IDebugLaunch>(launch);
+            ErrorHandler.ThrowOnFailure(package.GetAutomationObject("IBM.Data.Tools.Debugger.IUnifiedDebugLaunch", out launch));
+            Assert.IsAssignableFrom<IDebugLaunchUnified>(launch);
+            Assert.ThrowsAny<Exception>(() => package.GetAutomationObject("IBM.Data.Tools.Debugger.INoSuchObject", out launch));
         }
     }
 }
