@@ -1,7 +1,7 @@
 // Stands in for Visual Studio's debugger services: SVsShellDebugger (IVsDebugger), SVsDebuggableProtocol, and the
 // automation model's DTE with DTE.Debugger (members the package calls only). A target the debugger creates a
-// process for (DLO_CreateProcess) is started as a process: Run mode until it exits, then Design mode. Other
-// targets go to Engine, which a later host part fills in.
+// process for (DLO_CreateProcess) is started as a process: Run mode until it exits, then Design mode. The package's
+// launchers' own launch buffer goes to the routine debugger's engine (DebugEngine.cs); other targets go to Engine.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -38,6 +38,7 @@ namespace VsHost
 
         public int LaunchDebugTargets(uint count, IntPtr targets)
         {
+            if (Marshal.ReadInt32(targets) == DebugEngine.BufferSize) return DebugEngine.Launch(targets);
             var infos = new VsDebugTargetInfo[count];
             for (int i = 0; i < count; i++) infos[i] = Read<VsDebugTargetInfo>(targets + i * Marshal.SizeOf<VsDebugTargetInfo>());
             return Launch(infos);

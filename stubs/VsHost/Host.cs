@@ -55,6 +55,10 @@ namespace VsHost
             AddService(new DebuggableProtocol(), typeof(SVsDebuggableProtocol), typeof(IVsDebuggableProtocol));
             AddService(Proffered = new Proffer(), typeof(SProfferService), typeof(IProfferService));
             AddService(Dte = new Dte(), typeof(SDTE), typeof(EnvDTE._DTE), typeof(EnvDTE.DTE));
+            // Server Explorer's services are classes: the package gets the objects themselves.
+            foreach (object explorer in new object[] { new Microsoft.VisualStudio.Data.DataExplorerConnectionManager(),
+                new Microsoft.VisualStudio.Data.DataProviderManager(), new Microsoft.VisualStudio.Data.DataConnectionFactory() })
+                services[explorer.GetType().GUID] = explorer;
         }
 
         // Offers 'service' under every key given (a service type such as SVsShell, and its interfaces), as those interfaces.

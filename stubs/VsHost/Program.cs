@@ -6,7 +6,8 @@
 //   load                         create the package and site it (IVsShell.LoadPackage)
 //   cmd <guid>:<id>              IOleCommandTarget.QueryStatus, then Exec when enabled (a menu click)
 //   toolwindow                   the "debugger task status" command (CommandConstants.ShowDebuggerTaskStatusCommandSetString, 354)
-//   automation <name> [method args...]   IVsPackage.GetAutomationObject, then optionally a method on it
+//   automation <name> [method args...]   IVsPackage.GetAutomationObject, then optionally a method on it (a VSConnection
+//                                or VSProc argument: a Server Explorer connection's name, see connections.txt)
 //   answer <Yes|No|OK|Cancel...>  the button the user clicks in the next message box (default: the box's default)
 //   open <projectfile>           open a project (its subtypes aggregated, flavour settings loaded) and select it
 //   save                         save the projects (project file and user file)
@@ -27,6 +28,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
+using IBM.Data.Tools.Provider.Common;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Shell.Interop;
@@ -241,6 +243,14 @@ namespace VsHost
         {
             if (type.IsByRef) type = type.GetElementType();
             if (type.IsEnum) return Enum.Parse(type, text);
+            if (type == typeof(VSConnection) || type == typeof(VSProc)) // a Server Explorer connection, by its name
+            {
+                string invariantName, connectionString;
+                if (!IBM.Data.Tools.Debugger.DebuggerPackage.ConnectionStringFromConnectionName(text, out invariantName, out connectionString))
+                    throw new ArgumentException("no Server Explorer connection " + text);
+                VSConnection connection = new VSProviderFactory().CreateConnection(connectionString, invariantName);
+                return type == typeof(VSProc) ? (object)connection.ProceduresFolderProvider : connection;
+            }
             return text == "null" && !type.IsValueType ? null : Convert.ChangeType(text, type);
         }
 

@@ -29,8 +29,7 @@ namespace Debugger.Tests
         [Fact]
         public void ScriptDesignerLauncherOpensAScriptViewFromAnotherThread()
         {
-            if (DebuggerPackage.s_Instance == null)
-                new DebuggerPackage();
+            SitedPackage.Load(); // the package as the host sites it (an unsited one would stay s_Instance for the later tests)
             ScriptDesignerLauncher launcher = null;
             ManualResetEvent ready = new ManualResetEvent(false);
             Thread ui = new Thread(() => { launcher = new ScriptDesignerLauncher(); ready.Set(); Application.Run(); });
