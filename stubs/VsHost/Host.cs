@@ -55,6 +55,10 @@ namespace VsHost
             AddService(new DebuggableProtocol(), typeof(SVsDebuggableProtocol), typeof(IVsDebuggableProtocol));
             AddService(Proffered = new Proffer(), typeof(SProfferService), typeof(IProfferService));
             AddService(Dte = new Dte(), typeof(SDTE), typeof(EnvDTE._DTE), typeof(EnvDTE.DTE));
+            // Server Explorer's data-connection services are classes: handed out as themselves.
+            services[typeof(Microsoft.VisualStudio.Data.DataExplorerConnectionManager).GUID] = new Microsoft.VisualStudio.Data.DataExplorerConnectionManager();
+            services[typeof(Microsoft.VisualStudio.Data.DataProviderManager).GUID] = new Microsoft.VisualStudio.Data.DataProviderManager();
+            services[typeof(Microsoft.VisualStudio.Data.DataConnectionFactory).GUID] = new Microsoft.VisualStudio.Data.DataConnectionFactory();
         }
 
         // Offers 'service' under every key given (a service type such as SVsShell, and its interfaces), as those interfaces.

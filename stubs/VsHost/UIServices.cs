@@ -25,6 +25,9 @@ namespace VsHost
         {
             // As VS does, the pane is sited first; its window is then hosted by the frame (see WindowFrame.Show).
             (pane as IVsWindowPane)?.SetSite(Host.Services);
+            // VS creates the pane's window with the tool window, before it is ever shown.
+            Control window = (pane as WindowPane)?.Window as Control;
+            if (window != null) { IntPtr handle = window.Handle; }
             var f = new WindowFrame(pane, caption, persistenceSlot);
             Frames.Add(f);
             frame = (IVsWindowFrame)ComFace.Of(f, typeof(IVsWindowFrame), typeof(IVsWindowFrame2));

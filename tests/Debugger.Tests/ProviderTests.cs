@@ -127,5 +127,20 @@ namespace Debugger.Tests
                 config.DebugDaemonHost = host;
             }
         }
+
+        [Fact]
+        public void ConnectionPoolOpensItsBaseConnectionAndHandsOutAndTakesBackExtraOnes()
+        {
+            SitedPackage.Load();
+            using (ConnectionPool pool = new ConnectionPool(ConnectionString, "IBM.Data.DB2"))
+            {
+                Assert.NotNull(pool.GetCommandBuilder());
+                DbConnection extra = pool.NewConnection();
+                Assert.IsType<DB2Connection>(extra);
+                Assert.Equal(ConnectionState.Open, extra.State);
+                pool.ReturnConnection(extra);
+                Assert.Equal(ConnectionState.Closed, extra.State);
+            }
+        }
     }
 }
