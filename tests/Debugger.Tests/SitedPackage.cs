@@ -22,6 +22,7 @@ namespace Debugger.Tests
                 Host.Shell.Install(typeof(DebuggerPackage));
                 Guid guid = typeof(DebuggerPackage).GUID;
                 ErrorHandler.ThrowOnFailure(Host.Shell.LoadPackage(ref guid, out s_package));
+                DebuggerPackage.s_Instance = (DebuggerPackage)s_package; // the package the host sited, not one a test made bare
             }
             return DebuggerPackage.s_Instance;
         }
