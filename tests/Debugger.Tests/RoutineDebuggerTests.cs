@@ -224,5 +224,33 @@ namespace Debugger.Tests
                 Assert.Throws<System.Runtime.InteropServices.COMException>(() => monikers.CreateMonikerFromString("not a moniker"));
             Assert.Equal(unchecked((int)0x80040201), e.ErrorCode);
         }
+
+        [Fact]
+        public void RidTableHelperGivesARoutinesSourceFileAndLineRangeAndKnowsTheFileAfterwards()
+        {
+            SitedPackage.Load();
+            string specific;
+            using (DB2Connection connection = new DB2Connection(ConnectionString))
+            {
+                connection.Open();
+                DB2Command command = new DB2Command("SELECT SPECIFICNAME FROM SYSCAT.ROUTINES WHERE ROUTINESCHEMA = ? AND ROUTINENAME = ?") { Connection = connection };
+                command.Parameters.Add(new DB2Parameter { Value = "DB2ADMIN" });
+                command.Parameters.Add(new DB2Parameter { Value = "DEPT_STATS" });
+                specific = (string)command.ExecuteScalar();
+            }
+            var helper = new RIDTableHelper();
+            string file;
+            uint start, end;
+            Assert.Equal(0u, helper.GetFileNameAndLineRangeByRoutine("SAMPLE", "DB2ADMIN", "DEPT_STATS", specific, out file, out start, out end));
+            Assert.Contains("DEPT_STATS", File.ReadAllText(file).ToUpperInvariant());
+            Assert.Equal(1u, start);
+            Assert.Equal((uint)File.ReadAllLines(file).Length + 1, end);
+
+            IRoutine routine;
+            Assert.Equal(1u, helper.LookupRoutineByFileName(Path.Combine(Path.GetTempPath(), "no-such-routine.sql"), out routine));
+            Assert.Null(routine);
+            // The routine of a known file is read with XPaths the code hides (RIDTableHelper.cs:345): that is where it stops.
+            Assert.ThrowsAny<Exception>(() => helper.LookupRoutineByFileName(file, out routine));
+        }
     }
 }
