@@ -29,7 +29,8 @@ namespace Debugger.Tests
         [Fact]
         public void ScriptDesignerLauncherOpensAScriptViewFromAnotherThread()
         {
-            SitedPackage.Load(); // the package as the host sites it (an unsited one would stay s_Instance for the later tests)
+            if (DebuggerPackage.s_Instance == null)
+                new DebuggerPackage();
             ScriptDesignerLauncher launcher = null;
             ManualResetEvent ready = new ManualResetEvent(false);
             Thread ui = new Thread(() => { launcher = new ScriptDesignerLauncher(); ready.Set(); Application.Run(); });
