@@ -143,7 +143,7 @@ namespace IBM.Data.Tools.Debugger.Visualizers
         private TextBox txtExpression;
         private Label lblExpression;
         private Panel centralPanel;
-        private TextBox txtValue;
+        protected TextBox txtValue;
         private Panel bottomPanel;
         private Label lblProgress;
         private Button btnClose;

@@ -1,54 +1,20 @@
-using System;
 using System.IO;
 using System.Text;
 using System.Xml;
 using System.Xml.Linq;
-using System.Windows.Forms;
-using System.Drawing;
 using IBM.Data.Tools.Utilities.Common;
 
 namespace IBM.Data.Tools.Debugger.Visualizers
 {
-    public partial class frmXMLVisualizer : Form
+    //the text window, showing an XML or HTML value
+    public class frmXMLVisualizer : frmTextVisualizer
     {
-        ToolTip closeButtonTextTip = new ToolTip();
         private bool isXML;
         public frmXMLVisualizer(bool isXML, bool isHTML)
         {
             this.isXML = isXML;
-            InitializeComponent();
-            InitializeNLS();//NLS
-            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
-        }
-
-        private void InitializeNLS()
-        {
+            this.Name = "FrmXMLVisualizer";
             this.Text = CNLS.loadString(isXML ? "XML_Visualizer_Title" : "HTML_Visualizer_Title");
-            this.lblExpression.Text = CNLS.loadString("Picture_Video_Audio_Expression_Label") + ":";
-            this.btnClose.Text = CNLS.loadString("Picture_Video_Audio_Close_Button");
-            this.lblProgress.Text = CNLS.loadString("Progress")+":";
-
-            this.closeButtonTextTip.SetToolTip(this.btnClose, CNLS.loadString("Tip_Close_Window")); 
-        }
-
-        public void UpdateProgressBar()
-        {
-            string progressText;
-            progressText = lblProgress.Text;
-
-            if (progressText.Length > 180)
-            {
-                progressText = CNLS.loadString("Progress") + ":";//NLS
-            }
-
-            lblProgress.Text = progressText + ".";
-            lblProgress.Update();
-            lblProgress.Refresh();
-        }
-
-        public TextBox getTxtExpression()
-        {
-            return txtExpression;
         }
 
         //an XML value is shown indented; an HTML value (or XML that does not parse) as it came
@@ -65,22 +31,5 @@ namespace IBM.Data.Tools.Debugger.Visualizers
             }
             txtValue.Text = text.Replace("\r\n", "\n").Replace("\n", "\r\n");
         }
-
-        internal void ResetProgressBar()
-        {
-            lblProgress.Text = CNLS.loadString("Progress");
-            lblProgress.Update();
-            lblProgress.Refresh();
-        }
-
-        #region events
-
-        //button close
-        private void btnClose_Click(object sender, EventArgs e)
-        {
-            Close();
-        }
-
-        #endregion
     }
 }
