@@ -25,7 +25,8 @@ namespace IBM.Data.Tools.GUI.Designers.ScriptView
         class View : IBMVSDesignerView
         {
             private readonly ScriptViewDesigner m_designer;
-            internal readonly TextBox Script = new TextBox { Dock = DockStyle.Fill, Multiline = true, ScrollBars = ScrollBars.Both, WordWrap = false };
+            // Wrapped: Mono's TextBox takes seconds to lay out (or hangs on) the scripts' lines of thousands of characters.
+            internal readonly TextBox Script = new TextBox { Dock = DockStyle.Fill, Multiline = true, ScrollBars = ScrollBars.Vertical, WordWrap = true };
             internal readonly Label Status = new Label { Dock = DockStyle.Bottom };
 
             internal View(ScriptViewDesigner designer)
