@@ -83,13 +83,15 @@ namespace IBM.Data.Tools.Debugger
         {
             if (internalFactory != null)
             {
-                Marshal.ReleaseComObject(internalFactory);
+                if (Marshal.IsComObject(internalFactory))
+                    Marshal.ReleaseComObject(internalFactory);
                 internalFactory = null;
             }
 
             if (internalAggregatableFactory != null)
             {
-                Marshal.ReleaseComObject(internalAggregatableFactory);
+                if (Marshal.IsComObject(internalAggregatableFactory))
+                    Marshal.ReleaseComObject(internalAggregatableFactory);
                 internalAggregatableFactory = null;
             }
         }

@@ -1,4 +1,5 @@
-// Stands in for Visual Studio's global service provider (SVsServiceProvider) and local registry of COM classes.
+// Stands in for Visual Studio's global service provider (SVsServiceProvider) and local registry of COM classes;
+// Server Explorer's data services come from Microsoft.VisualStudio.Data beside the exe.
 // Each service is a plain class holding only the members the package calls; ComFace hands it out under the
 // service's COM interfaces and reports any other member the package reaches for.
 using System;
@@ -18,6 +19,7 @@ namespace VsHost
     {
         static readonly Dictionary<Guid, object> services = new Dictionary<Guid, object>();
         static readonly Dictionary<Guid, Func<object>> classes = new Dictionary<Guid, Func<object>>();
+        static readonly Dictionary<Guid, Type> fresh = new Dictionary<Guid, Type>();
 
         public static readonly ServiceProvider Services = new ServiceProvider();
         public static Form MainWindow;
@@ -55,6 +57,13 @@ namespace VsHost
             AddService(new DebuggableProtocol(), typeof(SVsDebuggableProtocol), typeof(IVsDebuggableProtocol));
             AddService(Proffered = new Proffer(), typeof(SProfferService), typeof(IProfferService));
             AddService(Dte = new Dte(), typeof(SDTE), typeof(EnvDTE._DTE), typeof(EnvDTE.DTE));
+            // Server Explorer's data services (Microsoft.VisualStudio.Data beside the exe), made afresh for each
+            // request so that they show the connections file as it is then.
+            foreach (string name in new[] { "DataExplorerConnectionManager", "DataProviderManager", "DataConnectionFactory" })
+            {
+                Type type = Type.GetType("Microsoft.VisualStudio.Data." + name + ", Microsoft.VisualStudio.Data", true);
+                fresh[type.GUID] = type;
+            }
         }
 
         // Offers 'service' under every key given (a service type such as SVsShell, and its interfaces), as those interfaces.
@@ -79,7 +88,9 @@ namespace VsHost
         internal static object Find(Guid key)
         {
             object s;
-            return services.TryGetValue(key, out s) ? s : null;
+            Type type;
+            if (!services.TryGetValue(key, out s) && fresh.TryGetValue(key, out type)) s = Activator.CreateInstance(type);
+            return s;
         }
 
         // The name of the service interface with this GUID, for what the host prints.

@@ -133,23 +133,23 @@ namespace VsHost
                 }
         }
 
-        // File > Save: the flavours' settings, the persisted globals and the type GUIDs go into the two files.
+        // File > Save: the flavours' settings, the persisted globals and the type GUIDs go into the project file;
+        // then, by itself, the user file gets the flavours' per-user settings.
         public void Save()
         {
             foreach (HostConfig cfg in Configs.Where(c => c.Flavour is IPersistXMLFragment))
-                foreach (Guid type in flavourTypes)
-                {
-                    SaveFragment(cfg, type, doc, _PersistStorageType.PST_PROJECT_FILE);
-                    SaveFragment(cfg, type, user, _PersistStorageType.PST_USER_FILE);
-                }
+                foreach (Guid type in flavourTypes) SaveFragment(cfg, type, doc, _PersistStorageType.PST_PROJECT_FILE);
             XmlElement props = Extensions(doc, "UserProperties").FirstOrDefault();
             if (props == null && Persisted.Count > 0) props = (XmlElement)VisualStudio(doc).AppendChild(doc.CreateElement("UserProperties"));
             props?.Attributes.RemoveAll();
             foreach (string name in Persisted) props.SetAttribute(name, Globals[name] + "");
             SetProperty(null, "ProjectTypeGuids", typeGuids);
             doc.Save(FileName);
+            Host.Say("project", "saved " + FileName);
+            foreach (HostConfig cfg in Configs.Where(c => c.Flavour is IPersistXMLFragment))
+                foreach (Guid type in flavourTypes) SaveFragment(cfg, type, user, _PersistStorageType.PST_USER_FILE);
             user.Save(UserFile);
-            Host.Say("project", "saved " + FileName + " and " + Path.GetFileName(UserFile));
+            Host.Say("project", "saved " + Path.GetFileName(UserFile));
         }
 
         void SaveFragment(HostConfig cfg, Guid type, XmlDocument file, _PersistStorageType storage)

@@ -20,6 +20,7 @@ namespace Debugger.Tests
                 SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
                 Host.Start();
                 Host.Shell.Install(typeof(DebuggerPackage));
+                DebuggerPackage.s_Instance = null; // an unsited package a test made before gives way to the sited one
                 Guid guid = typeof(DebuggerPackage).GUID;
                 ErrorHandler.ThrowOnFailure(Host.Shell.LoadPackage(ref guid, out s_package));
             }
