@@ -1,11 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.Common;
 using System.Threading;
+using System.Windows.Forms;
 using IBM.Data.DB2;
+using IBM.Data.Tools.db2vcxml;
+using IBM.Data.Tools.Debugger;
+using IBM.Data.Tools.Debugger.Unified;
+using IBM.Data.Tools.Debugger.Unified.Client;
 using IBM.Data.Tools.Provider.Common;
 using IBM.Data.Tools.Task.Common;
 using Xunit;
+using Task = IBM.Data.Tools.Task.Common.Task;
 
 namespace Debugger.Tests
 {
@@ -13,6 +20,40 @@ namespace Debugger.Tests
     public class UnifiedTests
     {
         const string ConnectionString = "Server=127.0.0.1:50000;Database=SAMPLE;UID=db2admin";
+        // The server's own view, to read the debugger engine's state and act as the server side.
+        const string EngineConnectionString = "Server=127.0.0.1:50000;Database=SAMPLE;UID=postgres";
+
+        static object Engine(string sql, params object[] values)
+        {
+            using (DB2Connection connection = new DB2Connection(EngineConnectionString))
+            {
+                connection.Open();
+                DB2Command command = new DB2Command(sql) { Connection = connection };
+                foreach (object value in values)
+                    command.Parameters.Add(new DB2Parameter { Value = value });
+                return command.ExecuteScalar();
+            }
+        }
+
+        static bool SessionManagerOn(int port)
+        {
+            return Convert.ToInt64(Engine("SELECT count(*) FROM dbgengine.session_managers WHERE port = ?", port)) == 1;
+        }
+
+        // The settings a launcher hands the daemon manager: the connection, the session manager's host and a port of its own.
+        static IDaemonManager DaemonManager(out int port, string sessionManagerConnectionString = null)
+        {
+            port = new Random().Next(20000, 60000);
+            Engine("DELETE FROM dbgengine.session_managers WHERE port = ?", port);
+            DebuggingSettings settings = new DebuggingSettings();
+            settings.setConnectionXml(new VSProviderFactory().CreateConnection(ConnectionString, "IBM.Data.DB2").GetXml());
+            if (sessionManagerConnectionString != null)
+                settings.setSessionManagerConnectionString(sessionManagerConnectionString);
+            settings.setDebuggerDaemonHost("127.0.0.1");
+            settings.setDebuggerDaemonPort((ushort)port);
+            SitedPackage.Load();
+            return DaemonManagerFactoryUD.CreateDaemonManager(ref settings);
+        }
 
         class Listener : TaskListener
         {
@@ -71,6 +112,135 @@ namespace Debugger.Tests
             task.cancelled += (sender, e) => told = true;
             Assert.True(task.cancel());
             Assert.True(told);
+        }
+
+        // Starting a session manager that does not run yet stops at the host check: UnifiedDebugLaunch.getDebugDaemonHost
+        // looks for a hidden string (Resources.PlusSign). One that runs (started by another client) is found by the ping.
+        [Fact]
+        public void ARunningSessionManagerIsPingedStartedLookedUpAndStopped()
+        {
+            int port;
+            IDaemonManager manager = DaemonManager(out port);
+            string reply;
+            ((ILookupDaemonHost)manager).PingSessionManager("127.0.0.1", (ushort)port, out reply);
+            Assert.Equal("", reply);
+
+            Engine("SELECT sysproc.run_session_manager(?, 30)", port);
+            manager.start();
+            string host;
+            ushort found;
+            ((ILookupDaemonHost)manager).LookupDaemonHost(out host, out found);
+            Assert.Equal("127.0.0.1:" + port, host + ":" + found);
+            manager.stop();
+            Engine("DELETE FROM dbgengine.session_managers WHERE port = ?", port);
+        }
+
+        [Fact]
+        public void AFailedPingIsReportedNotTakenForStarted()
+        {
+            int port;
+            IDaemonManager manager = DaemonManager(out port, "Server=127.0.0.1:50000;Database=postgres;UID=db2admin");
+            Exception e = Assert.ThrowsAny<Exception>(() => manager.start());
+            Assert.Contains("sysproc", e.Message);
+            Assert.False(SessionManagerOn(port));
+        }
+
+        // The start's own cancel (read by its runner thread) is not reached: see the hidden string above.
+        [Fact]
+        public void CancellingTheLookUpFromTheTaskWindowStopsIt()
+        {
+            int port;
+            IDaemonManager manager = DaemonManager(out port);
+            Engine("SELECT sysproc.run_session_manager(?, 30)", port);
+            Control window = (Control)((DebuggerTaskStatusWindowPane)SitedPackage.Load().GetService<ITaskManager>()).Window;
+            // The server is busy for a while: the look-up waits on it.
+            ManualResetEvent locked = new ManualResetEvent(false), done = new ManualResetEvent(false);
+            bool released = false;
+            Thread server = new Thread(() =>
+            {
+                using (DB2Connection engine = new DB2Connection(EngineConnectionString))
+                {
+                    engine.Open();
+                    DbTransaction busy = engine.BeginTransaction();
+                    new DB2Command("LOCK TABLE dbgengine.session_managers") { Connection = engine, Transaction = busy }.ExecuteNonQuery();
+                    locked.Set();
+                    done.WaitOne(10000);
+                    busy.Rollback();
+                    released = true;
+                }
+            });
+            server.Start();
+            locked.WaitOne();
+            // The user presses Cancel in the task window while the look-up waits.
+            System.Windows.Forms.Timer user = new System.Windows.Forms.Timer { Interval = 100 };
+            user.Tick += (s, e) =>
+            {
+                if (Convert.ToInt64(Engine("SELECT count(*) FROM pg_locks WHERE NOT granted AND relation = 'dbgengine.session_managers'::regclass")) == 0)
+                    return;
+                user.Stop();
+                ((Button)window.Controls.Find("cancelButton", true)[0]).PerformClick();
+            };
+            user.Start();
+            string host;
+            ushort found;
+            Assert.Throws<TaskExecutionFailedException>(() => ((ILookupDaemonHost)manager).LookupDaemonHost(out host, out found));
+            Assert.False(released);
+            done.Set();
+            server.Join();
+            SitedPackage.Pump();
+            Engine("DELETE FROM dbgengine.session_managers WHERE port = ?", port);
+        }
+
+        // A session manager another client started, and a client session on it as the launcher starts one.
+        static UnifiedDebugger ClientSession(out int port, out string client, out DebuggingSettings settings)
+        {
+            SitedPackage.Load();
+            port = new Random().Next(20000, 60000);
+            Engine("DELETE FROM dbgengine.session_managers WHERE port = ?", port);
+            Engine("SELECT sysproc.run_session_manager(?, 30)", port);
+            client = Guid.NewGuid().ToString("n");
+            settings = new DebuggingSettings();
+            settings.setConnectionXml(new VSProviderFactory().CreateConnection(ConnectionString, "IBM.Data.DB2").GetXml());
+            UnifiedDebugger debugger = new UnifiedDebugger(settings, new ConnectionPool(ConnectionString, "IBM.Data.DB2"));
+            debugger.Initialize();
+            debugger.StartClientSession(client, "127.0.0.1", port);
+            return debugger;
+        }
+
+        static long Count(string table, int port)
+        {
+            return Convert.ToInt64(Engine("SELECT count(*) FROM dbgengine." + table + " WHERE port = ?", port));
+        }
+
+        [Fact]
+        public void AClientSessionCarriesRequestsCommandsAndReportsThroughTheServerAndEnds()
+        {
+            int port;
+            string client, reply, xml;
+            DebuggingSettings settings;
+            UnifiedDebugger debugger = ClientSession(out port, out client, out settings);
+            Assert.Equal(1, Count("clients", port));
+
+            debugger.SendClientRequests(debugger.ClientTransaction, "127.0.0.1", port, "<run clientID='" + client + "'/>", out reply);
+            UnifiedDebugger.CheckReply(reply);
+            debugger.SendClientCommands(debugger.ClientTransaction, "127.0.0.1", port, "<dbgr_Command clientID=\"" + client + "\"/>", "<get/>", new byte[] { 1, 2 }, out reply);
+            UnifiedDebugger.CheckReply(reply);
+            Assert.Equal("request:<run clientID=\\q" + client + "\\q/>|command:<get/>:\\x0102",
+                Engine("SELECT string_agg(kind || ':' || coalesce(convert_from(xml_data, 'UTF8') || ':' || bin_data::text, request), '|' ORDER BY id) FROM dbgengine.client_requests WHERE port = ?", port));
+
+            Engine("SELECT dbgengine.post_report(?, ?, ?, ?)", port, client, System.Text.Encoding.UTF8.GetBytes("<Report/>"), new byte[] { 7 });
+            byte[] bin;
+            debugger.RecvClientReports(debugger.ClientTransaction, "127.0.0.1", port, "<dbgr_Command clientID=\"" + client + "\" maxWaitForReplyInMSec=\"100\"/>", out reply, out xml, out bin);
+            UnifiedDebugger.CheckReply(reply);
+            Assert.Equal("<Report/>", xml);
+            Assert.Equal(new byte[] { 7 }, bin);
+
+            debugger.EndClientSession(client, "127.0.0.1", port);
+            Assert.Equal(0, Count("clients", port));
+            // A session the server no longer knows is reported.
+            Assert.Throws<DebuggerProtocolException>(() => debugger.EndClientSession(client, "127.0.0.1", port));
+            debugger.Dispose();
+            Engine("DELETE FROM dbgengine.session_managers WHERE port = ?", port);
         }
     }
 }

@@ -124,7 +124,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
                // Without an explicit daemon host, wait until the task has finished
                if (stringValue == null || stringValue.ToUpper() == ResourceIDs.Settings_DefaultDaemonHost || stringValue.Trim().Length <= 0)
                {
-                  while (!m_commandCompletedEvent.WaitOne(100, true))
+                  while (!m_eventCompletedEvent.WaitOne(100, true))
                   {
                      Application.DoEvents();
                   }
