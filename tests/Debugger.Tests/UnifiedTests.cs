@@ -201,7 +201,10 @@ namespace Debugger.Tests
             client = Guid.NewGuid().ToString("n");
             settings = new DebuggingSettings();
             settings.setConnectionXml(new VSProviderFactory().CreateConnection(ConnectionString, "IBM.Data.DB2").GetXml());
-            UnifiedDebugger debugger = new UnifiedDebugger(settings, new ConnectionPool(ConnectionString, "IBM.Data.DB2"));
+            ConnectionPool pool = new ConnectionPool(ConnectionString, "IBM.Data.DB2");
+            settings.setConnectionPoolName(Guid.NewGuid().ToString());
+            ObjectMap.RegisterObject(settings.getConnectionPoolName(), pool);
+            UnifiedDebugger debugger = new UnifiedDebugger(settings, pool);
             debugger.Initialize();
             debugger.StartClientSession(client, "127.0.0.1", port);
             return debugger;
@@ -241,6 +244,97 @@ namespace Debugger.Tests
             Assert.Throws<DebuggerProtocolException>(() => debugger.EndClientSession(client, "127.0.0.1", port));
             debugger.Dispose();
             Engine("DELETE FROM dbgengine.session_managers WHERE port = ?", port);
+        }
+
+        // The debug engine's side: records each callback by name, and the debug output it is given.
+        class Controller : IController, IDebugOutput
+        {
+            public readonly List<string> Calls = new List<string>();
+            void Add(string call) { lock (Calls) Calls.Add(call); }
+            public bool Has(string call) { lock (Calls) return Calls.Contains(call); }
+            public void outputDebugString(string message) { Add("output " + message); }
+            public void atSessionStart() { Add("atSessionStart"); }
+            public void atSessionEnd() { Add("atSessionEnd"); }
+            public void atLine(int line) { Add("atLine"); }
+            public void atBreakpoint(int breakpointId) { Add("atBreakpoint"); }
+            public void atException(HandlerType handlerType) { Add("atException"); }
+            public void atBreak() { Add("atBreak"); }
+            public void SessionTimeout() { Add("SessionTimeout"); }
+            public void clearCallStack(string id1, string id2) { Add("clearCallStack"); }
+            public void addCallStackFrame(string id1, string id2, int line, string file, int charPosition) { Add("addCallStackFrame"); }
+            public void addRoutine(string schemaName, string specificName, string packageSchema, string exeVersion, string packageName,
+                IBM.Data.Tools.db2psmd.RoutineType routineType, string sourceStatement) { Add("addRoutine"); }
+            public void failure(string stmtNumber, string passThru, string uOffset, string rollback, string sqlMessage,
+                IBM.Data.Tools.db2psmd.RoutineType routineType, string uid) { Add("failure"); }
+            public void defineVariable(string name, string shortName, string type, int parentIndex, IBM.Data.Tools.db2psmd.VariableType variableType,
+                int enumIndex, int length, bool addSelect) { Add("defineVariable"); }
+            public void updateVariable(string name, bool devExp, int maxLength, int parentIndex, byte[] value) { Add("updateVariable"); }
+            public void updateVariableVisibility(string name, bool hidden) { Add("updateVariableVisibility"); }
+            public void addDiagnosticVariable(string name, string query) { Add("addDiagnosticVariable"); }
+        }
+
+        static void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 200 && !condition(); i++)
+                Thread.Sleep(50);
+            Assert.True(condition());
+        }
+
+        // The debug engine creates a router for the client session the launcher started, with the settings it is handed.
+        static Controller Router(out int port, out string client, out UnifiedDebugger debugger, out EventWaitHandle stop)
+        {
+            DebuggingSettings settings;
+            debugger = ClientSession(out port, out client, out settings);
+            settings.setClientID(client);
+            settings.setDebuggerDaemonHost("127.0.0.1");
+            settings.setDebuggerDaemonPort((ushort)port);
+            settings.setTransactionName(Guid.NewGuid().ToString());
+            ObjectMap.RegisterObject(settings.getTransactionName(), debugger.ClientTransaction);
+            settings.setStopEventName(Guid.NewGuid().ToString("n"));
+            stop = new EventWaitHandle(false, EventResetMode.ManualReset, settings.getStopEventName());
+            Controller controller = new Controller();
+            Assert.NotNull(new RouterFactory().CreateCommandComposer(settings, controller));
+            WaitFor(() => controller.Has("atSessionStart"));
+            return controller;
+        }
+
+        static void EndClientSession(UnifiedDebugger debugger, string client, int port)
+        {
+            debugger.EndClientSession(client, "127.0.0.1", port);
+            debugger.Dispose();
+            Engine("DELETE FROM dbgengine.session_managers WHERE port = ?", port);
+        }
+
+        // The composer builds no batch: it stops at its hidden names (CommandComposer.cs:224, then the XPaths at :819, :845),
+        // and so does the Terminate batch of RouterThread.shutdown (RouterThread.cs:633). The launcher's stop event ends the router.
+        [Fact]
+        public void ARouterEndsItsSessionCleanlyWhenTheLauncherSetsTheStopEvent()
+        {
+            int port;
+            string client;
+            UnifiedDebugger debugger;
+            EventWaitHandle stop;
+            Controller controller = Router(out port, out client, out debugger, out stop);
+            stop.Set();
+            WaitFor(() => controller.Has("atSessionEnd"));
+            Assert.Equal(new[] { "atSessionStart", "atSessionEnd" }, controller.Calls);
+            EndClientSession(debugger, client, port);
+        }
+
+        // The report handler stops at its hidden XPath (ReportHandler.cs:218): the router reports that and ends the session.
+        [Fact]
+        public void ARouterPullsTheServersReportsForItsReportHandlerAndEndsTheSessionWhenHandlingFails()
+        {
+            int port;
+            string client;
+            UnifiedDebugger debugger;
+            EventWaitHandle stop;
+            Controller controller = Router(out port, out client, out debugger, out stop);
+            Engine("SELECT dbgengine.post_report(?, ?, ?, ?)", port, client, System.Text.Encoding.UTF8.GetBytes("<Report/>"), new byte[0]);
+            WaitFor(() => controller.Has("atSessionEnd"));
+            Assert.Equal(0, Count("client_reports", port));
+            Assert.Equal("atSessionStart|output FatalException|atSessionEnd", string.Join("|", controller.Calls.FindAll(c => !c.StartsWith("output ") || c.StartsWith("output FatalException"))));
+            EndClientSession(debugger, client, port);
         }
     }
 }
