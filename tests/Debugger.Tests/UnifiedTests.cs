@@ -321,7 +321,7 @@ namespace Debugger.Tests
             EndClientSession(debugger, client, port);
         }
 
-        // The report handler stops at its hidden XPath (ReportHandler.cs:218): the router reports that and ends the session.
+        // The report handler stops at its hidden XPath (ReportHandler.cs:213): the router reports that and ends the session.
         [Fact]
         public void ARouterPullsTheServersReportsForItsReportHandlerAndEndsTheSessionWhenHandlingFails()
         {
