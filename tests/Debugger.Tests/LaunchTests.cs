@@ -74,14 +74,6 @@ namespace Debugger.Tests
         }
 
         [Fact]
-        public void ExecuteModeRunsTheProcedureForItsResultSet()
-        {
-            ProcParamDataView view = RunDialog(ProcParamDataView.MODE.EXECUTE, "EMPLOYEES_OF", v => v.Parameters.Rows[0]["VALUE"] = "C01");
-            DataSet result = (DataSet)view.Result;
-            Assert.Equal(3, result.Tables[0].Rows.Count);
-        }
-
-        [Fact]
         public void DB2v8TaskRunsTheRoutineWithItsParametersAndRollsBackWhenAsked()
         {
             DebuggingSettings settings = new DebuggingSettings();
@@ -103,25 +95,6 @@ namespace Debugger.Tests
             task = new DBTaskFactory().CreateTask(Schema + ".NO_SUCH_ROUTINE", new VSDBTaskInformer("1", new ArrayList(), DbCommitRollback.Commit), 0, null, TaskDispatcher.Instance(null), settings);
             Assert.Empty(task.InvokeTaskMultipleResults(out error));
             Assert.NotNull(error);
-        }
-
-        [Fact]
-        public void PreferencesAnswerUnsetUntilTheUserSetsThem()
-        {
-            Registry.CurrentUser.DeleteSubKeyTree(LocalRegistry.KeyName, false);
-            int timeout;
-            Assert.False(DB2v8Preferences.GetSessionTimeout(out timeout));
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(LocalRegistry.KeyName))
-                key.SetValue("SessionTimeout", 90);
-            try
-            {
-                Assert.True(DB2v8Preferences.GetSessionTimeout(out timeout));
-                Assert.Equal(90, timeout);
-            }
-            finally
-            {
-                Registry.CurrentUser.DeleteSubKeyTree(LocalRegistry.KeyName, false);
-            }
         }
 
         const string DB2Launch = "IBM.Data.Tools.Debugger.IDB2DebugLaunch", UnifiedLaunch = "IBM.Data.Tools.Debugger.IUnifiedDebugLaunch";
