@@ -1,7 +1,6 @@
 // Namespaces that the first commit's files import (or alias) but use nothing from: declared so that those lines compile.
 namespace IBM.Data.Common { }
 namespace IBM.Data.ToolsUI { }
-namespace IBM.Data.Tools.Common { }
 namespace IBM.Data.Tools.Common.VisualStudio.Util { }
 namespace IBM.Data.Tools.DataASPCore { }
 namespace IBM.Data.Tools.DB2GenDeploy { }
@@ -18,5 +17,4 @@ namespace IBM.Data.Tools.db2vutlx.ES { }
 namespace IBM.Data.Tools.Extension.Common.Exception { }
 namespace IBM.Data.Tools.Network.Framework { }
 namespace IBM.Data.Tools.Payload { }
-namespace IBM.Data.Tools.Utilities { }
 namespace IBM.Data.Tools.Utilities.Control { }
