@@ -142,21 +142,8 @@ namespace IBM.Data.Tools.Widgets
         {
             DataSet result = new DataSet();
             using (DbDataReader reader = command.ExecuteReader())
-            {
-                do
-                {
-                    if (reader.FieldCount == 0) continue;
-                    DataTable table = result.Tables.Add();
-                    for (int i = 0; i < reader.FieldCount; i++)
-                        table.Columns.Add(reader.GetName(i), reader.GetFieldType(i));
-                    object[] values = new object[reader.FieldCount];
-                    while (reader.Read())
-                    {
-                        reader.GetValues(values);
-                        table.Rows.Add(values);
-                    }
-                } while (reader.NextResult());
-            }
+                foreach (DataTable table in VSCommand.ReadResultSets(reader))
+                    result.Tables.Add(table);
             return result;
         }
     }

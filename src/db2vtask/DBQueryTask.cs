@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.Common;
 using IBM.Data.DB2;
 using IBM.Data.Tools.db2vcxml;
+using IBM.Data.Tools.Provider.Common;
 
 namespace IBM.Data.Tools.db2vtask
 {
@@ -102,23 +103,12 @@ namespace IBM.Data.Tools.db2vtask
                     }
                     command.CommandText = "CALL " + m_routine + "(" + markers + ")";
                     using (DbDataReader reader = command.ExecuteReader())
-                    {
-                        do
+                        foreach (DataTable table in VSCommand.ReadResultSets(reader))
                         {
-                            if (reader.FieldCount == 0) continue;
                             DataSet dataSet = new DataSet(m_name ?? m_routine);
-                            DataTable table = dataSet.Tables.Add();
-                            for (int i = 0; i < reader.FieldCount; i++)
-                                table.Columns.Add(reader.GetName(i), reader.GetFieldType(i));
-                            object[] values = new object[reader.FieldCount];
-                            while (reader.Read())
-                            {
-                                reader.GetValues(values);
-                                table.Rows.Add(values);
-                            }
+                            dataSet.Tables.Add(table);
                             results.Add(dataSet);
-                        } while (reader.NextResult());
-                    }
+                        }
                 }
                 catch (DbException e)
                 {

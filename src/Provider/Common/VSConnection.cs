@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Xml;
@@ -179,6 +180,27 @@ namespace IBM.Data.Tools.Provider.Common
         internal VSCommand(DbCommand command) { DbCommandInst = command; }
 
         public int ExecuteCommand() { return DbCommandInst.ExecuteNonQuery(); }
+
+        /// <summary>Reads every result set of a command's reader, each into a table of its own.</summary>
+        internal static List<DataTable> ReadResultSets(DbDataReader reader)
+        {
+            List<DataTable> tables = new List<DataTable>();
+            do
+            {
+                if (reader.FieldCount == 0) continue;
+                DataTable table = new DataTable();
+                for (int i = 0; i < reader.FieldCount; i++)
+                    table.Columns.Add(reader.GetName(i), reader.GetFieldType(i));
+                object[] values = new object[reader.FieldCount];
+                while (reader.Read())
+                {
+                    reader.GetValues(values);
+                    table.Rows.Add(values);
+                }
+                tables.Add(table);
+            } while (reader.NextResult());
+            return tables;
+        }
     }
 
     public class VSParameter
