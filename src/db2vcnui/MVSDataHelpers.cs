@@ -49,15 +49,25 @@ namespace IBM.Data.Tools.db2vcnui
             return false;
         }
 
+        /// <summary>The Server Explorer connection of the provider named whose connection string, password aside, is the one given.</summary>
+        public static bool FindDataExplorerConnection(DataProviderManager providerManager, DataExplorerConnectionManager connectionManager,
+                                                      DataConnectionFactory connectionFactory, string providerName, string connectionString,
+                                                      out DataExplorerConnection connection)
+        {
+            Guid providerGuid;
+            connection = null;
+            return ProviderGuidFromProviderName(providerManager, providerName, out providerGuid)
+                && FindDataExplorerConnection(connectionManager, connectionFactory, providerGuid, connectionString, out connection);
+        }
+
         /// <summary>The view hierarchy of the Server Explorer connection that a provider connection stands for.</summary>
         public static bool s_GetDataViewHierarchy(DataProviderManager providerManager, DataExplorerConnectionManager connectionManager,
                                                   DataConnectionFactory connectionFactory, VSConnection vsConnection, out DataViewHierarchyAccessor viewHierarchy)
         {
-            Guid providerGuid;
             DataExplorerConnection connection;
             viewHierarchy = null;
-            if (!ProviderGuidFromProviderName(providerManager, vsConnection.DataConn.InvariantName, out providerGuid)
-                || !FindDataExplorerConnection(connectionManager, connectionFactory, providerGuid, vsConnection.DataConn.ConnString, out connection))
+            if (!FindDataExplorerConnection(providerManager, connectionManager, connectionFactory, vsConnection.DataConn.InvariantName,
+                                            vsConnection.DataConn.ConnString, out connection))
                 return false;
             viewHierarchy = new DataViewHierarchyAccessor(connection);
             return true;
@@ -68,10 +78,8 @@ namespace IBM.Data.Tools.db2vcnui
                                                       DataProviderManager providerManager, DataConnectionFactory connectionFactory,
                                                       string providerName, ref string connectionString)
         {
-            Guid providerGuid;
             DataExplorerConnection connection;
-            if (!ProviderGuidFromProviderName(providerManager, providerName, out providerGuid)
-                || !FindDataExplorerConnection(connectionManager, connectionFactory, providerGuid, connectionString, out connection))
+            if (!FindDataExplorerConnection(providerManager, connectionManager, connectionFactory, providerName, connectionString, out connection))
                 return false;
             connectionString = connection.Connection.ConnectionString;
             return true;
@@ -121,10 +129,8 @@ namespace IBM.Data.Tools.db2vcnui
         public static bool selectExistingSolnConnection(DataExplorerConnectionManager connectionManager, DataProviderManager providerManager,
                                                         DataConnectionFactory connectionFactory, string connectionString, ref string serverName)
         {
-            Guid providerGuid;
             DataExplorerConnection connection;
-            return ProviderGuidFromProviderName(providerManager, serverName, out providerGuid)
-                && FindDataExplorerConnection(connectionManager, connectionFactory, providerGuid, connectionString, out connection);
+            return FindDataExplorerConnection(providerManager, connectionManager, connectionFactory, serverName, connectionString, out connection);
         }
 
         /// <summary>Gives the connection string in a connection XML (db2vcxml.ConnectionXml) its stored password.</summary>

@@ -23,10 +23,8 @@ namespace IBM.Data.Tools.Provider.Package.Common
             DataProviderManager providerManager = Microsoft.VisualStudio.Shell.Package.GetGlobalService(typeof(DataProviderManager)) as DataProviderManager;
             DataExplorerConnectionManager connectionManager = Microsoft.VisualStudio.Shell.Package.GetGlobalService(typeof(DataExplorerConnectionManager)) as DataExplorerConnectionManager;
             DataConnectionFactory connectionFactory = Microsoft.VisualStudio.Shell.Package.GetGlobalService(typeof(DataConnectionFactory)) as DataConnectionFactory;
-            System.Guid providerGuid;
             DataExplorerConnection connection;
-            if (!MVSDataHelpers.ProviderGuidFromProviderName(providerManager, invariantName, out providerGuid)
-                || !MVSDataHelpers.FindDataExplorerConnection(connectionManager, connectionFactory, providerGuid, connectionString, out connection))
+            if (!MVSDataHelpers.FindDataExplorerConnection(providerManager, connectionManager, connectionFactory, invariantName, connectionString, out connection))
                 return false;
             connectionName = connection.DisplayName;
             return true;
