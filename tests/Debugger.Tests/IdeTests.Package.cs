@@ -31,7 +31,7 @@ namespace Debugger.Tests
 
         static void HelperProcedures(string sql)
         {
-            using (DB2Connection admin = new DB2Connection("Server=127.0.0.1:50000;Database=SAMPLE;UID=postgres"))
+            using (DB2Connection admin = new DB2Connection(Server.EngineConnectionString))
             {
                 admin.Open();
                 foreach (string name in new[] { "wait_for_event", "start_dbgstmt_evmon", "stop_dbgstmt_evmon" })

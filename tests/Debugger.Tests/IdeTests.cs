@@ -9,7 +9,7 @@ namespace Debugger.Tests
     /// <summary>The IDE services (issue 9) against the server stand-in.</summary>
     public partial class IdeTests
     {
-        const string ConnectionString = "Server=127.0.0.1:50000;Database=SAMPLE;UID=db2admin";
+        const string ConnectionString = Server.ConnectionString;
 
         class Listener : IConnectionListener
         {

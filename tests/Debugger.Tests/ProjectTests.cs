@@ -174,7 +174,7 @@ namespace Debugger.Tests
             Open(Database);
             ConnectionMap map = new ConnectionMap();
             Connection known, chosen;
-            Assert.Equal(0, ChooseConnection(() => map.AddConnection("1", "Server=127.0.0.1:50000;Database=SAMPLE;UID=db2admin", "IBM.Data.DB2", 1)));
+            Assert.Equal(0, ChooseConnection(() => map.AddConnection("1", Server.ConnectionString, "IBM.Data.DB2", 1)));
             Assert.True(map.FindConnection("1", out known));
             Assert.Equal(new object[] { "SAMPLE", DebuggerConnectionState.Mapped }, new object[] { known.ConnectionName, known.State });
             Assert.Contains("PWD=db2admin", known.ConnectionString);

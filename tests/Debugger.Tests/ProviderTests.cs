@@ -15,7 +15,7 @@ namespace Debugger.Tests
     // Against the database stand-in started by stubs/db2server/start.sh (127.0.0.1:50000, database sample).
     public class ProviderTests
     {
-        const string ConnectionString = "Server=127.0.0.1:50000;Database=SAMPLE;UID=db2admin";
+        const string ConnectionString = Server.ConnectionString;
 
         static object Internal(string name, params object[] args)
         {

@@ -18,9 +18,9 @@ namespace Debugger.Tests
     // The router tests run against the database stand-in started by stubs/db2server/start.sh.
     public class RoutineDebuggerTests
     {
-        const string ConnectionString = "Server=127.0.0.1:50000;Database=SAMPLE;UID=db2admin";
+        const string ConnectionString = Server.ConnectionString;
         // The server's own view, to read the debugger engine's state and post the reports the debugged routine would.
-        const string EngineConnectionString = "Server=127.0.0.1:50000;Database=SAMPLE;UID=postgres";
+        const string EngineConnectionString = Server.EngineConnectionString;
 
         // The debug engine's side: records each callback by name and arguments.
         class Controller : IController

@@ -8,6 +8,14 @@ using VsHost;
 
 namespace Debugger.Tests
 {
+    /// <summary>The database stand-in (stubs/db2server/start.sh): the sample schema's user, and the server's own view of the
+    /// debugger engine's state.</summary>
+    static class Server
+    {
+        public const string ConnectionString = "Server=127.0.0.1:50000;Database=SAMPLE;UID=db2admin";
+        public const string EngineConnectionString = "Server=127.0.0.1:50000;Database=SAMPLE;UID=postgres";
+    }
+
     /// <summary>The package as Visual Studio loads it: created and sited by the host's services, once per test run.</summary>
     static class SitedPackage
     {

@@ -19,9 +19,9 @@ namespace Debugger.Tests
     // Against the database stand-in started by stubs/db2server/start.sh (127.0.0.1:50000, database sample).
     public class UnifiedTests
     {
-        const string ConnectionString = "Server=127.0.0.1:50000;Database=SAMPLE;UID=db2admin";
+        const string ConnectionString = Server.ConnectionString;
         // The server's own view, to read the debugger engine's state and act as the server side.
-        const string EngineConnectionString = "Server=127.0.0.1:50000;Database=SAMPLE;UID=postgres";
+        const string EngineConnectionString = Server.EngineConnectionString;
 
         static object Engine(string sql, params object[] values)
         {
