@@ -182,6 +182,11 @@ namespace Debugger.Tests
             IBMVSDesigner designer = IBMVSDesignerManager.FindDesigner(DataViewDesignerFactory.DataViewDesignerFactoryID, Schema + "." + specific);
             DataTable shown = ((DataSet)designer.UserData[0]).Tables[0];
             Assert.Equal(new[] { "000030", "000130", "000140" }, shown.Rows.Cast<DataRow>().Select(r => (string)r["empno"]));
+            string stats = SpecificName(connection, "DEPT_STATS");
+            Automation<IDebugLaunch>(DB2Launch, launch => WithDialog(v => v.Parameters.Rows[0]["VALUE"] = "C01",
+                () => launch.ExecuteWithoutDebugging(connection, "DEPT_STATS", Schema, stats)));
+            VSCommand executed = (VSCommand)IBMVSDesignerManager.FindDesigner(DataViewDesignerFactory.DataViewDesignerFactoryID, Schema + "." + stats).UserData[4];
+            Assert.Equal(3, Convert.ToInt32(executed.DbCommandInst.Parameters["HEADCOUNT"].Value));
 
             Host.UIShell.ErrorInfo = null;
             Automation<IDebugLaunch>(DB2Launch, launch => WithDialog(v => { v.Parameters.Rows[0]["VALUE"] = "000010"; v.Parameters.Rows[1]["VALUE"] = "100000"; },
