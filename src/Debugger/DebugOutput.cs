@@ -41,14 +41,12 @@ namespace IBM.Data.Tools.Debugger
 
 		public static void OutputDebugString( ResourceID resourceId )
 		{
-			const int currentFileNumber = 13;
-			OutputDebugString( resourceId.LoadString() + ( fileName.Length * currentFileNumber ).ToString() );
+			OutputDebugString( resourceId.LoadString() );
 		}
 
 		public static void OutputFormattedDebugString( ResourceID resourceId, params object[] arguments )
 		{
-			const int currentFileNumber = 13;
-			OutputDebugString( String.Format( resourceId.LoadString(), arguments ) + ( fileName.Length * currentFileNumber ).ToString() );
+			OutputDebugString( String.Format( resourceId.LoadString(), arguments ) );
 		}
 
 		public static void OutputSeparatorDebugString()

@@ -102,6 +102,9 @@ namespace Debugger.Tests
             DebuggerPackage package = SitedPackage.Load();
             DebugOutput.OutputDebugString("a debug message");
             Assert.Contains("a debug message", Host.OutputWindow.Panes[VSConstants.OutputWindowPaneGuid.DebugPane_guid].Text.ToString());
+            DebugOutput.OutputDebugString(ResourceIDs.FailedToStopDaemon);
+            DebugOutput.OutputFormattedDebugString(ResourceIDs.StartedDaemon, "localhost", 4553);
+            Assert.EndsWith("a debug messageFailedToStopDaemonStartedDaemon", Host.OutputWindow.Panes[VSConstants.OutputWindowPaneGuid.DebugPane_guid].Text.ToString());
 
             string boxText = null;
             var closer = new System.Windows.Forms.Timer { Interval = 200 };
