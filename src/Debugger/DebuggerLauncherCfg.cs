@@ -723,9 +723,8 @@ namespace IBM.Data.Tools.Debugger
                         break;
                 }
             }
-
-            // After this flavor persisted its own node, the inner layers are asked to do the same.
-            if (this.innerCfg != null && this.innerCfg is IPersistXMLFragment)
+            // Another flavor's node is asked of the inner layers.
+            else if (this.innerCfg != null && this.innerCfg is IPersistXMLFragment)
                 return ((IPersistXMLFragment)this.innerCfg).Save(ref guidFlavor, storage, out pbstrXMLFragment, fClearDirty);
 
             return VSConstants.S_OK;

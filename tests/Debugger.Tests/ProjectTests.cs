@@ -150,6 +150,32 @@ namespace Debugger.Tests
                 new object[] { cfg.SessionManagerConnectionName, cfg.SessionManagerPort, cfg.SessionManagerHost, cfg.DB2SQLDebuggingEnabled });
         }
 
+        // The configuration of a subtype below this one, which keeps nothing in the project file.
+        class InnerCfg : IVsCfg, IVsProjectFlavorCfg, IPersistXMLFragment
+        {
+            public int get_DisplayName(out string name) { name = "Debug|AnyCPU"; return 0; }
+            public int get_IsDebugOnly(out int debugOnly) { debugOnly = 1; return 0; }
+            public int get_IsReleaseOnly(out int releaseOnly) { releaseOnly = 0; return 0; }
+            public int get_CfgType(ref Guid iidCfg, out IntPtr ppCfg) { ppCfg = IntPtr.Zero; return VSConstants.E_NOINTERFACE; }
+            public int Close() { return 0; }
+            public int InitNew(ref Guid guidFlavor, uint storage) { return 0; }
+            public int IsFragmentDirty(uint storage, out int pfDirty) { pfDirty = 0; return 0; }
+            public int Load(ref Guid guidFlavor, uint storage, string pszXMLFragment) { return 0; }
+            public int Save(ref Guid guidFlavor, uint storage, out string pbstrXMLFragment, int fClearDirty) { pbstrXMLFragment = null; return 0; }
+        }
+
+        [Fact]
+        public void FlavourSettingsAreSavedOverASubtypeConfigurationBelow()
+        {
+            var inner = new InnerCfg();
+            var cfg = new DebuggerLauncherCfg(inner, inner) { SessionManagerPort = 5002 };
+            Guid flavour = new Guid(DebuggerGuids.ProjectFactory);
+            string fragment;
+            Assert.Equal(0, cfg.Save(ref flavour, (uint)_PersistStorageType.PST_PROJECT_FILE, out fragment, 1));
+            cfg.Close();
+            Assert.Contains("<sessionManagerPort Value=\"5002\" />", fragment);
+        }
+
         // With SQL debugging on, F5 should launch through ApplicationDebugLaunch; the flavour's enabled check reads a hidden
         // global name (DebuggerLauncherCfg.cs:816-821) and is always off, so both cases reach the base configuration.
         [Fact]
