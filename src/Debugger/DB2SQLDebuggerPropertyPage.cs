@@ -227,8 +227,9 @@ namespace IBM.Data.Tools.Debugger
         public void Help(string pszHelpDir)
         {
             var sp = m_site as System.IServiceProvider;
-            var help = sp.GetService(typeof(Microsoft.VisualStudio.VSHelp.Help)) as Microsoft.VisualStudio.VSHelp.Help;
-            help.DisplayTopicFromF1Keyword("an_keyword");
+            var help = sp == null ? null : sp.GetService(typeof(Microsoft.VisualStudio.VSHelp.Help)) as Microsoft.VisualStudio.VSHelp.Help;
+            if (help != null)
+                help.DisplayTopicFromF1Keyword("an_keyword");
         }
 
         public int IsPageDirty()
@@ -333,7 +334,7 @@ namespace IBM.Data.Tools.Debugger
             int retValue;
 
             Control ctrl = Control.FromHandle(msg.HWnd);
-            bool processed = ctrl.PreProcessMessage(ref msg);
+            bool processed = ctrl != null && ctrl.PreProcessMessage(ref msg);
 
             if (processed)
             {

@@ -124,6 +124,10 @@ namespace Debugger.Tests
                 Assert.Equal(5000, cfg.SessionManagerPort);
                 PropertyPageFrame.Apply(new List<string> { "sessionManagerPortText=" + ResourceIDs.DefaultSessionManagerPortMagicValue });
                 Assert.Equal(0, cfg.SessionManagerPort);
+
+                // An accelerator for a window that is no managed control is left to the frame.
+                var accelerator = new[] { new Microsoft.VisualStudio.OLE.Interop.MSG { hwnd = (IntPtr)1, message = 0x100 } };
+                Assert.Equal(VSConstants.S_FALSE, ((Microsoft.VisualStudio.OLE.Interop.IPropertyPage)control("UnifiedDebuggerProjectPropertyPageTitle")).TranslateAccelerator(accelerator));
             }
             finally
             {
