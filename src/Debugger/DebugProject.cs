@@ -225,6 +225,7 @@ internal class DebugProject : IVsUIHierarchy, IVsProject, IDebugProject {
       {
           pitemid = m_nextItemID++;
           this.m_documents[pitemid] = pszMkDocument;
+          this.m_documents_position = this.m_documents.GetEnumerator();
           pfFound = 1;
           IsDocumentInProjectTrace.WriteInfo(0,
                                              string.Format(DebuggerResources.DebugProject_13, 
@@ -432,7 +433,7 @@ internal class DebugProject : IVsUIHierarchy, IVsProject, IDebugProject {
     {
         Param param = (Param)paramList[i];
 
-        if (param.GetConnection().DataConn.DbPlatformName.Equals(DebuggerResources.DebugProject_17))
+        if (param.GetConnection().DataConn.DbPlatformName.Equals(DebuggerResources.DebugProject_50))
         {
           string typeName = param.DataType.ToString().ToLower();
 
