@@ -327,6 +327,7 @@ namespace IBM.Data.Tools.Debugger
                 System.Threading.Thread.Sleep(1000);
             }
             int returnCode = daemonProcess.ExitCode;
+            daemonProcess.Close();
         }
 
         static internal void startDaemonManager(ref IDaemonManager daemonManager, ref DebuggingSettings settings)

@@ -105,7 +105,7 @@ namespace IBM.Data.Tools.Debugger
                 }
                 else if (sb[i] < 32)
                 {
-                    t.Stmt(false, 0, string.Format("sanitizeXml: Replacing char {0} ({1}) with a space", i, Char.GetNumericValue(sb[i])));
+                    t.Stmt(false, 0, string.Format("sanitizeXml: Replacing char {0} ({1}) with a space", i, (int)sb[i]));
                     sb[i] = ' ';      // remove other undesireables with spaces
                 }
             }
