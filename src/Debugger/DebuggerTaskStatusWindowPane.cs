@@ -54,10 +54,10 @@ namespace IBM.Data.Tools.Debugger
 
 		private void CheckForNextTask()
 		{
-			if (isBusy()) return;
-
 			lock (((System.Collections.ICollection)m_tasks).SyncRoot)
 			{
+				if (isBusy()) return;
+
 				if (m_tasks.Count > 0)
 				{
 					if ((m_currentTask != null) && (m_currentTask is ILabelTask))

@@ -96,6 +96,43 @@ namespace Debugger.Tests
             Assert.Equal("second - TaskStatusCompleted", control.TaskDescription);
         }
 
+        /// <summary>A task that runs until it is finished; while a barrier is set, each look at its status meets another thread's.</summary>
+        class SteppedTask : ITask
+        {
+            TaskStatus m_status = TaskStatus.Pending;
+            public Barrier Gate;
+            public string description { get { return "stepped"; } }
+            public TaskStatus status { get { if (Gate != null) Gate.SignalAndWait(1000); return m_status; } }
+            public bool start() { m_status = TaskStatus.Running; return true; }
+            public bool canCancel() { return false; }
+            public bool cancel() { return false; }
+            public void Finish() { m_status = TaskStatus.Completed; completed(this, EventArgs.Empty); }
+            public event EventHandler started = delegate { };
+            public event EventHandler completed = delegate { };
+            public event EventHandler cancelled = delegate { };
+        }
+
+        [Fact]
+        public void TasksAddedFromTwoThreadsAtOnceRunOneAtATime()
+        {
+            var pane = (DebuggerTaskStatusWindowPane)SitedPackage.Load().GetService<ITaskManager>();
+            SteppedTask first = new SteppedTask(), second = new SteppedTask(), third = new SteppedTask();
+            pane.AddTask(first);
+            first.Finish();
+            first.Gate = new Barrier(2); // both threads look at the finished task at the same time
+            Thread[] adders = { new Thread(() => pane.AddTask(second)), new Thread(() => pane.AddTask(third)) };
+            foreach (Thread adder in adders) adder.Start();
+            foreach (Thread adder in adders)
+                while (!adder.Join(10)) Application.DoEvents();
+            first.Gate = null;
+
+            SteppedTask running = second.status == TaskStatus.Running ? second : third, waiting = running == second ? third : second;
+            Assert.Same(TaskStatus.Pending, waiting.status);
+            running.Finish();
+            Assert.Same(TaskStatus.Running, waiting.status);
+            waiting.Finish();
+        }
+
         [Fact]
         public void DebugMessagesReachTheDebugPaneAndErrorsTheUIShell()
         {
