@@ -455,6 +455,7 @@ namespace IBM.Data.Tools.Debugger
 
                 if (ErrorHandler.Failed(hr) && hr != unchecked((int)0x80041FE3))
                 {
+                    m_hierarchy = null;
                     throw Marshal.GetExceptionForHR(hr);
                 }
 
