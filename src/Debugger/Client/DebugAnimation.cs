@@ -22,11 +22,11 @@ namespace IBM.Data.Tools.Debugger.Client
         /// </summary>
         public void start()
         {
+            m_statusbar = DebuggerPackage.s_Instance.TryGetService<IVsStatusbar>();
             if (m_debuggerEventsCookie == 0)
             {
                 AdviseDebuggerEvents();
             }
-            m_statusbar = DebuggerPackage.s_Instance.TryGetService<IVsStatusbar>();
         }
 
         public void stop()
