@@ -101,6 +101,7 @@ namespace IBM.Data.Tools.Debugger
                         cancelled = (m_status == TaskStatus.Cancelled);
                     }
                 }
+                if (!cancelled) config.connectionOpenEvent.Close();
 
                 if (newConnection.State == System.Data.ConnectionState.Open)
                 {
@@ -115,6 +116,7 @@ namespace IBM.Data.Tools.Debugger
                     }
 
                     t.traceError(0, "Connection State: " + newConnection.State, 0);
+                    newConnection.Dispose();
 
                     if (config.e != null)
                     {
@@ -155,6 +157,10 @@ namespace IBM.Data.Tools.Debugger
                 //scenarios we need a lightweight mechanism to 
                 //set the connection property.
                 config.connection.Open();
+                lock (m_lock)
+                {
+                    if (m_status == TaskStatus.Cancelled) config.connection.Dispose();
+                }
 
                 t.traceMsg(0, "OpenConnection");
             }
