@@ -216,7 +216,7 @@ namespace IBM.Data.Tools.Debugger
 
 			if (!fSilent)
 			{
-				var prompt = string.Format((string) ResourceIDs.AddFlavorPrompt, project.Name);
+				var prompt = string.Format(flavored ? (string) ResourceIDs.AddFlavorPrompt : (string) ResourceIDs.RemoveFlavorPrompt, project.Name);
 				var title = flavored
 					? (string) ResourceIDs.AddFlavorTitle
 					: (string) ResourceIDs.RemoveFlavorTitle;

@@ -63,6 +63,7 @@ namespace IBM.Data.Tools.Debugger
         public static ResourceID AddFlavorPrompt;
         public static ResourceID AddFlavorTitle;
         public static ResourceID RemoveFlavorTitle;
+        public static ResourceID RemoveFlavorPrompt;
         public static ResourceID UnifiedDebuggerProjectPropertyPageTitle;
         public static ResourceID SessionManagerConnectionLabel;
         public static ResourceID SessionManagerPortLabel;
