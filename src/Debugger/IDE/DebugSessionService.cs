@@ -137,7 +137,8 @@ namespace IBM.Data.Tools.Debugger.IDE {
 
           try {
             rc = GetDebugInfoAndConnectionString( ref sTemp );
-          } catch {
+          } catch ( Exception ex ) {
+            rc = Marshal.GetHRForException( ex );
           }
           if ( rc != 0 ) {
             tracer.TraceError( 0, "RC = {0}", rc );
