@@ -43,31 +43,36 @@ namespace IBM.Data.Tools.Debugger.IDE
                 }
 
                 DebuggerStoredProceduresNotFoundForm dlg = new DebuggerStoredProceduresNotFoundForm(missingStoredProcedures);
-                DialogResult res = dlg.ShowDialog(DebuggerPackage.s_Instance.GetDialogOwnerHwnd());
+                try
+                {
+                    DialogResult res = dlg.ShowDialog(DebuggerPackage.s_Instance.GetDialogOwnerHwnd());
 
-                if (res == DialogResult.Cancel)
+                    if (res == DialogResult.Cancel)
+                    {
+                        return;
+                    }
+
+                    // 
+                    // The user chose in the Create Procedures dialog to create the routines,
+                    // generate a script, or cancel
+                    // 
+                    DebuggerStoredProceduresNotFoundForm.Selection selection = dlg.selection;
+                    switch (selection)
+                    {
+                        case DebuggerStoredProceduresNotFoundForm.Selection.CreateProcedures:
+                            CreateMissingProcedures(connection, missingStoredProcedures);
+                            break;
+                        case DebuggerStoredProceduresNotFoundForm.Selection.GenerateScript:
+                            GenerateScript(connection, missingStoredProcedures);
+                            break;
+                        case DebuggerStoredProceduresNotFoundForm.Selection.Cancel:
+                            break;
+                    }
+                }
+                finally
                 {
                     dlg.Dispose();
-                    return;
                 }
-
-                // 
-                // The user chose in the Create Procedures dialog to create the routines,
-                // generate a script, or cancel
-                // 
-                DebuggerStoredProceduresNotFoundForm.Selection selection = dlg.selection;
-                switch (selection)
-                {
-                    case DebuggerStoredProceduresNotFoundForm.Selection.CreateProcedures:
-                        CreateMissingProcedures(connection, missingStoredProcedures);
-                        break;
-                    case DebuggerStoredProceduresNotFoundForm.Selection.GenerateScript:
-                        GenerateScript(connection, missingStoredProcedures);
-                        break;
-                    case DebuggerStoredProceduresNotFoundForm.Selection.Cancel:
-                        break;
-                }
-                dlg.Dispose();
             }
             else
             {
@@ -100,7 +105,7 @@ namespace IBM.Data.Tools.Debugger.IDE
         private void InformUserProcedureCreationFailed(string errorMessage)
         {
             MessageBox.Show(DebuggerPackage.s_Instance.GetDialogOwnerHwnd(),
-                CNLS.loadString("st23335.data.access.tool.errMsq_debugSP1"),
+                CNLS.loadString("st23335.data.access.tool.errMsq_debugSP1") + Environment.NewLine + errorMessage,
                 CNLS.loadString("st23335.data.access.tool.msq_title"));
         }
 
@@ -159,25 +164,31 @@ namespace IBM.Data.Tools.Debugger.IDE
             preparedCommand.Parameters.Add(routineNameParm);
             preparedCommand.Parameters.Add(routineSchemaParm);
 
-            if ((connection.DbConnectionInst.State & System.Data.ConnectionState.Open) == 0)
+            try
             {
-                connection.DbConnectionInst.Open();
-            }
-
-            preparedCommand.Prepare();
-            missingStoredProcedures.Clear();
-            foreach (StoredProcedure storedProcedure in procedures)
-            {
-                routineNameParm.Value = storedProcedure.CatalogName;
-                routineSchemaParm.Value = storedProcedure.CatalogSchema;
-
-                object result = preparedCommand.ExecuteScalar();
-                if (result==null)
+                if ((connection.DbConnectionInst.State & System.Data.ConnectionState.Open) == 0)
                 {
-                    missingStoredProcedures.Add(storedProcedure);
+                    connection.DbConnectionInst.Open();
+                }
+
+                preparedCommand.Prepare();
+                missingStoredProcedures.Clear();
+                foreach (StoredProcedure storedProcedure in procedures)
+                {
+                    routineNameParm.Value = storedProcedure.CatalogName;
+                    routineSchemaParm.Value = storedProcedure.CatalogSchema;
+
+                    object result = preparedCommand.ExecuteScalar();
+                    if (result==null)
+                    {
+                        missingStoredProcedures.Add(storedProcedure);
+                    }
                 }
             }
-            preparedCommand.Dispose();
+            finally
+            {
+                preparedCommand.Dispose();
+            }
         }
  
         private void TellUserMinorLevelIsNotSupported()
