@@ -201,7 +201,7 @@ namespace Debugger.Tests
             string table = "PRESCRIPT_" + Guid.NewGuid().ToString("n").ToUpperInvariant();
             Automation<IDebugLaunch>(DB2Launch, launch => WithDialog(v => { v.Parameters.Rows[0]["VALUE"] = "C01"; v.Prescript.Text = "CREATE TABLE " + table + " (X INTEGER)"; },
                 () => launch.LaunchDebugger(connection, "EMPLOYEES_OF", Schema, SpecificName(connection, "EMPLOYEES_OF"))));
-            // The engine's launch stops at DB2DebugLaunch.cs:481 (the engine's assembly name is a hidden string).
+            // The engine's launch stops at DB2DebugLaunch.cs:487 (the engine's assembly name is a hidden string).
             Assert.Equal(0L, Convert.ToInt64(Connect().CreateCommand("SELECT count(*) FROM " + table).DbCommandInst.ExecuteScalar()));
             Connect().CreateCommand("DROP TABLE " + table).DbCommandInst.ExecuteNonQuery();
             Assert.Equal(DBGMODE.DBGMODE_Design, Host.Debugger.Mode);

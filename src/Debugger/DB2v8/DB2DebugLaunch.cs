@@ -139,7 +139,11 @@ namespace IBM.Data.Tools.Debugger.DB2v8
 				// If we have a prescript configured on our procedure options, execute 
 				// it prior to starting the debugger.
 				if (RunScript(connection, procedureOptions.prescript) == false)
+				{
+					startEvent.Close();
+					stopEvent.Close();
 					return;
+				}
 
 				StartDebugger(settings, handler);
 
@@ -151,6 +155,8 @@ namespace IBM.Data.Tools.Debugger.DB2v8
 			}
 			catch (System.Exception ex)
 			{
+			  if (startEvent != null) startEvent.Close();
+			  if (stopEvent != null) stopEvent.Close();
 			  LaunchDebuggerTrace.Error(0, ex.ToString(), 0);
 			  DebuggerPackage.s_Instance.ReportException(ex , IBM.Data.Tools.Debugger.ResourceIDs.StepIntoExceptionCaption );
 			}
@@ -588,6 +594,7 @@ namespace IBM.Data.Tools.Debugger.DB2v8
 				if (Microsoft.VisualStudio.ErrorHandler.Failed(ret))
 				{
 					StartDebuggerTrace.Error(0, ResourceStrings.DB2DebugLaunch_StartDebugger_str1, ret);
+					debugEventsHandler.UnadviseDebugEvents(debugger);
 					throw Marshal.GetExceptionForHR(ret);
 				}
 
@@ -701,6 +708,12 @@ namespace IBM.Data.Tools.Debugger.DB2v8
 
 				AdviseDebugEventsTrace.Exit(0, result);
 				return result;
+			}
+
+			internal void UnadviseDebugEvents(IVsDebugger debugger)
+			{
+				debugger.UnadviseDebuggerEvents(m_dwDebuggerEventsCookie);
+				m_dwDebuggerEventsCookie = 0;
 			}
 
 			private void ShowResultsInDataGrid()
@@ -1015,13 +1028,13 @@ namespace IBM.Data.Tools.Debugger.DB2v8
 
 					ExecuteCommandDebugTrace.Info(0, ResourceStrings.DB2DebugLaunch_RunnerThread_ExecuteCommand_String + schemaProcName);
 					DBQueryTask dbTask = taskFactory.CreateTask(schemaProcName, itask, 0, null, td, m_settings);
-					((ITask)dbTask).SetTaskName(schemaProcName);
 
 					if (null == dbTask)
 					{
 						ExecuteCommandDebugTrace.Info(0, ResourceStrings.DB2DebugLaunch_RunnerThread_ExecuteCommand_String);
 						throw new TaskCreationFailedException();
 					}
+					((ITask)dbTask).SetTaskName(schemaProcName);
 					#endregion "Create necessary task and task informer objects"
 
 					#region "Execute the stored procedure"
