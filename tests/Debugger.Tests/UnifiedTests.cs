@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using IBM.Data.DB2;
@@ -145,6 +146,34 @@ namespace Debugger.Tests
             Assert.False(SessionManagerOn(port));
         }
 
+        // No session manager answers within the ping's wait (the server is busy): the start goes on to start one,
+        // and stops at the host check (see the hidden string above).
+        [Fact]
+        public void APingLeftUnansweredGoesOnToStartTheSessionManager()
+        {
+            int port;
+            IDaemonManager manager = DaemonManager(out port);
+            ManualResetEvent locked = new ManualResetEvent(false), done = new ManualResetEvent(false);
+            Thread server = new Thread(() =>
+            {
+                using (DB2Connection engine = new DB2Connection(EngineConnectionString))
+                {
+                    engine.Open();
+                    DbTransaction busy = engine.BeginTransaction();
+                    new DB2Command("LOCK TABLE dbgengine.session_managers") { Connection = engine, Transaction = busy }.ExecuteNonQuery();
+                    locked.Set();
+                    done.WaitOne(10000);
+                    busy.Rollback();
+                }
+            });
+            server.Start();
+            locked.WaitOne();
+            Exception e = Assert.ThrowsAny<Exception>(() => manager.start());
+            done.Set();
+            server.Join();
+            Assert.StartsWith("E_CANNOT_START_SESSION_MANAGER_REMOTELY", e.Message);
+        }
+
         // The start's own cancel (read by its runner thread) is not reached: see the hidden string above.
         [Fact]
         public void CancellingTheLookUpFromTheTaskWindowStopsIt()
@@ -189,6 +218,27 @@ namespace Debugger.Tests
             server.Join();
             SitedPackage.Pump();
             Engine("DELETE FROM dbgengine.session_managers WHERE port = ?", port);
+        }
+
+        // The local daemon manager starts java from the client's install folder and tells the command line first
+        // (Mono finds no program by a quoted name, so the start goes no further here): the jar and the port are two arguments.
+        [Fact]
+        public void ALocalDaemonGetsTheJarAndThePortAsArguments()
+        {
+            string db2 = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("n") + " sqllib");
+            string java = Path.Combine(db2, "java", "jdk64", "jre", "bin", "java.exe"), jar = Path.Combine(db2, "bin", "db2dbgm.jar");
+            Directory.CreateDirectory(Path.GetDirectoryName(java));
+            Directory.CreateDirectory(Path.GetDirectoryName(jar));
+            File.WriteAllText(java, "");
+            File.WriteAllText(jar, "");
+            Environment.SetEnvironmentVariable("DB2PATH", db2);
+            DebuggingSettings settings = new DebuggingSettings();
+            settings.setDebuggerDaemonPort(4553);
+            Controller output = new Controller();
+            DebugOutput.AddDebugOutput(output);
+            try { Assert.ThrowsAny<Exception>(() => new LocalDaemonManager(ref settings).start()); }
+            finally { DebugOutput.RemoveDebugOutput(output); }
+            Assert.Equal("output \"" + java + "\" -jar \"" + jar + "\" 4553", output.Calls[0]);
         }
 
         // A session manager another client started, and a client session on it as the launcher starts one.
@@ -237,6 +287,18 @@ namespace Debugger.Tests
             UnifiedDebugger.CheckReply(reply);
             Assert.Equal("<Report/>", xml);
             Assert.Equal(new byte[] { 7 }, bin);
+            // The router's command manager pulls two reports: more wait after the first, none after the second.
+            settings.setClientID(client);
+            settings.setDebuggerDaemonHost("127.0.0.1");
+            settings.setDebuggerDaemonPort((ushort)port);
+            settings.setTransactionName(Guid.NewGuid().ToString());
+            ObjectMap.RegisterObject(settings.getTransactionName(), debugger.ClientTransaction);
+            Engine("SELECT dbgengine.post_report(?, ?, ?, ?), dbgengine.post_report(?, ?, ?, ?)", port, client, new byte[0], new byte[0], port, client, new byte[0], new byte[0]);
+            CommandManager manager = new CommandManager(settings);
+            Assert.NotNull(manager.getReport());
+            Assert.True(manager.hasMoreReports);
+            Assert.NotNull(manager.getReport());
+            Assert.False(manager.hasMoreReports);
 
             debugger.EndClientSession(client, "127.0.0.1", port);
             Assert.Equal(0, Count("clients", port));
@@ -292,8 +354,12 @@ namespace Debugger.Tests
             ObjectMap.RegisterObject(settings.getTransactionName(), debugger.ClientTransaction);
             settings.setStopEventName(Guid.NewGuid().ToString("n"));
             stop = new EventWaitHandle(false, EventResetMode.ManualReset, settings.getStopEventName());
+            settings.setStartEventName(Guid.NewGuid().ToString("n"));
+            EventWaitHandle started = new EventWaitHandle(false, EventResetMode.ManualReset, settings.getStartEventName());
             Controller controller = new Controller();
             Assert.NotNull(new RouterFactory().CreateCommandComposer(settings, controller));
+            // The router tells the launcher its session has started while it runs.
+            Assert.True(started.WaitOne(10000));
             WaitFor(() => controller.Has("atSessionStart"));
             return controller;
         }

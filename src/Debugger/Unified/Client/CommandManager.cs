@@ -226,9 +226,9 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 				{
 					if (String.Compare (
 						bool.TrueString, xmlNoReports.InnerText, true) == 0)
-						mHasMoreReports = true;
-					else				
 						mHasMoreReports = false;
+					else				
+						mHasMoreReports = true;
 				}
 			}
 

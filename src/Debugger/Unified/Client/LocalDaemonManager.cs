@@ -72,7 +72,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 
                 System.Diagnostics.ProcessStartInfo psi = SetupProcessInfo();
 
-                psi.Arguments += String.Format(":{0}", mDaemonPort);
+                psi.Arguments += String.Format(" {0}", mDaemonPort);
 
                 String command = psi.FileName + " " + psi.Arguments;
                 DebugOutput.OutputDebugString(command);
@@ -289,7 +289,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 
             // Start the debug session manager
             ProcessStartInfo psi = new ProcessStartInfo();
-            psi.Arguments = String.Format(@"{0}",
+            psi.Arguments = String.Format(@"-jar ""{0}""",
                     db2dbgm);
             psi.CreateNoWindow = true;
             psi.ErrorDialog = false;

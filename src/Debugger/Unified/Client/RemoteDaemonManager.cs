@@ -825,6 +825,11 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
             dbg.Exit(0, 0);
             return;
          }
+         catch (CommandExecutionException)
+         {
+            // The session manager did not answer in time: the callers go on without it
+            throw;
+         }
          catch (Exception exc)
          {
             String msg = exc.Message;

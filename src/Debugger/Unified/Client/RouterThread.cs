@@ -366,6 +366,10 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 			try
 			{
 				initSession();
+
+				// tell the controller that the session has started
+				if ( mStartEvent != null )
+					mStartEvent.Set();
 			
 				isStopRequested = false;
 			
