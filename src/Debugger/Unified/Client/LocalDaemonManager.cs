@@ -66,6 +66,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
         /// </summary>
         public void start()
         {
+            Process process = null;
             try
             {
                 string startedLine = null, errorText = null;
@@ -77,7 +78,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
                 String command = psi.FileName + " " + psi.Arguments;
                 DebugOutput.OutputDebugString(command);
 
-                Process process = new Process();
+                process = new Process();
 
                 process.StartInfo = psi;
                 process.EnableRaisingEvents = true;
@@ -213,6 +214,19 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             }
             catch (Exception e)
             {
+                // End the daemon that did not start
+                if (process != null && process != mDaemonProcess)
+                {
+                    try
+                    {
+                        process.Kill();
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        // Not started or already exited
+                    }
+                    process.Close();
+                }
                 DebugOutput.OutputDebugString(
                     ResourceIDs.FailedToStartDaemon);
                 DebugOutput.OutputDebugString(
@@ -244,7 +258,8 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
                     }
                     catch (InvalidOperationException)
                     {
-                        // Don't Care....
+                        // Don't Care.... the daemon has already exited
+                        mDaemonProcess.Close();
                     }
 
                     mDaemonProcess = null;
