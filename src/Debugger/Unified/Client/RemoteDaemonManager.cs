@@ -498,6 +498,11 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
                         }
                      }
                   }
+                  else
+                  {
+                     // The start's transaction is gone (stop rolled it back): the session manager is not started
+                     break;
+                  }
                }
 
                // Set the event so the client will know

@@ -546,8 +546,10 @@ t.logDetail(0, IBM.Data.Tools.Debugger.ExceptionFormatter.Message("", 17) + name
 						maxLength, parentIndex, value);
 				}
 			}
-			catch
-			{}
+			catch(Exception e)
+			{
+				t.logMessage(0, e.ToString(), Marshal.GetHRForException(e));
+			}
 		  }
 		  finally
 		  {
