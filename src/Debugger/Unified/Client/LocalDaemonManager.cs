@@ -66,18 +66,19 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
         /// </summary>
         public void start()
         {
+            Process process = null;
             try
             {
                 string startedLine = null, errorText = null;
 
                 System.Diagnostics.ProcessStartInfo psi = SetupProcessInfo();
 
-                psi.Arguments += String.Format(":{0}", mDaemonPort);
+                psi.Arguments += String.Format(" {0}", mDaemonPort);
 
                 String command = psi.FileName + " " + psi.Arguments;
                 DebugOutput.OutputDebugString(command);
 
-                Process process = new Process();
+                process = new Process();
 
                 process.StartInfo = psi;
                 process.EnableRaisingEvents = true;
@@ -213,6 +214,19 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             }
             catch (Exception e)
             {
+                // End the daemon that did not start
+                if (process != null && process != mDaemonProcess)
+                {
+                    try
+                    {
+                        process.Kill();
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        // Not started or already exited
+                    }
+                    process.Close();
+                }
                 DebugOutput.OutputDebugString(
                     ResourceIDs.FailedToStartDaemon);
                 DebugOutput.OutputDebugString(
@@ -244,7 +258,8 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
                     }
                     catch (InvalidOperationException)
                     {
-                        // Don't Care....
+                        // Don't Care.... the daemon has already exited
+                        mDaemonProcess.Close();
                     }
 
                     mDaemonProcess = null;
@@ -289,7 +304,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 
             // Start the debug session manager
             ProcessStartInfo psi = new ProcessStartInfo();
-            psi.Arguments = String.Format(@"{0}",
+            psi.Arguments = String.Format(@"-jar ""{0}""",
                     db2dbgm);
             psi.CreateNoWindow = true;
             psi.ErrorDialog = false;

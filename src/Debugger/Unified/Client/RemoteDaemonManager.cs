@@ -498,6 +498,11 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
                         }
                      }
                   }
+                  else
+                  {
+                     // The start's transaction is gone (stop rolled it back): the session manager is not started
+                     break;
+                  }
                }
 
                // Set the event so the client will know
@@ -824,6 +829,11 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
             // Exit trace and return
             dbg.Exit(0, 0);
             return;
+         }
+         catch (CommandExecutionException)
+         {
+            // The session manager did not answer in time: the callers go on without it
+            throw;
          }
          catch (Exception exc)
          {
