@@ -511,35 +511,40 @@ namespace IBM.Data.Tools.db2psmd
 				cm.Connection = mConnection;
 				cm.Transaction = xaction;
 
-				KillSessionTrace._text ( 0, "executing" );
-				cm.ExecuteNonQuery();
-				KillSessionTrace._text ( 0, "executed" );
-
-				rc = (Int32)cm.Parameters[CPs.RETURN].Value;
-				
-				result1 = (ResultCodes)Enum.Parse(typeof(ResultCodes), rc.ToString());
-
-				result2 = result1;
-				switch (result2) 
+				try
 				{
-					case ResultCodes.OK:
-						KillSessionTrace._text ( FileMarks.KillSessionText0, "" );
-						break;
+					KillSessionTrace._text ( 0, "executing" );
+					cm.ExecuteNonQuery();
+					KillSessionTrace._text ( 0, "executed" );
 
-					case ResultCodes.DUPLICATE:
-					case ResultCodes.NOMEMORY:
-					case ResultCodes.NOTFOUND:
-					case ResultCodes.INVALID:
-					case ResultCodes.FAILED:
-					case ResultCodes.TIMEOUT:
-						KillSessionTrace._error ( FileMarks.KillSessionError0, fileName, (int)result1 );
-						throw new ProtocolException();
+					rc = (Int32)cm.Parameters[CPs.RETURN].Value;
+				
+					result1 = (ResultCodes)Enum.Parse(typeof(ResultCodes), rc.ToString());
 
-					default:
-						break;
+					result2 = result1;
+					switch (result2) 
+					{
+						case ResultCodes.OK:
+							KillSessionTrace._text ( FileMarks.KillSessionText0, "" );
+							break;
+
+						case ResultCodes.DUPLICATE:
+						case ResultCodes.NOMEMORY:
+						case ResultCodes.NOTFOUND:
+						case ResultCodes.INVALID:
+						case ResultCodes.FAILED:
+						case ResultCodes.TIMEOUT:
+							KillSessionTrace._error ( FileMarks.KillSessionError0, fileName, (int)result1 );
+							throw new ProtocolException();
+
+						default:
+							break;
+					}
 				}
-
-				close();
+				finally
+				{
+					close();
+				}
 			}
 		}
 

@@ -131,6 +131,23 @@ namespace Debugger.Tests
             WaitFor(() => !SessionOnServer(key));
             WaitFor(() => controller.Has("atSessionEnd()"));
         }
+
+        [Fact]
+        public void CommandManagerClosesItsConnectionWhenTheServerRefusesTheKill()
+        {
+            DebuggingSettings settings = new DebuggingSettings();
+            settings.setConnectionXml(new VSProviderFactory().CreateConnection(ConnectionString, "IBM.Data.DB2").GetXml());
+            int session = new Random().Next(1, int.MaxValue);
+            settings.setSessionID(session);
+            CommandManager manager = new CommandManager(settings);
+            manager.initSession();
+            Scalar("SELECT dbgengine.routine_kill_session(?)", (double)session);
+            Assert.Throws<ProtocolException>(() => manager.killSession());
+            // The procedure's engine link lives as long as the connection that called it.
+            WaitFor(() => Convert.ToInt64(Scalar("SELECT count(*) FROM pg_stat_activity WHERE query = " +
+                "format('SELECT dbgengine.routine_kill_session(%L)', ?)", session.ToString())) == 0);
+        }
+
         class Output : IDebugOutput
         {
             public readonly List<string> Lines = new List<string>();
