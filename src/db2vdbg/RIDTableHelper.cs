@@ -176,6 +176,7 @@ namespace IBM.Data.Tools.db2vdbg
             const int currId = 18;
             GetFileNameAndLineRangeByRoutine0Trace.a(Util.FI(currId), traceDebugger, 2, Util.FI(currId), FileMarks.GetFileNameAndLineRangeByRoutine0Enter);
             UInt32 lResult = DebuggerUtil.S_OK;
+            DbConnection lOpenedConnection = null;
 
             FileName = "";
             StartLine = 0;
@@ -202,6 +203,10 @@ namespace IBM.Data.Tools.db2vdbg
                     connection.ConnectionString = ConnectionString;
                     connection.Open();
 
+                    if (m_cachedConnection != null)
+                    {
+                        m_cachedConnection.Close();
+                    }
                     m_cachedConnection = connection;
                     m_connectionString = ConnectionString;
                     m_providerName = ProviderName;
@@ -220,6 +225,7 @@ namespace IBM.Data.Tools.db2vdbg
                     {
 						GetFileNameAndLineRangeByRoutine0Trace.c(0, WaitForEventTask.sm_blnBrkCmdLineArgsFilled2);
 						DbConnection connection = provider.CreateDbConnection();
+                        lOpenedConnection = connection;
                         connection.ConnectionString = ConnectionString;
                         connection.Open();
 
@@ -277,6 +283,10 @@ namespace IBM.Data.Tools.db2vdbg
             }
             finally
             {
+                if (lOpenedConnection != null)
+                {
+                    lOpenedConnection.Close();
+                }
 				GetFileNameAndLineRangeByRoutine0Trace.a(0, unchecked((Int32)lResult));
             }
 

@@ -262,6 +262,10 @@ namespace Debugger.Tests
             Assert.Contains("DEPT_STATS", File.ReadAllText(file).ToUpperInvariant());
             Assert.Equal(1u, start);
             Assert.Equal((uint)File.ReadAllLines(file).Length + 1, end);
+            // A look-up over a connection string of its own closes the connection it opened (its user marks it on the server).
+            Assert.Equal(0u, helper.GetFileNameAndLineRangeByRoutine(EngineConnectionString, "IBM.Data.DB2", "DB2ADMIN", "DEPT_STATS", specific, out file, out start, out end));
+            Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT count(*) FROM pg_stat_activity WHERE usename = 'postgres' AND state = 'idle' " +
+                "AND query LIKE '%FROM SYSCAT.ROUTINEPARMS%'")));
 
             IRoutine routine;
             Assert.Equal(1u, helper.LookupRoutineByFileName(Path.Combine(Path.GetTempPath(), "no-such-routine.sql"), out routine));
