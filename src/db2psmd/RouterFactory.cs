@@ -86,7 +86,7 @@ namespace IBM.Data.Tools.db2psmd
             return router ;
         }
 
-        private static String m_templateFile ;
+        private String m_templateFile ;
         static RouterFactory()
         {
             CreateRouterTrace = new d();
