@@ -384,6 +384,8 @@ namespace IBM.Data.Tools.db2psmd
 
 				if (!process.WaitForExit(3000))
 				{
+					process.Kill();
+					process.Dispose();
 					StopTrace.functionText(
 						0,
 						outputLine,
@@ -391,6 +393,7 @@ namespace IBM.Data.Tools.db2psmd
 					
 					throw new DaemonStopException(String.Empty);
 				}
+				process.Dispose();
 
 				if (mDaemonProcess != null)
 				{
