@@ -476,7 +476,7 @@ namespace IBM.Data.Tools.db2psmd
     private void handleNull(XmlNode n, string rid) {
       XmlNodeList xmlNodeList;
 
-      HandleNullTrace.enter(Marks.placeHolder, traceDebugger, 4, Marks.placeHolder, 21);
+      HandleNullTrace.enter(Marks.placeHolder, traceDebugger, 4, Marks.placeHolder, 24);
       xmlNodeList = n.SelectNodes("./Variable");
 
       foreach (XmlNode var in xmlNodeList) {
@@ -486,7 +486,7 @@ namespace IBM.Data.Tools.db2psmd
           controller.updateVariableToNull(state, rid, _varRowId);
         }
       } //foreach
-      HandleNullTrace.exit(22, 0);
+      HandleNullTrace.exit(25, 0);
     } //handleNull
 
 
