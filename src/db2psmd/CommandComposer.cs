@@ -364,6 +364,7 @@ namespace IBM.Data.Tools.db2psmd {
                     commandXmlTemplate.XmlResolver = null;
                     commandXmlTemplate.PreserveWhitespace = true;
                     string cmd = sr.ReadToEnd();
+                    sr.Close();
                     ReadCommandXmlTemplate1Trace.a(
                         FileMarks.ReadCommandXmlTemplateXml, cmd);
                     commandXmlTemplate.LoadXml(cmd);
