@@ -131,6 +131,23 @@ namespace Debugger.Tests
             WaitFor(() => !SessionOnServer(key));
             WaitFor(() => controller.Has("atSessionEnd()"));
         }
+
+        [Fact]
+        public void CommandManagerClosesItsConnectionWhenTheServerRefusesTheKill()
+        {
+            DebuggingSettings settings = new DebuggingSettings();
+            settings.setConnectionXml(new VSProviderFactory().CreateConnection(ConnectionString, "IBM.Data.DB2").GetXml());
+            int session = new Random().Next(1, int.MaxValue);
+            settings.setSessionID(session);
+            CommandManager manager = new CommandManager(settings);
+            manager.initSession();
+            Scalar("SELECT dbgengine.routine_kill_session(?)", (double)session);
+            Assert.Throws<ProtocolException>(() => manager.killSession());
+            // The procedure's engine link lives as long as the connection that called it.
+            WaitFor(() => Convert.ToInt64(Scalar("SELECT count(*) FROM pg_stat_activity WHERE query = " +
+                "format('SELECT dbgengine.routine_kill_session(%L)', ?)", session.ToString())) == 0);
+        }
+
         class Output : IDebugOutput
         {
             public readonly List<string> Lines = new List<string>();
@@ -245,6 +262,10 @@ namespace Debugger.Tests
             Assert.Contains("DEPT_STATS", File.ReadAllText(file).ToUpperInvariant());
             Assert.Equal(1u, start);
             Assert.Equal((uint)File.ReadAllLines(file).Length + 1, end);
+            // A look-up over a connection string of its own closes the connection it opened (its user marks it on the server).
+            Assert.Equal(0u, helper.GetFileNameAndLineRangeByRoutine(EngineConnectionString, "IBM.Data.DB2", "DB2ADMIN", "DEPT_STATS", specific, out file, out start, out end));
+            Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT count(*) FROM pg_stat_activity WHERE usename = 'postgres' AND state = 'idle' " +
+                "AND query LIKE '%FROM SYSCAT.ROUTINEPARMS%'")));
 
             IRoutine routine;
             Assert.Equal(1u, helper.LookupRoutineByFileName(Path.Combine(Path.GetTempPath(), "no-such-routine.sql"), out routine));
