@@ -229,6 +229,37 @@ namespace Debugger.Tests
             Assert.Equal(DBGMODE.DBGMODE_Design, Host.Debugger.Mode);
         }
 
+        // The unified launcher's run once the engine is up (its launch stops at UnifiedDebugLaunch.cs:201, see above): the
+        // routine runs on the debug connection; when it ends, the user's choice (roll back) is applied and the connection returned.
+        [Fact]
+        public void UnifiedRunRollsBackWhenAskedAndReturnsTheDebugConnection()
+        {
+            SitedPackage.Load();
+            UnifiedDebugLaunch launch = new UnifiedDebugLaunch();
+            ConnectionPool pool = new ConnectionPool(ConnectionString, "IBM.Data.DB2");
+            DbConnection debugConnection = pool.NewConnection();
+            VSCommand call = pool.AttachConnection(debugConnection).CreateCommand("CALL " + Schema + ".RAISE_SALARY(?, ?, ?, ?)");
+            call.DbCommandInst.Parameters.AddRange(new[] { new DB2Parameter("EMPNO_IN", DB2Type.VarChar, 6, ParameterDirection.Input, false, 0, 0, "", DataRowVersion.Current, "000010"),
+                new DB2Parameter("PERCENT", DB2Type.Decimal, 0, ParameterDirection.InputOutput, false, 0, 0, "", DataRowVersion.Current, 50m),
+                new DB2Parameter("NEW_SALARY", DB2Type.Decimal, 0, ParameterDirection.Output, false, 0, 0, "", DataRowVersion.Current, null),
+                new DB2Parameter("RETURN_VALUE", DB2Type.Integer, 0, ParameterDirection.Output, false, 0, 0, "", DataRowVersion.Current, null) });
+            DebuggingSettings settings = new DebuggingSettings();
+            settings.setRoutineName("RAISE_SALARY");
+            settings.setRoutineSchema(Schema);
+            foreach (var field in new Dictionary<string, object> { { "m_connectionPool", pool }, { "m_spConnection", debugConnection }, { "m_settings", settings },
+                { "m_procedureOptions", new ProcedureOptions { command = call, commitAfterExecute = false } } })
+                typeof(UnifiedDebugLaunch).GetField(field.Key, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(launch, field.Value);
+            VSCommand salary = Connect().CreateCommand("SELECT SALARY FROM EMPLOYEE WHERE EMPNO = '000010'");
+            decimal before = Convert.ToDecimal(salary.DbCommandInst.ExecuteScalar());
+
+            launch.run();
+            for (int i = 0; i < 100 && debugConnection.State != ConnectionState.Closed; i++) System.Threading.Thread.Sleep(100);
+            Assert.Equal(0, Convert.ToInt32(call.DbCommandInst.Parameters[3].Value));
+            Assert.Equal(ConnectionState.Closed, debugConnection.State);
+            Assert.Equal(before, Convert.ToDecimal(salary.DbCommandInst.ExecuteScalar()));
+            pool.Dispose();
+        }
+
         [Fact]
         public void OnlyAnIPAddressPassesAsTheDaemonHost()
         {
