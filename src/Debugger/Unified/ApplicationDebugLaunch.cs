@@ -404,7 +404,7 @@ namespace IBM.Data.Tools.Debugger.Unified
                 int targSize = 124;//SIZEOF_VsDebugTargetInfo2;
 
                 vtarg2.cbSize = (uint)targSize;
-                vtarg2.dlo = (uint)DEBUG_LAUNCH_OPERATION.DLO_AlreadyRunning;
+                vtarg2.dlo = (uint)DEBUG_LAUNCH_OPERATION.DLO_CreateProcess;
                 vtarg2.LaunchFlags = flags;
                 vtarg2.bstrRemoteMachine = null;
                 vtarg2.bstrExe = strExecutablePath;
