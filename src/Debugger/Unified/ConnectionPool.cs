@@ -88,6 +88,7 @@ namespace IBM.Data.Tools.Debugger.Unified
 				Application.DoEvents();
 			}
 			while( true );
+			signal.Close();
 
 			if( newConnTask.status == TaskStatus.Completed)
 			{
@@ -159,6 +160,7 @@ namespace IBM.Data.Tools.Debugger.Unified
 			if (conn != null)
 			{
 				// Close DebugConnection
+				conn.StateChange -= new StateChangeEventHandler( connection_StateChange );
 				ReturnConnection(conn);
 			}
 			logConnectionStateChangeLog.Exit(0, 0);
