@@ -230,6 +230,12 @@ namespace IBM.Data.Tools.Debugger.Unified
                 catch (Exception)
                 {
                     m_debugger.Release();
+                    if (m_dwDebuggerEventsCookie != 0)
+                    {
+                        DebuggerPackage.s_Instance.GetService<IVsDebugger>().UnadviseDebuggerEvents(m_dwDebuggerEventsCookie);
+                        m_dwDebuggerEventsCookie = 0;
+                    }
+                    DebugLaunchHelpers.stopDaemonManager(ref m_daemonManager);
                     throw;
                 }
             }
@@ -635,6 +641,12 @@ namespace IBM.Data.Tools.Debugger.Unified
                     {
                         m_debugger = null;
                     }
+                }
+
+                if (m_stopEvent != null)
+                {
+                    m_stopEvent.Close();
+                    m_stopEvent = null;
                 }
 
                 // Clean up the Daemon Manager and debug closure of the debug port sockets
