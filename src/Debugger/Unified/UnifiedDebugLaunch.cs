@@ -1002,6 +1002,12 @@ namespace IBM.Data.Tools.Debugger.Unified
 						    m_task = null;
 					    } //if (m_task != null)
 
+					    if (m_stopEvent != null)
+					    {
+						    m_stopEvent.Close();
+						    m_stopEvent = null;
+					    } //if (m_stopEvent != null)
+
 					    if (m_transactionName != null)
 					    {
 					    	ObjectMap.UnregisterObject (m_transactionName);
