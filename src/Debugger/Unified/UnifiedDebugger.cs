@@ -561,7 +561,7 @@ namespace IBM.Data.Tools.Debugger.Unified
       catch (Exception e)
       {
         VsaiDB2Trace.FncData(21, 2, e.Message);
-        binData = (byte[])recvClientReportsCommand.DbCommandInst.Parameters[VSParameterConst.BIN_DATA].Value;
+        throw;
       }
     }
 
@@ -605,6 +605,7 @@ namespace IBM.Data.Tools.Debugger.Unified
       catch (Exception e)
       {
         VsaiDB2Trace.FncData(22, 2, e.Message);
+        throw;
       }
     }
 
@@ -656,6 +657,7 @@ namespace IBM.Data.Tools.Debugger.Unified
       catch (Exception e)
       {
         VsaiDB2Trace.FncData(23, 2, e.Message);
+        throw;
       }
     }
 
