@@ -432,6 +432,12 @@ namespace IBM.Data.Tools.Debugger.Unified
 						    m_debugger.EndClientSession(clientId, daemonHost, daemonPort);
 						    m_debugger.Release();
 						    m_debugger.Release();
+						    if (m_dwDebuggerEventsCookie != 0)
+						    {
+							    vsDebugger.UnadviseDebuggerEvents(m_dwDebuggerEventsCookie);
+							    m_dwDebuggerEventsCookie = 0;
+						    } //if (m_dwDebuggerEventsCookie != 0)
+						    DebugLaunchHelpers.stopDaemonManager(ref m_daemonManager);
 						    throw;
 					    }
 
