@@ -432,6 +432,12 @@ namespace IBM.Data.Tools.Debugger.Unified
 						    m_debugger.EndClientSession(clientId, daemonHost, daemonPort);
 						    m_debugger.Release();
 						    m_debugger.Release();
+						    if (m_dwDebuggerEventsCookie != 0)
+						    {
+							    vsDebugger.UnadviseDebuggerEvents(m_dwDebuggerEventsCookie);
+							    m_dwDebuggerEventsCookie = 0;
+						    } //if (m_dwDebuggerEventsCookie != 0)
+						    DebugLaunchHelpers.stopDaemonManager(ref m_daemonManager);
 						    throw;
 					    }
 
@@ -1001,6 +1007,12 @@ namespace IBM.Data.Tools.Debugger.Unified
 						    }
 						    m_task = null;
 					    } //if (m_task != null)
+
+					    if (m_stopEvent != null)
+					    {
+						    m_stopEvent.Close();
+						    m_stopEvent = null;
+					    } //if (m_stopEvent != null)
 
 					    if (m_transactionName != null)
 					    {
