@@ -107,6 +107,10 @@ namespace Debugger.Tests
 
             DB2DebugCustomViewer txt = new DB2DebugCustomViewer();
             forms[2] = Open(txt, 2, txt.getTextVisualizer);
+            string progress = Find(forms[2], "lblProgress").Text;
+            Control.CheckForIllegalCrossThreadCalls = true;     // as under a debugger: the polling shows its progress on the window's own thread
+            try { WaitFor(() => Find(forms[2], "lblProgress").Text.StartsWith(progress + "..")); }
+            finally { Control.CheckForIllegalCrossThreadCalls = false; }
             new DebugThreadViewer(txt).ShowText(ValueFile(text));
             Assert.Equal("first line\nzweite Zeile äö", Find(forms[2], "txtValue").Text);
             closedProgress += Close(forms[2]);

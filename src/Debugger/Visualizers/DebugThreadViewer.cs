@@ -62,12 +62,15 @@ namespace IBM.Data.Tools.Debugger.Visualizers
 				oThread.Start();
 				do
 				{
-				    if (dB2DebugCustomViewer.getImageVisualizer().getTxtExpression().Text.Trim().Length == 0)
-						initTxtExpression();
-				    dB2DebugCustomViewer.getImageVisualizer().UpdateProgressBar();
+				    updateWindow(dB2DebugCustomViewer.getImageVisualizer(), delegate
+				    {
+				        if (dB2DebugCustomViewer.getImageVisualizer().getTxtExpression().Text.Trim().Length == 0)
+						    initTxtExpression();
+				        dB2DebugCustomViewer.getImageVisualizer().UpdateProgressBar();
+				    });
 				    Thread.Sleep(1000);
 				    if (File.Exists(sExpression))
-						ShowImage(sExpression);
+						updateWindow(dB2DebugCustomViewer.getImageVisualizer(), delegate { ShowImage(sExpression); });
 				}
 				while (!File.Exists(sExpression) && oThread.IsAlive);
 		    }
@@ -87,12 +90,15 @@ namespace IBM.Data.Tools.Debugger.Visualizers
 				oThread.Start();
 				do
 				{
-		    		if (dB2DebugCustomViewer.getBinaryVisualizer().getTxtExpression().Text.Trim().Length == 0)
-						initTxtExpression();
-		    		dB2DebugCustomViewer.getBinaryVisualizer().UpdateProgressBar();
+		    		updateWindow(dB2DebugCustomViewer.getBinaryVisualizer(), delegate
+		    		{
+		    		    if (dB2DebugCustomViewer.getBinaryVisualizer().getTxtExpression().Text.Trim().Length == 0)
+						    initTxtExpression();
+		    		    dB2DebugCustomViewer.getBinaryVisualizer().UpdateProgressBar();
+		    		});
 		    		Thread.Sleep(1000);
 		    		if (File.Exists(sExpression))
-						ShowBinary(sExpression);
+						updateWindow(dB2DebugCustomViewer.getBinaryVisualizer(), delegate { ShowBinary(sExpression); });
 				}
 				while (!File.Exists(sExpression) && oThread.IsAlive);
 		    }
@@ -111,12 +117,15 @@ namespace IBM.Data.Tools.Debugger.Visualizers
 				oThread.Start();
 				do
 				{
-				    if (dB2DebugCustomViewer.getTextVisualizer().getTxtExpression().Text.Trim().Length == 0)
-						initTxtExpression();
-				    dB2DebugCustomViewer.getTextVisualizer().UpdateProgressBar();
+				    updateWindow(dB2DebugCustomViewer.getTextVisualizer(), delegate
+				    {
+				        if (dB2DebugCustomViewer.getTextVisualizer().getTxtExpression().Text.Trim().Length == 0)
+						    initTxtExpression();
+				        dB2DebugCustomViewer.getTextVisualizer().UpdateProgressBar();
+				    });
 				    Thread.Sleep(1000);
 				    if (File.Exists(sExpression))
-						ShowText(sExpression);
+						updateWindow(dB2DebugCustomViewer.getTextVisualizer(), delegate { ShowText(sExpression); });
 				}
 				while (!File.Exists(sExpression) && oThread.IsAlive);
 		    }
@@ -135,12 +144,15 @@ namespace IBM.Data.Tools.Debugger.Visualizers
 				oThread.Start();
 				do
 				{
-				    if (dB2DebugCustomViewer.getXmlVisualizer().getTxtExpression().Text.Trim().Length == 0)
-						initTxtExpression();
-				    dB2DebugCustomViewer.getXmlVisualizer().UpdateProgressBar();
+				    updateWindow(dB2DebugCustomViewer.getXmlVisualizer(), delegate
+				    {
+				        if (dB2DebugCustomViewer.getXmlVisualizer().getTxtExpression().Text.Trim().Length == 0)
+						    initTxtExpression();
+				        dB2DebugCustomViewer.getXmlVisualizer().UpdateProgressBar();
+				    });
 				    Thread.Sleep(1000);
 				    if (File.Exists(sExpression))
-						ShowXml(sExpression);
+						updateWindow(dB2DebugCustomViewer.getXmlVisualizer(), delegate { ShowXml(sExpression); });
 				}
 				while (!File.Exists(sExpression) && oThread.IsAlive);
 		    }
@@ -161,12 +173,15 @@ namespace IBM.Data.Tools.Debugger.Visualizers
 				oThread.Start();
 				do
 				{
-				    if (dB2DebugCustomViewer.getVideoVisualizer().getTxtExpression().Text.Trim().Length == 0)
-						initTxtExpression();
-				    dB2DebugCustomViewer.getVideoVisualizer().UpdateProgressBar();
+				    updateWindow(dB2DebugCustomViewer.getVideoVisualizer(), delegate
+				    {
+				        if (dB2DebugCustomViewer.getVideoVisualizer().getTxtExpression().Text.Trim().Length == 0)
+						    initTxtExpression();
+				        dB2DebugCustomViewer.getVideoVisualizer().UpdateProgressBar();
+				    });
 				    Thread.Sleep(1000);
 				    if (File.Exists(sExpression))
-						ShowMovie(sExpression);
+						updateWindow(dB2DebugCustomViewer.getVideoVisualizer(), delegate { ShowMovie(sExpression); });
 				}
 				while (!File.Exists(sExpression) && oThread.IsAlive);
 		    }
@@ -423,6 +438,13 @@ namespace IBM.Data.Tools.Debugger.Visualizers
 		    catch
 		    {
 		    }
+		}
+
+		// the polling thread touches a window's controls on the window's own thread, and only while the window is there
+		private void updateWindow(Form window, MethodInvoker update)
+		{
+		    if (window.IsHandleCreated)
+				window.BeginInvoke(update);
 		}
 
 		private void TerminateThread()
