@@ -210,19 +210,19 @@ namespace IBM.Data.Tools.Debugger.Visualizers
 					sLine = srParamName.ReadLine();
 					if (sLine != null)
 					{
-					   	if (dB2DebugCustomViewer.getImageVisualizer()!=null)
+					   	if (dB2DebugCustomViewer.getImageVisualizer()!=null && dB2DebugCustomViewer.getImageVisualizer().Visible)
 					   	{
 							dB2DebugCustomViewer.getImageVisualizer().getTxtExpression().Text = sLine.Substring(2);
 					   	}
-					   	else if (dB2DebugCustomViewer.getBinaryVisualizer() != null)
+					   	else if (dB2DebugCustomViewer.getBinaryVisualizer() != null && dB2DebugCustomViewer.getBinaryVisualizer().Visible)
 					   	{
 							dB2DebugCustomViewer.getBinaryVisualizer().getTxtExpression().Text = sLine.Substring(2);
 					   	}
-					   	else if (dB2DebugCustomViewer.getTextVisualizer() != null)
+					   	else if (dB2DebugCustomViewer.getTextVisualizer() != null && dB2DebugCustomViewer.getTextVisualizer().Visible)
 					   	{
 							dB2DebugCustomViewer.getTextVisualizer().getTxtExpression().Text = sLine.Substring(2);
 					   	}
-					   	else if (dB2DebugCustomViewer.getXmlVisualizer() != null)
+					   	else if (dB2DebugCustomViewer.getXmlVisualizer() != null && dB2DebugCustomViewer.getXmlVisualizer().Visible)
 					   	{
 							dB2DebugCustomViewer.getXmlVisualizer().getTxtExpression().Text = sLine.Substring(2);
 					   	}
