@@ -296,7 +296,7 @@ namespace IBM.Data.Tools.Debugger.Visualizers
 		{
 		    try
 		    {
-				System.Drawing.Image oImageToDisplay = System.Drawing.Image.FromFile(sImage);
+				System.Drawing.Image oImageToDisplay = System.Drawing.Image.FromStream(new MemoryStream(File.ReadAllBytes(sImage)));
 				if (oImageToDisplay != null)
 				{
 				    dB2DebugCustomViewer.getImageVisualizer().setImage(oImageToDisplay);

@@ -78,7 +78,7 @@ namespace IBM.Data.Tools.Debugger.Visualizers
             Close();
         }
 
-        //the shown image keeps its file open until it is disposed
+        //the shown image is released with the window
         protected override void OnClosed(EventArgs e)
         {
             if (pictureBox.Image != null)
