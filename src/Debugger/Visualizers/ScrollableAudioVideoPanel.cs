@@ -242,7 +242,7 @@ namespace IBM.Data.Tools.Debugger.Visualizers
             s.Append(  "</head> " );
             s.Append(   "<body> " );
             s.Append(  "    <video poster=\"imager." + ext + ".png\" controls=\"1\"> " );
-            s.Append(  "         <source src=\"imager." + ext + "\" />" );
+            s.Append(  "         <source src=\"imager." + ext + "." + ext + "\" />" );
             s.Append(  "    </video> " );
             s.Append(  "</body> " );
             s.Append( "</html> ");
