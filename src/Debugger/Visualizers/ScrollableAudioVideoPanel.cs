@@ -46,6 +46,7 @@ namespace IBM.Data.Tools.Debugger.Visualizers
         public ScrollableAudioVideoPanel(int fh): this()
         {
             FixedHeight = fh;
+            this.Height = fh;
         }
 
         public Label getLabelTop()
