@@ -146,14 +146,10 @@ namespace Debugger.Tests
             Assert.False(SessionManagerOn(port));
         }
 
-        // No session manager answers within the ping's wait (the server is busy): the start goes on to start one,
-        // and stops at the host check (see the hidden string above).
-        [Fact]
-        public void APingLeftUnansweredGoesOnToStartTheSessionManager()
+        // The server is busy: another connection holds the session managers' table locked until done is set.
+        static Thread BusyServer(ManualResetEvent done, Action released)
         {
-            int port;
-            IDaemonManager manager = DaemonManager(out port);
-            ManualResetEvent locked = new ManualResetEvent(false), done = new ManualResetEvent(false);
+            ManualResetEvent locked = new ManualResetEvent(false);
             Thread server = new Thread(() =>
             {
                 using (DB2Connection engine = new DB2Connection(EngineConnectionString))
@@ -164,10 +160,23 @@ namespace Debugger.Tests
                     locked.Set();
                     done.WaitOne(10000);
                     busy.Rollback();
+                    released();
                 }
             });
             server.Start();
             locked.WaitOne();
+            return server;
+        }
+
+        // No session manager answers within the ping's wait (the server is busy): the start goes on to start one,
+        // and stops at the host check (see the hidden string above).
+        [Fact]
+        public void APingLeftUnansweredGoesOnToStartTheSessionManager()
+        {
+            int port;
+            IDaemonManager manager = DaemonManager(out port);
+            ManualResetEvent done = new ManualResetEvent(false);
+            Thread server = BusyServer(done, () => { });
             Exception e = Assert.ThrowsAny<Exception>(() => manager.start());
             done.Set();
             server.Join();
@@ -183,23 +192,9 @@ namespace Debugger.Tests
             Engine("SELECT sysproc.run_session_manager(?, 30)", port);
             Control window = (Control)((DebuggerTaskStatusWindowPane)SitedPackage.Load().GetService<ITaskManager>()).Window;
             // The server is busy for a while: the look-up waits on it.
-            ManualResetEvent locked = new ManualResetEvent(false), done = new ManualResetEvent(false);
+            ManualResetEvent done = new ManualResetEvent(false);
             bool released = false;
-            Thread server = new Thread(() =>
-            {
-                using (DB2Connection engine = new DB2Connection(EngineConnectionString))
-                {
-                    engine.Open();
-                    DbTransaction busy = engine.BeginTransaction();
-                    new DB2Command("LOCK TABLE dbgengine.session_managers") { Connection = engine, Transaction = busy }.ExecuteNonQuery();
-                    locked.Set();
-                    done.WaitOne(10000);
-                    busy.Rollback();
-                    released = true;
-                }
-            });
-            server.Start();
-            locked.WaitOne();
+            Thread server = BusyServer(done, () => released = true);
             // The user presses Cancel in the task window while the look-up waits.
             System.Windows.Forms.Timer user = new System.Windows.Forms.Timer { Interval = 100 };
             user.Tick += (s, e) =>
