@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
+using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Debugger.Interop;
 
 namespace IBM.Data.Tools.Debugger.Visualizers
@@ -52,7 +53,7 @@ namespace IBM.Data.Tools.Debugger.Visualizers
                 MessageBox.Show(ex.Message, WaitForEventTask.b("", 7), MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
 
-            return 0;
+            return VSConstants.S_OK;
         }
 
         /// <summary>
