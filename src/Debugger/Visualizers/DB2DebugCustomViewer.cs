@@ -182,8 +182,7 @@ namespace IBM.Data.Tools.Debugger.Visualizers
         private byte[] getByteArrayFromString(string src)
         {
             UnicodeEncoding enc = new UnicodeEncoding();
-            byte[] bytes = enc.GetBytes(src);
-            return bytes;
+            return enc.GetBytes(src);
         }
 
         public frmImageVisualizer getImageVisualizer()
