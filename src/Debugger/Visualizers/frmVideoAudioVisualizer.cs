@@ -624,9 +624,9 @@ namespace IBM.Data.Tools.Debugger.Visualizers
                 {
                     this.initWebBrowser(sSource);
                 }
-                catch (UriFormatException Uri)
+                catch (UriFormatException ex)
                 {
-                    MessageBox.Show(Uri.Message, "", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(ex.Message, "", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
 
