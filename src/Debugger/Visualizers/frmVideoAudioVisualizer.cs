@@ -155,14 +155,14 @@ namespace IBM.Data.Tools.Debugger.Visualizers
             base.OnClosed(e);
         }
 
-        private static string ByteArrayToString1(byte[] ba)
+        private static string ByteArrayToLowerHex(byte[] ba)
         {
             StringBuilder hex = new StringBuilder(ba.Length * 2);
             foreach (byte b in ba)
                 hex.AppendFormat("{0:x2}", b);
             return hex.ToString();
-        }//END ByteArrayToString1
-        public static string ByteArrayToString2(byte[] ba)
+        }//END ByteArrayToLowerHex
+        public static string ByteArrayToUpperHex(byte[] ba)
         {
             StringBuilder hex = new StringBuilder(ba.Length * 2);
             for (int i = 0; i < ba.Length; i++)
@@ -170,7 +170,7 @@ namespace IBM.Data.Tools.Debugger.Visualizers
                 hex.Append(ba[i].ToString("X2"));
             }
             return hex.ToString();
-        }//END ByteArrayToString2
+        }//END ByteArrayToUpperHex
 
         private void initFileFormat(RadioButton radioButton, string sFormat)
         {
