@@ -48,13 +48,13 @@ namespace IBM.Data.Tools.Debugger
 			command.Visible = false;
 			command.Enabled = false;
 
-			IVsHierarchy zeroHierarchy = null;
-		    var zeroPhierarchy = IntPtr.Zero;
-		    var zeroPsc = IntPtr.Zero;
+			IVsHierarchy hierarchy = null;
+		    var hierarchyPointer = IntPtr.Zero;
+		    var selectionContainerPointer = IntPtr.Zero;
 
-		    var vsShell = DebuggerPackage.s_Instance.GetService<IVsMonitorSelection>();
+		    var monitorSelection = DebuggerPackage.s_Instance.GetService<IVsMonitorSelection>();
 			
-			if (vsShell == null)
+			if (monitorSelection == null)
 				throw new InvalidOperationException();
 
 			try
@@ -62,45 +62,45 @@ namespace IBM.Data.Tools.Debugger
 				uint pitemid;
 				IVsMultiItemSelect miss;
 
-			    ErrorHandler.ThrowOnFailure(vsShell.GetCurrentSelection(out zeroPhierarchy, out pitemid, out miss,
-			        out zeroPsc));
+			    ErrorHandler.ThrowOnFailure(monitorSelection.GetCurrentSelection(out hierarchyPointer, out pitemid, out miss,
+			        out selectionContainerPointer));
 
-				if (pitemid == VSConstants.VSITEMID_NIL || zeroPhierarchy == IntPtr.Zero || pitemid == VSConstants.VSITEMID_SELECTION)
+				if (pitemid == VSConstants.VSITEMID_NIL || hierarchyPointer == IntPtr.Zero || pitemid == VSConstants.VSITEMID_SELECTION)
 					return;
 
-				zeroHierarchy = Marshal.GetObjectForIUnknown(zeroPhierarchy) as IVsHierarchy;
+				hierarchy = Marshal.GetObjectForIUnknown(hierarchyPointer) as IVsHierarchy;
 
-				if (IsFlavorable(zeroHierarchy) == false)
+				if (IsFlavorable(hierarchy) == false)
 					return;
 
 				command.Visible = true;
 				command.Enabled = true;
 				command.Text = (string) ResourceIDs.EnableDB2SQLDebuggingCommandCaption;
 
-				if (IsFlavored(zeroHierarchy) == true)
+				if (IsFlavored(hierarchy) == true)
 				{
 					command.Text = (string) ResourceIDs.RemoveDB2SQLDebuggingCommandCaption;
 				}
 			}
 			finally
 			{
-				if (zeroPhierarchy != IntPtr.Zero)
-					Marshal.Release(zeroPhierarchy);
+				if (hierarchyPointer != IntPtr.Zero)
+					Marshal.Release(hierarchyPointer);
 
-				if (zeroPsc != IntPtr.Zero)
-					Marshal.Release(zeroPsc);
+				if (selectionContainerPointer != IntPtr.Zero)
+					Marshal.Release(selectionContainerPointer);
 			}
 		}
 
 		private static void OnClick(object sender, EventArgs args)
 		{
-			IVsHierarchy zeroHierarchy = null;
-		    var zeroPhierarchy = IntPtr.Zero;
-		    var zeroPsc = IntPtr.Zero;
+			IVsHierarchy hierarchy = null;
+		    var hierarchyPointer = IntPtr.Zero;
+		    var selectionContainerPointer = IntPtr.Zero;
 
-		    var vsShell = DebuggerPackage.s_Instance.GetService<IVsMonitorSelection>();
+		    var monitorSelection = DebuggerPackage.s_Instance.GetService<IVsMonitorSelection>();
 
-			if (vsShell == null)
+			if (monitorSelection == null)
 				throw new InvalidOperationException();
 
 			try
@@ -108,22 +108,22 @@ namespace IBM.Data.Tools.Debugger
 				uint pitemid;
 				IVsMultiItemSelect miss;
 
-			    ErrorHandler.ThrowOnFailure(vsShell.GetCurrentSelection(out zeroPhierarchy, out pitemid, out miss,
-			        out zeroPsc));
+			    ErrorHandler.ThrowOnFailure(monitorSelection.GetCurrentSelection(out hierarchyPointer, out pitemid, out miss,
+			        out selectionContainerPointer));
 
-				if (pitemid == VSConstants.VSITEMID_NIL || zeroPhierarchy == IntPtr.Zero || pitemid == VSConstants.VSITEMID_SELECTION)
+				if (pitemid == VSConstants.VSITEMID_NIL || hierarchyPointer == IntPtr.Zero || pitemid == VSConstants.VSITEMID_SELECTION)
 					return;
 
-				zeroHierarchy = Marshal.GetObjectForIUnknown(zeroPhierarchy) as IVsHierarchy;
-			    AddOrRemoveFlavorForProject(zeroHierarchy);
+				hierarchy = Marshal.GetObjectForIUnknown(hierarchyPointer) as IVsHierarchy;
+			    AddOrRemoveFlavorForProject(hierarchy);
 			}
 			finally
 			{
-				if (zeroPhierarchy != IntPtr.Zero)
-					Marshal.Release(zeroPhierarchy);
+				if (hierarchyPointer != IntPtr.Zero)
+					Marshal.Release(hierarchyPointer);
 
-				if (zeroPsc != IntPtr.Zero)
-					Marshal.Release(zeroPsc);
+				if (selectionContainerPointer != IntPtr.Zero)
+					Marshal.Release(selectionContainerPointer);
 			}
 		}
 
