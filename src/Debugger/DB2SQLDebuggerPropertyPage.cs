@@ -237,9 +237,9 @@ namespace IBM.Data.Tools.Debugger
             IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b("", TraceCategory, 5, fileName);
             int retVal;
             if (IsDirty)
-                retVal = (int)VSConstants.S_OK;
+                retVal = VSConstants.S_OK;
             else
-                retVal = (int)VSConstants.S_FALSE;
+                retVal = VSConstants.S_FALSE;
             trace.a(0, retVal);
             return retVal;
         }

@@ -85,7 +85,7 @@ namespace IBM.Data.Tools.Debugger
         public int Close()
         {
             IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("", 14), TraceComponent, 2, fileName);
-            int hr = (int)VSConstants.S_OK;
+            int hr = VSConstants.S_OK;
 
             mapIVsCfgToFlavoredCfg.Remove(this.baseCfg);
 
@@ -286,7 +286,7 @@ namespace IBM.Data.Tools.Debugger
                     object obj = null;
 
                     // Get the project extensibility object.
-                    hier.GetProperty((uint)VSConstants.VSITEMID_ROOT, (int)__VSHPROPID.VSHPROPID_ExtObject, out obj);
+                    hier.GetProperty(VSConstants.VSITEMID_ROOT, (int)__VSHPROPID.VSHPROPID_ExtObject, out obj);
 
                     if (obj != null)
                     {
