@@ -133,7 +133,7 @@ namespace IBM.Data.Tools.Debugger
         {
             IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b("", TraceCategory, 2, fileName);
 
-            int retVal = 0;
+            int retVal = VSConstants.S_OK;
             launcherCfg.DB2SQLDebuggingEnabled = enableDB2SQLDebugging.Checked;
             launcherCfg.SessionManagerConnectionName = sessionManagerConnectionNameCombo.Text;
             launcherCfg.SessionManagerHost = txtHostName.Text;

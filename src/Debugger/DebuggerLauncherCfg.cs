@@ -163,7 +163,7 @@ namespace IBM.Data.Tools.Debugger
         {
             IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("", 16), TraceComponent, 1, fileName, 0);
 
-            int hr = 0;
+            int hr = VSConstants.S_OK;
             VSProc procProvider = null;
 
             if (FlavorEnabled())

@@ -13,7 +13,7 @@ namespace IBM.Data.Tools.Debugger
 {
 	internal class EnableDB2SQLDebuggingCommand : OleMenuCommand
 	{
-		private const uint SolutionSaveOptions = 32;
+		private const uint SolutionSaveOptions = (uint)__VSSLNSAVEOPTIONS.SLNSAVEOPT_ForceSave;
 
 		private static List<Guid> s_flavorableProjectTypes;
 		private static string s_subtypeEnabledProjectVariableName;
