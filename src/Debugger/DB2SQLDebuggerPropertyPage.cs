@@ -102,8 +102,7 @@ namespace IBM.Data.Tools.Debugger
                 IBM.Data.Tools.db2vcxml.al.o(out fontname);
                 float fontsize;
                 IBM.Data.Tools.db2vcxml.al.a(out fontsize);
-                Font f = new Font(fontname, fontsize, resetConnectionsLabel.Font.Style);
-                resetConnectionsLabel.Font = f;
+                resetConnectionsLabel.Font = new Font(fontname, fontsize, resetConnectionsLabel.Font.Style);
 
             }
             catch

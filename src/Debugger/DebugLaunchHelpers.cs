@@ -457,8 +457,7 @@ namespace IBM.Data.Tools.Debugger
 
                 System.DateTime now = System.DateTime.Now;
                 int sessionID = (int)(now.Ticks & 0x7FFFFFFF);
-                Guid g = Guid.NewGuid();
-                string pipeName = g.ToString("N");
+                string pipeName = Guid.NewGuid().ToString("N");
                 
                 debuggingSettings.setSessionID(sessionID);
                 debuggingSettings.setStopEventName(pipeName);

@@ -44,9 +44,7 @@ namespace IBM.Data.Tools.Debugger
 
         public override bool canCancel()
         {
-            bool result = (m_status == TaskStatus.Running);
-
-            return result;
+            return m_status == TaskStatus.Running;
         }
 
         public override bool cancel()

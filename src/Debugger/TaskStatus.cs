@@ -45,8 +45,7 @@ namespace IBM.Data.Tools.Debugger
 
         internal string FormatString(params object[] p)
          {
-            string result = LoadString();
-            return string.Format(result, p);
+            return string.Format(LoadString(), p);
          }
     }
 
