@@ -83,7 +83,7 @@ namespace IBM.Data.Tools.Debugger
                 config = new ConnectionConfig();
                 config.connection = newConnection;
                 config.connectionOpenEvent = new EventWaitHandle(false, EventResetMode.ManualReset);
-                config.e = null;
+                config.exception = null;
                 Thread thread = new Thread(new ParameterizedThreadStart(OpenConnection));
                 thread.IsBackground = true;
                 thread.Start(config);
@@ -116,9 +116,9 @@ namespace IBM.Data.Tools.Debugger
                     t.traceError(0, "Connection State: " + newConnection.State, 0);
                     newConnection.Dispose();
 
-                    if (config.e != null)
+                    if (config.exception != null)
                     {
-                        throw config.e;
+                        throw config.exception;
                     }
 
                     throw new NoConnectionAvailableException();
@@ -164,7 +164,7 @@ namespace IBM.Data.Tools.Debugger
             }
             catch (System.Exception e)
             {
-                if (config != null) config.e = e;
+                if (config != null) config.exception = e;
                 t.traceError(0, e.ToString(), System.Runtime.InteropServices.Marshal.GetHRForException(e));
             }
             finally
@@ -183,7 +183,7 @@ namespace IBM.Data.Tools.Debugger
         {
             public DbConnection connection;
             public EventWaitHandle connectionOpenEvent;
-            public Exception e;
+            public Exception exception;
         }
 
         public DbConnection Connection
