@@ -457,10 +457,10 @@ namespace IBM.Data.Tools.Debugger
 
                 System.DateTime now = System.DateTime.Now;
                 int sessionID = (int)(now.Ticks & 0x7FFFFFFF);
-                string pipeName = Guid.NewGuid().ToString("N");
+                string stopEventName = Guid.NewGuid().ToString("N");
                 
                 debuggingSettings.setSessionID(sessionID);
-                debuggingSettings.setStopEventName(pipeName);
+                debuggingSettings.setStopEventName(stopEventName);
                 
                 string outValue = null;
                 outValue = debuggingSettings.getProviderName();
