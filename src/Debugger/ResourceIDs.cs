@@ -91,7 +91,6 @@ namespace IBM.Data.Tools.Debugger
         public static ResourceID SessionManagerConnectionNotValidInProject;
         public static ResourceID SessionManagerNotSupported;
 
-        // Members the other files use, filled like the rest by the static constructor.
         public static ResourceID BeginGroupTraceGeneric;
         public static ResourceID Caret_Return;
         public static ResourceID Colon;
