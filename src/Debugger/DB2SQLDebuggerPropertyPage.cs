@@ -102,8 +102,7 @@ namespace IBM.Data.Tools.Debugger
                 IBM.Data.Tools.db2vcxml.al.o(out fontname);
                 float fontsize;
                 IBM.Data.Tools.db2vcxml.al.a(out fontsize);
-                Font f = new Font(fontname, fontsize, resetConnectionsLabel.Font.Style);
-                resetConnectionsLabel.Font = f;
+                resetConnectionsLabel.Font = new Font(fontname, fontsize, resetConnectionsLabel.Font.Style);
 
             }
             catch
@@ -133,7 +132,7 @@ namespace IBM.Data.Tools.Debugger
         {
             IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b("", TraceCategory, 2, fileName);
 
-            int retVal = 0;
+            int retVal = VSConstants.S_OK;
             launcherCfg.DB2SQLDebuggingEnabled = enableDB2SQLDebugging.Checked;
             launcherCfg.SessionManagerConnectionName = sessionManagerConnectionNameCombo.Text;
             launcherCfg.SessionManagerHost = txtHostName.Text;
@@ -237,9 +236,9 @@ namespace IBM.Data.Tools.Debugger
             IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b("", TraceCategory, 5, fileName);
             int retVal;
             if (IsDirty)
-                retVal = (int)VSConstants.S_OK;
+                retVal = VSConstants.S_OK;
             else
-                retVal = (int)VSConstants.S_FALSE;
+                retVal = VSConstants.S_FALSE;
             trace.a(0, retVal);
             return retVal;
         }
