@@ -239,7 +239,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 			// check the return code in the reply
 			if (retcode == db2Return)
 				payload = new Payload (binData, binBytes);
-			else if (retcode != -121)
+			else if (retcode != (int)ErrorCode.CON_TIMEOUT)
 			{
 				GetReportTrace.SRC_MsgL_InNS(
 					DBGR_ASSERT.L_ID__CommandManagerUD_cs__CommandManager__DebuggingSettings__getReport___, xmlString);
