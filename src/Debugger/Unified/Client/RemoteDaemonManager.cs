@@ -362,9 +362,9 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
 
          StartSessionManagerThread(config);
 
-         int handle = 258;
+         int handle = WaitHandle.WaitTimeout;
 
-         while (handle==258)  //258 == WAIT_TIMEOUT
+         while (handle==WaitHandle.WaitTimeout)
          {
             Application.DoEvents();
             handle = WaitHandle.WaitAny(new WaitHandle[] { sessionManagerStartedEvent, sessionManagerFailedEvent }, 100,false);
