@@ -904,7 +904,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
          // Check that the session manager is supported
          CheckSessionManagerSupport();
 
-         PingSessionManager( m_transaction, host, (int) port, 0, out reply );
+         PingSessionManager( m_transaction, host, port, 0, out reply );
       }
 
       public override bool canCancel() {
