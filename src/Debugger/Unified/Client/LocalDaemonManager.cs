@@ -308,7 +308,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
                     db2dbgm);
             psi.CreateNoWindow = true;
             psi.ErrorDialog = false;
-            psi.ErrorDialogParentHandle = (IntPtr)0;
+            psi.ErrorDialogParentHandle = IntPtr.Zero;
             psi.FileName = @"""" + java_exe + @"""";
             psi.RedirectStandardError = true;
             psi.RedirectStandardInput = true;
