@@ -754,12 +754,12 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 #endif
         }
 
-      XmlElement createElement(XmlElement parentElement, String p)
+      XmlElement createElement(XmlElement parentElement, String name)
       {
 #if TRACE_ENABLED
             IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E6A0201676D737AFD71DE4ADC27810E", 12), traceDebugger, 5, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 12));
 #endif
-         XmlElement newElement = parentElement.OwnerDocument.CreateElement(p);
+         XmlElement newElement = parentElement.OwnerDocument.CreateElement(name);
          parentElement.AppendChild(newElement);
 
 #if TRACE_ENABLED
@@ -887,16 +887,16 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             return requestElement;
         }
 
-        XmlAttribute getOrCreateAttribute(XmlElement parentElement, String p, string value)
+        XmlAttribute getOrCreateAttribute(XmlElement parentElement, String name, string value)
         {
 #if TRACE_ENABLED
             IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E756E382148F65B393B90C59785AFE72FEFC0243D008213", 3), traceDebugger, 5, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 3));
 #endif
             XmlAttribute attribute = null;
-            attribute = parentElement.GetAttributeNode(p);
+            attribute = parentElement.GetAttributeNode(name);
             if (attribute == null)
             {
-                attribute = parentElement.OwnerDocument.CreateAttribute(p);
+                attribute = parentElement.OwnerDocument.CreateAttribute(name);
                 parentElement.SetAttributeNode(attribute);
                 attribute.Value = value;
             }
@@ -912,16 +912,16 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
         }
 
 
-        private XmlElement getOrCreateElement(XmlElement parentElement, String p)
+        private XmlElement getOrCreateElement(XmlElement parentElement, String name)
         {
 #if TRACE_ENABLED
             IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E440E260128F83298DCF188A296368A", 14), traceDebugger, 5, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 14));
 #endif
             XmlNode node=null;
-            node = parentElement.SelectSingleNode(p);
+            node = parentElement.SelectSingleNode(name);
             if (node == null)
             {
-                node = parentElement.OwnerDocument.CreateElement(p);
+                node = parentElement.OwnerDocument.CreateElement(name);
                 parentElement.AppendChild(node);
             }
 
