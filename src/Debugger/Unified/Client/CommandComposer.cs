@@ -457,9 +457,9 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 #endif
             XmlElement connectionElement = getConnectionRequestElement(clientID, connectionID);
 
-            XmlElement timeoutElement = createElement(connectionElement, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E72335B8559B449F550E35D053564E7", 16));
-            createAttribute(timeoutElement, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E692D7BC49171194E4A9E5B5430E64C", 16), rid);
-            createAttribute(timeoutElement, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E6428", 16), line.ToString());
+            XmlElement runToLineElement = createElement(connectionElement, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E72335B8559B449F550E35D053564E7", 16));
+            createAttribute(runToLineElement, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E692D7BC49171194E4A9E5B5430E64C", 16), rid);
+            createAttribute(runToLineElement, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E6428", 16), line.ToString());
 
             // Record the connectionID in our queue so that the sessions stay synchronized
             setConnectionID(connectionID);
