@@ -139,7 +139,7 @@ DB2Trace t = new DB2Trace(IBM.Data.Tools.Debugger.ExceptionFormatter.Message("",
 		    {				
 					 //0 -indexBegin index of "type" attribute
 					 int indexBegin=xmlString.IndexOf(IBM.Data.Tools.Debugger.ExceptionFormatter.Message("", 3)); 
-					 int c = 1; 
+					 int charCount = 1; 
 					 /* m - count of char */
 					 int indexEnd =indexBegin+14;
 					 /*indexEnd is the starting index of the attribute value */ 
@@ -149,20 +149,20 @@ DB2Trace t = new DB2Trace(IBM.Data.Tools.Debugger.ExceptionFormatter.Message("",
 					 while(cBuff!='"')
 					 {
 						 //loop as long you get double quote.
-						 c++;
+						 charCount++;
 						 //keep on increment count of chars
 						 cBuff = xmlString[indexEnd++]; 
 						 //get the next character
 					 }
 					 //m_val	- value of the "type" attribbute
 					 int count=0; 
-					 String m_strBuff = xmlString.Substring(indexBegin+13,c);
+					 String m_strBuff = xmlString.Substring(indexBegin+13,charCount);
 					 count = System.Convert.ToInt32(m_strBuff); 
 					 if(count>1) 
 					 {
 						 //if the attribute value is greater than 1.
 						 //Remove the old atttibute	
-						 xmlString = xmlString.Remove(indexBegin+13, c); 
+						 xmlString = xmlString.Remove(indexBegin+13, charCount); 
 						 //insert new atttibute
 						 xmlString = xmlString.Insert(indexBegin+13, System.Convert.ToString(count+1)); 
 					 }
@@ -524,16 +524,16 @@ t.logDetail(0, IBM.Data.Tools.Debugger.ExceptionFormatter.Message("", 17) + name
 					(n, IBM.Data.Tools.Debugger.ExceptionFormatter.Message("", 17), -1);
 				byteCount = getIntNodeValue
 					(n, IBM.Data.Tools.Debugger.ExceptionFormatter.Message("", 17), 0);
-				int s = getIntNodeValue
+				int offset = getIntNodeValue
 					(n, IBM.Data.Tools.Debugger.ExceptionFormatter.Message("", 17), -1);
 				if (n.Attributes.Count == 5 && byteCount > 516)
 				{
 					byteCount = 516;
 				}
 				value = new byte[byteCount];
-				if (s >= 0 && byteCount > 0)
+				if (offset >= 0 && byteCount > 0)
 				{
-					Array.Copy(binData, s, value, 0, byteCount);
+					Array.Copy(binData, offset, value, 0, byteCount);
 				}
 			}
 
