@@ -362,9 +362,9 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
 
          StartSessionManagerThread(config);
 
-         int handle = 258;
+         int handle = WaitHandle.WaitTimeout;
 
-         while (handle==258)  //258 == WAIT_TIMEOUT
+         while (handle==WaitHandle.WaitTimeout)
          {
             Application.DoEvents();
             handle = WaitHandle.WaitAny(new WaitHandle[] { sessionManagerStartedEvent, sessionManagerFailedEvent }, 100,false);
@@ -904,7 +904,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
          // Check that the session manager is supported
          CheckSessionManagerSupport();
 
-         PingSessionManager( m_transaction, host, (int) port, 0, out reply );
+         PingSessionManager( m_transaction, host, port, 0, out reply );
       }
 
       public override bool canCancel() {
