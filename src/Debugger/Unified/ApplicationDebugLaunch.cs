@@ -87,14 +87,14 @@ namespace IBM.Data.Tools.Debugger.Unified
 
                 // Get connection
 
-                string str = DebugLaunchHelpers.ConnectionStringFromConnectionName(sessionManagerConnectionName);
-                m_connectionPool = new ConnectionPool(str, dataProvider);
+                string sessionManagerConnectionString = DebugLaunchHelpers.ConnectionStringFromConnectionName(sessionManagerConnectionName);
+                m_connectionPool = new ConnectionPool(sessionManagerConnectionString, dataProvider);
 
                 // Get the host
 
                 if (sessionManagerHost == null || sessionManagerHost.Trim().Length <= 0)
                 {
-                    sessionManagerHostname = UnifiedDebugLaunch.getDebugDaemonHost(str);
+                    sessionManagerHostname = UnifiedDebugLaunch.getDebugDaemonHost(sessionManagerConnectionString);
                 }
                 else
                 {
@@ -104,12 +104,12 @@ namespace IBM.Data.Tools.Debugger.Unified
 
                     try
                     {
-                        IPAddress[] ls = Dns.GetHostAddresses(sessionManagerHostname);
-                        for (int i = 0; i < ls.Length; i++)
+                        IPAddress[] addresses = Dns.GetHostAddresses(sessionManagerHostname);
+                        for (int i = 0; i < addresses.Length; i++)
                         {
-                            if (ls[i].AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
+                            if (addresses[i].AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
                             {
-                                sessionManagerHostname = ls[i].ToString();
+                                sessionManagerHostname = addresses[i].ToString();
                                 break;
                             }
                         }
@@ -162,7 +162,7 @@ namespace IBM.Data.Tools.Debugger.Unified
 
                 // Create the debugging settings
 
-                m_settings = DebugLaunchHelpers.CreateDebuggingSettings(vsProc.VsConnectionInst.GetXml(), ResourceStrings.ApplicationLaunchName, str, sessionManagerPort, ResourceStrings.ApplicationLaunchOptions);
+                m_settings = DebugLaunchHelpers.CreateDebuggingSettings(vsProc.VsConnectionInst.GetXml(), ResourceStrings.ApplicationLaunchName, sessionManagerConnectionString, sessionManagerPort, ResourceStrings.ApplicationLaunchOptions);
                 m_settings.setDebuggerDaemonHost(sessionManagerHostname);
                 m_settings.setDebuggerDaemonPort(debugDaemonPort);
                 traceLevel = m_settings.getTraceLevel();
