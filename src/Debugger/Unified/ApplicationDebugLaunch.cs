@@ -181,10 +181,9 @@ namespace IBM.Data.Tools.Debugger.Unified
 
                 // Add the settings object to the debug info
 
-                string str1 =
+                m_settings.setDebugInfoString(
                     String.Format(ResourceStrings.UnifiedModeInformation,
-                    sessionManagerHostname, debugDaemonPort, traceLevel);
-                m_settings.setDebugInfoString(str1);
+                    sessionManagerHostname, debugDaemonPort, traceLevel));
 
                 // Create a connection pool
                 m_connectionPoolName = Guid.NewGuid().ToString(ResourceStrings.UnifiedDebugger);
