@@ -310,7 +310,7 @@ namespace IBM.Data.Tools.Debugger.Unified
 
                 string strWorkingDir = project.Properties.Item(ResourceStrings.LocalPath).Value as string;
                 string strTargetFileName = project.Properties.Item(ResourceStrings.DllName).Value as string;
-                object objThing = project.Properties.Item(ResourceStrings.DebugCommandLine).Value;
+                object objProjectCommandLine = project.Properties.Item(ResourceStrings.DebugCommandLine).Value;
 
                 // Remote and virtual host debugging are not supported
 
