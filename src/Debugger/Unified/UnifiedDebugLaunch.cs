@@ -1048,25 +1048,25 @@ namespace IBM.Data.Tools.Debugger.Unified
 		    VsaiDB2Trace.TraceEntry (traceDebugger, this, fileName, VsaiDB2Trace.MethodNames.Run);
 		    try
 		    {
-			    bool stillRunning = false;
+			    bool stopped = false;
 			    lock(m_lock)
 			    {
-				    stillRunning = m_stopped;
+				    stopped = m_stopped;
 			    }
 
 			    VSConnection vsCon = null;
-			    if (!stillRunning)
+			    if (!stopped)
 			    {
 				    VsaiDB2Trace.TraceData (traceDebugger, VsaiDB2Trace.MethodNames.Run, 0);
 				    vsCon = m_connectionPool.AttachConnection(m_spConnection);
-			    } //if (!stillRunning)
+			    } //if (!stopped)
 
-			    if (stillRunning)
+			    if (stopped)
 			    {
 				     // Being here means we are BEING CANCELLED. Don't need to do anything
 				    VsaiDB2Trace.TraceData (traceDebugger, VsaiDB2Trace.MethodNames.Run, 1);
 				     m_stopEvent.Set();
-			    } //if (stillRunning)
+			    } //if (stopped)
 			    else
 			    {
 				    if (vsCon == null)
@@ -1079,7 +1079,7 @@ namespace IBM.Data.Tools.Debugger.Unified
 				    vsCon = null;
 				    VsaiDB2Trace.TraceData (traceDebugger, VsaiDB2Trace.MethodNames.Run, 0);
 				    ExecuteCommandDebug();
-			    } //else part of if (stillRunning)
+			    } //else part of if (stopped)
 		    } //try
 		    catch (Exception ex)
 		    {
