@@ -916,7 +916,7 @@ namespace IBM.Data.Tools.Debugger.Unified
 		    {
 			    if (Microsoft.VisualStudio.ErrorHandler.Succeeded(result)
 				    && (m_dwDebuggerEventsCookie != 0)
-				    && (0 == (dbgmodeNew & ~DBGMODE.DBGMODE_Enc)))
+				    && (DBGMODE.DBGMODE_Design == (dbgmodeNew & ~DBGMODE.DBGMODE_Enc)))
 			    {
 				    VsaiDB2Trace.TraceData (traceDebugger, VsaiDB2Trace.MethodNames.OnModeChange, 0);
 
