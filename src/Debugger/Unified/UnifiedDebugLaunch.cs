@@ -689,7 +689,7 @@ namespace IBM.Data.Tools.Debugger.Unified
                     } //for (clear the structure)
 
                     // Set up structure.
-                    System.Runtime.InteropServices.Marshal.WriteInt32((IntPtr)ptr, (int)size); ptr += 4;
+                    System.Runtime.InteropServices.Marshal.WriteInt32((IntPtr)ptr, size); ptr += 4;
                     System.Runtime.InteropServices.Marshal.WriteInt32((IntPtr)ptr, 0); ptr += 4;
                     System.Runtime.InteropServices.Marshal.WriteInt32((IntPtr)ptr, 1); ptr += 4;
                     System.Runtime.InteropServices.Marshal.WriteInt32((IntPtr)ptr, 0); ptr += 4;
