@@ -778,10 +778,10 @@ namespace IBM.Data.Tools.Debugger.Unified
       host = "";
       port = 0;
       clientID = "";
-      processID = (uint)0;
-      threadID = (uint)0;
-      connectionID = (uint)0;
-      diagnosticLevel = (ushort)0;
+      processID = 0;
+      threadID = 0;
+      connectionID = 0;
+      diagnosticLevel = 0;
 
       string[] wordsInString = debugInfo.Split(new char[] { ',' });
       if (wordsInString.Length <= 0)
