@@ -1362,8 +1362,7 @@ namespace IBM.Data.Tools.Debugger.Unified
 			VsaiDB2Trace.TraceEntry (traceDebugger, this, fileName, VsaiDB2Trace.MethodNames.TaskResultSetAdded);
 			bool ret = false;
 
-			DataSet result = eventData.Result;
-			this.ShowResultsInDataGrid(result);
+			this.ShowResultsInDataGrid(eventData.Result);
 			ret = base.TaskResultSetAdded(sender, eventData);
 
 			VsaiDB2Trace.TraceExit (traceDebugger, ret?1:0);
