@@ -10,11 +10,11 @@ namespace IBM.Data.Tools.Debugger.Unified
     {
 
         private static Dictionary<String, Object> objects;
-        public static void RegisterObject (String name, Object pool)
+        public static void RegisterObject (String name, Object obj)
         {
             lock (typeof (ObjectMap))
             {
-                objects[name] = pool;
+                objects[name] = obj;
             }
         }
 
