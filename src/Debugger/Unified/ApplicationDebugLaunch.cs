@@ -87,14 +87,14 @@ namespace IBM.Data.Tools.Debugger.Unified
 
                 // Get connection
 
-                string str = DebugLaunchHelpers.ConnectionStringFromConnectionName(sessionManagerConnectionName);
-                m_connectionPool = new ConnectionPool(str, dataProvider);
+                string sessionManagerConnectionString = DebugLaunchHelpers.ConnectionStringFromConnectionName(sessionManagerConnectionName);
+                m_connectionPool = new ConnectionPool(sessionManagerConnectionString, dataProvider);
 
                 // Get the host
 
                 if (sessionManagerHost == null || sessionManagerHost.Trim().Length <= 0)
                 {
-                    sessionManagerHostname = UnifiedDebugLaunch.getDebugDaemonHost(str);
+                    sessionManagerHostname = UnifiedDebugLaunch.getDebugDaemonHost(sessionManagerConnectionString);
                 }
                 else
                 {
@@ -104,12 +104,12 @@ namespace IBM.Data.Tools.Debugger.Unified
 
                     try
                     {
-                        IPAddress[] ls = Dns.GetHostAddresses(sessionManagerHostname);
-                        for (int i = 0; i < ls.Length; i++)
+                        IPAddress[] addresses = Dns.GetHostAddresses(sessionManagerHostname);
+                        for (int i = 0; i < addresses.Length; i++)
                         {
-                            if (ls[i].AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
+                            if (addresses[i].AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
                             {
-                                sessionManagerHostname = ls[i].ToString();
+                                sessionManagerHostname = addresses[i].ToString();
                                 break;
                             }
                         }
@@ -162,7 +162,7 @@ namespace IBM.Data.Tools.Debugger.Unified
 
                 // Create the debugging settings
 
-                m_settings = DebugLaunchHelpers.CreateDebuggingSettings(vsProc.VsConnectionInst.GetXml(), ResourceStrings.ApplicationLaunchName, str, sessionManagerPort, ResourceStrings.ApplicationLaunchOptions);
+                m_settings = DebugLaunchHelpers.CreateDebuggingSettings(vsProc.VsConnectionInst.GetXml(), ResourceStrings.ApplicationLaunchName, sessionManagerConnectionString, sessionManagerPort, ResourceStrings.ApplicationLaunchOptions);
                 m_settings.setDebuggerDaemonHost(sessionManagerHostname);
                 m_settings.setDebuggerDaemonPort(debugDaemonPort);
                 traceLevel = m_settings.getTraceLevel();
@@ -181,10 +181,9 @@ namespace IBM.Data.Tools.Debugger.Unified
 
                 // Add the settings object to the debug info
 
-                string str1 =
+                m_settings.setDebugInfoString(
                     String.Format(ResourceStrings.UnifiedModeInformation,
-                    sessionManagerHostname, debugDaemonPort, traceLevel);
-                m_settings.setDebugInfoString(str1);
+                    sessionManagerHostname, debugDaemonPort, traceLevel));
 
                 // Create a connection pool
                 m_connectionPoolName = Guid.NewGuid().ToString(ResourceStrings.UnifiedDebugger);
@@ -311,7 +310,7 @@ namespace IBM.Data.Tools.Debugger.Unified
 
                 string strWorkingDir = project.Properties.Item(ResourceStrings.LocalPath).Value as string;
                 string strTargetFileName = project.Properties.Item(ResourceStrings.DllName).Value as string;
-                object objThing = project.Properties.Item(ResourceStrings.DebugCommandLine).Value;
+                object objProjectCommandLine = project.Properties.Item(ResourceStrings.DebugCommandLine).Value;
 
                 // Remote and virtual host debugging are not supported
 

@@ -689,7 +689,7 @@ namespace IBM.Data.Tools.Debugger.Unified
                     } //for (clear the structure)
 
                     // Set up structure.
-                    System.Runtime.InteropServices.Marshal.WriteInt32((IntPtr)ptr, (int)size); ptr += 4;
+                    System.Runtime.InteropServices.Marshal.WriteInt32((IntPtr)ptr, size); ptr += 4;
                     System.Runtime.InteropServices.Marshal.WriteInt32((IntPtr)ptr, 0); ptr += 4;
                     System.Runtime.InteropServices.Marshal.WriteInt32((IntPtr)ptr, 1); ptr += 4;
                     System.Runtime.InteropServices.Marshal.WriteInt32((IntPtr)ptr, 0); ptr += 4;
@@ -916,7 +916,7 @@ namespace IBM.Data.Tools.Debugger.Unified
 		    {
 			    if (Microsoft.VisualStudio.ErrorHandler.Succeeded(result)
 				    && (m_dwDebuggerEventsCookie != 0)
-				    && (0 == (dbgmodeNew & ~DBGMODE.DBGMODE_Enc)))
+				    && (DBGMODE.DBGMODE_Design == (dbgmodeNew & ~DBGMODE.DBGMODE_Enc)))
 			    {
 				    VsaiDB2Trace.TraceData (traceDebugger, VsaiDB2Trace.MethodNames.OnModeChange, 0);
 
@@ -1048,25 +1048,25 @@ namespace IBM.Data.Tools.Debugger.Unified
 		    VsaiDB2Trace.TraceEntry (traceDebugger, this, fileName, VsaiDB2Trace.MethodNames.Run);
 		    try
 		    {
-			    bool stillRunning = false;
+			    bool stopped = false;
 			    lock(m_lock)
 			    {
-				    stillRunning = m_stopped;
+				    stopped = m_stopped;
 			    }
 
 			    VSConnection vsCon = null;
-			    if (!stillRunning)
+			    if (!stopped)
 			    {
 				    VsaiDB2Trace.TraceData (traceDebugger, VsaiDB2Trace.MethodNames.Run, 0);
 				    vsCon = m_connectionPool.AttachConnection(m_spConnection);
-			    } //if (!stillRunning)
+			    } //if (!stopped)
 
-			    if (stillRunning)
+			    if (stopped)
 			    {
 				     // Being here means we are BEING CANCELLED. Don't need to do anything
 				    VsaiDB2Trace.TraceData (traceDebugger, VsaiDB2Trace.MethodNames.Run, 1);
 				     m_stopEvent.Set();
-			    } //if (stillRunning)
+			    } //if (stopped)
 			    else
 			    {
 				    if (vsCon == null)
@@ -1079,7 +1079,7 @@ namespace IBM.Data.Tools.Debugger.Unified
 				    vsCon = null;
 				    VsaiDB2Trace.TraceData (traceDebugger, VsaiDB2Trace.MethodNames.Run, 0);
 				    ExecuteCommandDebug();
-			    } //else part of if (stillRunning)
+			    } //else part of if (stopped)
 		    } //try
 		    catch (Exception ex)
 		    {
@@ -1362,8 +1362,7 @@ namespace IBM.Data.Tools.Debugger.Unified
 			VsaiDB2Trace.TraceEntry (traceDebugger, this, fileName, VsaiDB2Trace.MethodNames.TaskResultSetAdded);
 			bool ret = false;
 
-			DataSet result = eventData.Result;
-			this.ShowResultsInDataGrid(result);
+			this.ShowResultsInDataGrid(eventData.Result);
 			ret = base.TaskResultSetAdded(sender, eventData);
 
 			VsaiDB2Trace.TraceExit (traceDebugger, ret?1:0);
