@@ -118,8 +118,7 @@ namespace IBM.Data.Tools.Debugger.DB2v8
 				if ( false == result )
 				{
 					LaunchDebuggerTrace.Info(0, ResourceStrings.DB2DebugLaunch_LaunchDebugger_String);
-					// OLE_E_PROMPTSAVECANCELLED
-					throw Marshal.GetExceptionForHR(unchecked((int)0x8004000C));
+					throw Marshal.GetExceptionForHR(Microsoft.VisualStudio.VSConstants.OLE_E_PROMPTSAVECANCELLED);
 				}
 
 				CreateDebuggingSettings(connection, procedureSchema,
@@ -702,7 +701,7 @@ namespace IBM.Data.Tools.Debugger.DB2v8
 				AdviseDebugEventsTrace.Entry(ResourceStrings.DB2DebugLaunch_DebugEventsHandler_AdviseDebugEvents_String, TraceRouter.Component.Debugger, 3, DB2DebugLaunch.fileName, 0);
 
 				if (null == debugger)
-					result = unchecked((int)0x80004003);
+					result = Microsoft.VisualStudio.VSConstants.E_POINTER;
 				else
 					result = debugger.AdviseDebuggerEvents(this, out m_dwDebuggerEventsCookie);
 
@@ -805,7 +804,7 @@ namespace IBM.Data.Tools.Debugger.DB2v8
 						}
 						else
 						{
-							retVal = unchecked((int)0x80004005);
+							retVal = Microsoft.VisualStudio.VSConstants.E_FAIL;
 						}
 					}
 
