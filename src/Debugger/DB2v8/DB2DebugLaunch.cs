@@ -29,7 +29,6 @@ using ErrorHandler=Microsoft.VisualStudio.ErrorHandler;
 
 namespace IBM.Data.Tools.Debugger.DB2v8
 {
-  using ITask = IBM.Data.Tools.db2vtask.ITask;
   using Thread = System.Threading.Thread;
 
   /// <summary>
@@ -385,13 +384,13 @@ namespace IBM.Data.Tools.Debugger.DB2v8
 				// Set max variable length
 				int maxVariableLengthLocal = 0;
 				bool success = DB2v8Preferences.GetMaximumVariableLength(out maxVariableLengthLocal);
-				maxVariableLength = (success ? (long)maxVariableLengthLocal : DebuggingSettings.DefaultMaxVariableLength);
+				maxVariableLength = (success ? maxVariableLengthLocal : DebuggingSettings.DefaultMaxVariableLength);
 				settings.setMaxVariableLength(maxVariableLength);
 
 				// Set session timeout
 				int sessionTimeoutTmp = 0;
 				success = DB2v8Preferences.GetSessionTimeout(out sessionTimeoutTmp);
-				sessionTimeout = (success ? (long)sessionTimeoutTmp : DebuggingSettings.DefaultSessionTimeout);
+				sessionTimeout = (success ? sessionTimeoutTmp : DebuggingSettings.DefaultSessionTimeout);
 				settings.setSessionTimeout(sessionTimeout);
 
 				// Set log xml?
@@ -733,7 +732,7 @@ namespace IBM.Data.Tools.Debugger.DB2v8
 					dataSet = m_dataSet;
 					schemaName = m_schemaName;
 					procedureName = m_procedureName;
-					connectionString = ((Core)m_connection.DataConn).Name;
+					connectionString = m_connection.DataConn.Name;
 					conn = m_connection;
 					specificName = m_specificName;
 				}
@@ -1033,7 +1032,7 @@ namespace IBM.Data.Tools.Debugger.DB2v8
 						ExecuteCommandDebugTrace.Info(0, ResourceStrings.DB2DebugLaunch_RunnerThread_ExecuteCommand_String);
 						throw new TaskCreationFailedException();
 					}
-					((ITask)dbTask).SetTaskName(schemaProcName);
+					dbTask.SetTaskName(schemaProcName);
 					#endregion "Create necessary task and task informer objects"
 
 					#region "Execute the stored procedure"
@@ -1041,7 +1040,7 @@ namespace IBM.Data.Tools.Debugger.DB2v8
 
 					try
 					{
-						ArrayList res = ((ITask)dbTask).InvokeTaskMultipleResults(out errorMessage);
+						ArrayList res = dbTask.InvokeTaskMultipleResults(out errorMessage);
 
 						if (res.Count == 1)
 						{
