@@ -212,11 +212,11 @@ namespace IBM.Data.Tools.Debugger.DB2v8
 
 				if (connection != null && connection.IsFeatureSupported(ProviderFeature.StoredProcedureWithParameters))
 				{
-					string serverType = connection.GetXml();
-					serverType = DebuggerPackage.CorrectConnectionStringInConnectionXml(serverType);
+					string connectionXml = connection.GetXml();
+					connectionXml = DebuggerPackage.CorrectConnectionStringInConnectionXml(connectionXml);
 
 					DebuggingSettings settings = new DebuggingSettings();
-					settings.setConnectionXml(serverType);
+					settings.setConnectionXml(connectionXml);
 					DaemonManagerFactory.CreateDaemonManager(settings);
 
 					visible = enabled = true;
@@ -720,7 +720,7 @@ namespace IBM.Data.Tools.Debugger.DB2v8
 				DataSet dataSet = null;
 				string schemaName = null;
 				string procedureName = null;
-				string connectionString = null;
+				string connectionName = null;
 				VSConnection conn = null;
 				string specificName = null;
 
@@ -732,12 +732,12 @@ namespace IBM.Data.Tools.Debugger.DB2v8
 					dataSet = m_dataSet;
 					schemaName = m_schemaName;
 					procedureName = m_procedureName;
-					connectionString = m_connection.DataConn.Name;
+					connectionName = m_connection.DataConn.Name;
 					conn = m_connection;
 					specificName = m_specificName;
 				}
 
-				DebugLaunchHelpers.ShowResultsInDataGrid(command, dataSet, schemaName, procedureName, connectionString, conn, specificName);
+				DebugLaunchHelpers.ShowResultsInDataGrid(command, dataSet, schemaName, procedureName, connectionName, conn, specificName);
 
 				ShowResultsInDataGridTrace.Exit(0, 0);
 			}
