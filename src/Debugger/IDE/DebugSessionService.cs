@@ -84,7 +84,6 @@ namespace IBM.Data.Tools.Debugger.IDE {
       set {
         AutoLog tracer = new AutoLog( "DebugInfoString", TraceLog.Component.Debugger, 2, fileName );
         tracer.TraceInfo( 0, value );
-        DB2ConnPool pool = new DB2ConnPool();
         int retcode = SetDebugInfoAndCommandTimeout( value, int.MaxValue );
         if ( retcode != 0 ) {
           tracer.TraceInfo( 0, "Error setting debug info: " + retcode );
