@@ -7,7 +7,7 @@ namespace IBM.Data.Tools.db2vdbg
         public const uint S_OK = 0;
     }
 
-    /// <summary>Hidden strings (DESIGN.md): a trace label asked for by number answers "".</summary>
+    /// <summary>A trace label asked for by number answers "".</summary>
     internal static class Util
     {
         public static string FI(int id) { return ""; }
@@ -25,7 +25,7 @@ namespace IBM.Data.Tools.db2vdbg
         public const string ERR_INTERNAL = "ERR_INTERNAL";
     }
 
-    /// <summary>The helper's resources: a lookup by name in the package's (empty) resources (DESIGN.md, hidden strings).</summary>
+    /// <summary>The helper's resources: a lookup by name in the package's (empty) resources.</summary>
     internal static class DebuggerResourceUtility
     {
         public static string GetString(string name) { return DebuggerResources.ResourceManager.GetString(name); }
