@@ -41,7 +41,7 @@ namespace IBM.Data.Tools.db2vdbg
       }
       catch (db2vcxml.MonikerException me)
       {
-        throw new COMException((me as Exception).Message, unchecked((int)0x80040201));
+        throw new COMException(me.Message, unchecked((int)0x80040201));
       }
     }
   }
