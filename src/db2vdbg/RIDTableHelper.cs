@@ -335,7 +335,7 @@ namespace IBM.Data.Tools.db2vdbg
                 schemaQualifiedSpecific = GetSpecificSchemaFromNode(routineNode);
                 version = GetVersionFromNode(routineNode);
 
-                Routine = new IBM.Data.Tools.Debugger.Client.Routine(rid, specific, name, schema, 0, schemaQualifiedSpecific, version);
+                Routine = new IBM.Data.Tools.Debugger.Client.Routine(rid, specific, name, schema, db2psmd.RoutineType.SP, schemaQualifiedSpecific, version);
 				LookupRoutineByFileNameTrace.c(FileMarks.LookupRoutineByFileNameText1, String.Format(CultureInfo.InvariantCulture, WaitForEventTask.sm_blnBrkCmdLineArgsFilled1, rid, name, specific, schema));
             }
 
