@@ -29,7 +29,6 @@ using ErrorHandler=Microsoft.VisualStudio.ErrorHandler;
 
 namespace IBM.Data.Tools.Debugger.DB2v8
 {
-  using ITask = IBM.Data.Tools.db2vtask.ITask;
   using Thread = System.Threading.Thread;
 
   /// <summary>
@@ -118,8 +117,7 @@ namespace IBM.Data.Tools.Debugger.DB2v8
 				if ( false == result )
 				{
 					LaunchDebuggerTrace.Info(0, ResourceStrings.DB2DebugLaunch_LaunchDebugger_String);
-					// OLE_E_PROMPTSAVECANCELLED
-					throw Marshal.GetExceptionForHR(unchecked((int)0x8004000C));
+					throw Marshal.GetExceptionForHR(Microsoft.VisualStudio.VSConstants.OLE_E_PROMPTSAVECANCELLED);
 				}
 
 				CreateDebuggingSettings(connection, procedureSchema,
@@ -214,11 +212,11 @@ namespace IBM.Data.Tools.Debugger.DB2v8
 
 				if (connection != null && connection.IsFeatureSupported(ProviderFeature.StoredProcedureWithParameters))
 				{
-					string serverType = connection.GetXml();
-					serverType = DebuggerPackage.CorrectConnectionStringInConnectionXml(serverType);
+					string connectionXml = connection.GetXml();
+					connectionXml = DebuggerPackage.CorrectConnectionStringInConnectionXml(connectionXml);
 
 					DebuggingSettings settings = new DebuggingSettings();
-					settings.setConnectionXml(serverType);
+					settings.setConnectionXml(connectionXml);
 					DaemonManagerFactory.CreateDaemonManager(settings);
 
 					visible = enabled = true;
@@ -386,13 +384,13 @@ namespace IBM.Data.Tools.Debugger.DB2v8
 				// Set max variable length
 				int maxVariableLengthLocal = 0;
 				bool success = DB2v8Preferences.GetMaximumVariableLength(out maxVariableLengthLocal);
-				maxVariableLength = (success ? (long)maxVariableLengthLocal : DebuggingSettings.DefaultMaxVariableLength);
+				maxVariableLength = (success ? maxVariableLengthLocal : DebuggingSettings.DefaultMaxVariableLength);
 				settings.setMaxVariableLength(maxVariableLength);
 
 				// Set session timeout
 				int sessionTimeoutTmp = 0;
 				success = DB2v8Preferences.GetSessionTimeout(out sessionTimeoutTmp);
-				sessionTimeout = (success ? (long)sessionTimeoutTmp : DebuggingSettings.DefaultSessionTimeout);
+				sessionTimeout = (success ? sessionTimeoutTmp : DebuggingSettings.DefaultSessionTimeout);
 				settings.setSessionTimeout(sessionTimeout);
 
 				// Set log xml?
@@ -702,7 +700,7 @@ namespace IBM.Data.Tools.Debugger.DB2v8
 				AdviseDebugEventsTrace.Entry(ResourceStrings.DB2DebugLaunch_DebugEventsHandler_AdviseDebugEvents_String, TraceRouter.Component.Debugger, 3, DB2DebugLaunch.fileName, 0);
 
 				if (null == debugger)
-					result = unchecked((int)0x80004003);
+					result = Microsoft.VisualStudio.VSConstants.E_POINTER;
 				else
 					result = debugger.AdviseDebuggerEvents(this, out m_dwDebuggerEventsCookie);
 
@@ -722,7 +720,7 @@ namespace IBM.Data.Tools.Debugger.DB2v8
 				DataSet dataSet = null;
 				string schemaName = null;
 				string procedureName = null;
-				string connectionString = null;
+				string connectionName = null;
 				VSConnection conn = null;
 				string specificName = null;
 
@@ -734,12 +732,12 @@ namespace IBM.Data.Tools.Debugger.DB2v8
 					dataSet = m_dataSet;
 					schemaName = m_schemaName;
 					procedureName = m_procedureName;
-					connectionString = ((Core)m_connection.DataConn).Name;
+					connectionName = m_connection.DataConn.Name;
 					conn = m_connection;
 					specificName = m_specificName;
 				}
 
-				DebugLaunchHelpers.ShowResultsInDataGrid(command, dataSet, schemaName, procedureName, connectionString, conn, specificName);
+				DebugLaunchHelpers.ShowResultsInDataGrid(command, dataSet, schemaName, procedureName, connectionName, conn, specificName);
 
 				ShowResultsInDataGridTrace.Exit(0, 0);
 			}
@@ -805,7 +803,7 @@ namespace IBM.Data.Tools.Debugger.DB2v8
 						}
 						else
 						{
-							retVal = unchecked((int)0x80004005);
+							retVal = Microsoft.VisualStudio.VSConstants.E_FAIL;
 						}
 					}
 
@@ -1034,7 +1032,7 @@ namespace IBM.Data.Tools.Debugger.DB2v8
 						ExecuteCommandDebugTrace.Info(0, ResourceStrings.DB2DebugLaunch_RunnerThread_ExecuteCommand_String);
 						throw new TaskCreationFailedException();
 					}
-					((ITask)dbTask).SetTaskName(schemaProcName);
+					dbTask.SetTaskName(schemaProcName);
 					#endregion "Create necessary task and task informer objects"
 
 					#region "Execute the stored procedure"
@@ -1042,7 +1040,7 @@ namespace IBM.Data.Tools.Debugger.DB2v8
 
 					try
 					{
-						ArrayList res = ((ITask)dbTask).InvokeTaskMultipleResults(out errorMessage);
+						ArrayList res = dbTask.InvokeTaskMultipleResults(out errorMessage);
 
 						if (res.Count == 1)
 						{
