@@ -142,7 +142,7 @@ namespace IBM.Data.Tools.db2psmd
       RoutineType routineType;
       XmlNodeList xmlNodeList, xmlNodeList2;
       string levelNumber, SPFullName, Type, line, hourMicrosec, indicator, SPOwner, SPName, SPSpecName;
-      string iid, variableType, address;
+      string iid, sqlMessage, address;
       XmlNode report;
 
       Invoke0Trace.enter(Marks.placeHolder, traceDebugger, 4, Marks.placeHolder, 8);
@@ -221,12 +221,12 @@ namespace IBM.Data.Tools.db2psmd
             case "ExceptionReport":
               line = report.InnerText;
               SPFullName = report.SelectSingleNode("./@sFullName").Value;
-              variableType = report.SelectSingleNode("./@sIBMMessageValue").Value;
+              sqlMessage = report.SelectSingleNode("./@sIBMMessageValue").Value;
               hourMicrosec = report.SelectSingleNode("./@sHourMicrosec").Value;
               indicator = report.SelectSingleNode("./@sIndicatorULongValue").Value;
 
               if (controller != null) {
-                controller.atException(int.Parse(levelNumber), SPFullName, int.Parse(line), int.Parse(indicator), hourMicrosec, variableType);
+                controller.atException(int.Parse(levelNumber), SPFullName, int.Parse(line), int.Parse(indicator), hourMicrosec, sqlMessage);
               }
               break;
 
