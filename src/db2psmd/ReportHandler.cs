@@ -373,8 +373,8 @@ namespace IBM.Data.Tools.db2psmd
     private void handleUpdate(XmlNode n, string rid, byte[] binData) {
       HandleUpdateTrace.enter(Marks.placeHolder, traceDebugger, 4, Marks.placeHolder, 19);
 
-      int bitOffset = -1;
-      int bitLength = 1;
+      int varRowId = -1;
+      int state = 1;
 
       XmlNodeList xmlNodeList;
       XmlNode var;
@@ -388,7 +388,7 @@ namespace IBM.Data.Tools.db2psmd
       xmlNodeList = n.SelectNodes("./Variable");
       foreach (XmlNode v in xmlNodeList) {
         var = v;
-        bitOffset = getIntNodeValue(var, Marks.placeHolder, -1);
+        varRowId = getIntNodeValue(var, Marks.placeHolder, -1);
         switch (var.Name) {
           case "BitVariable":
             offset = getIntNodeValue(var, "./@Offset", -1);
@@ -403,7 +403,7 @@ namespace IBM.Data.Tools.db2psmd
               Array.Copy(binData, offset, varBinValue, 0, bytes);
 
               if (controller != null) {
-                controller.updateBitVariable(bitLength, rid, bitOffset, varBinValue, bytes);
+                controller.updateBitVariable(state, rid, varRowId, varBinValue, bytes);
               }
             }
             break;
@@ -422,7 +422,7 @@ namespace IBM.Data.Tools.db2psmd
               value = encoding.GetString(binData, offset, bytes);
 
               if (controller != null) {
-                controller.updateTextVariable(bitLength, rid, bitOffset, value);
+                controller.updateTextVariable(state, rid, varRowId, value);
               }
             }
             break;
@@ -443,7 +443,7 @@ namespace IBM.Data.Tools.db2psmd
               varBinValue = new byte[lobBytes];
               Array.Copy(binData, lobOffset, varBinValue, 0, lobBytes);
               if (controller != null) {
-                controller.updateLargeBitVariable(bitLength, rid, bitOffset, segSize, lobBytes, varBinValue);
+                controller.updateLargeBitVariable(state, rid, varRowId, segSize, lobBytes, varBinValue);
               }
             }
             break;
@@ -463,7 +463,7 @@ namespace IBM.Data.Tools.db2psmd
               value = encoding.GetString(binData, offset, bytes);
 
               if (controller != null) {
-                controller.updateLargeTextVariable(bitLength, rid, bitOffset, segSize, scale, value);
+                controller.updateLargeTextVariable(state, rid, varRowId, segSize, scale, value);
               }
             }
 
