@@ -143,7 +143,6 @@ namespace IBM.Data.Tools.db2psmd
       XmlNodeList xmlNodeList, xmlNodeList2;
       string levelNumber, SPFullName, Type, line, hourMicrosec, indicator, SPOwner, SPName, SPSpecName;
       string iid, sqlMessage, address;
-      XmlNode report;
 
       Invoke0Trace.enter(Marks.placeHolder, traceDebugger, 4, Marks.placeHolder, 8);
       try {
@@ -160,8 +159,7 @@ namespace IBM.Data.Tools.db2psmd
         hourMicrosec = null;
         indicator = null;
 
-        foreach (XmlNode rep in xmlNodeList) {
-          report = rep;
+        foreach (XmlNode report in xmlNodeList) {
           switch (report.Name) {
             case "BreakReport":
               line = report.InnerText;
@@ -276,7 +274,6 @@ namespace IBM.Data.Tools.db2psmd
       HandleDefineTrace.enter(Marks.placeHolder, traceDebugger, 4, Marks.placeHolder, 12);
 
       XmlNodeList xmlNodeList;
-      XmlNode var;
       XmlNode typeAttribute, valueAttribute;
 
       int varScale, varSegSize, varSegments, varBytes;
@@ -285,8 +282,7 @@ namespace IBM.Data.Tools.db2psmd
       xmlNodeList = null;
 
       xmlNodeList = n.SelectNodes("./Variable");
-      foreach (XmlNode v in xmlNodeList) {
-        var = v;
+      foreach (XmlNode var in xmlNodeList) {
         varScale = -1;
         varSegSize = -1;
         varSegments = -1;
@@ -377,7 +373,6 @@ namespace IBM.Data.Tools.db2psmd
       int state = 1;
 
       XmlNodeList xmlNodeList;
-      XmlNode var;
 
       int offset = -1, bytes = -1;
       string value = null;
@@ -386,8 +381,7 @@ namespace IBM.Data.Tools.db2psmd
       int lobOffset = -1, lobBytes = -1, scale = -1, segSize = -1;
 
       xmlNodeList = n.SelectNodes("./Variable");
-      foreach (XmlNode v in xmlNodeList) {
-        var = v;
+      foreach (XmlNode var in xmlNodeList) {
         varRowId = getIntNodeValue(var, Marks.placeHolder, -1);
         switch (var.Name) {
           case "BitVariable":
@@ -493,7 +487,6 @@ namespace IBM.Data.Tools.db2psmd
     private void handleVisibility(XmlNode n, string rid) {
       HandleVisibilityTrace.enter(Marks.placeHolder, traceDebugger, 4, Marks.placeHolder, 21);
 
-      XmlNode var;
       XmlNodeList xmlNodeList;
 
       int varRowId;
@@ -501,8 +494,7 @@ namespace IBM.Data.Tools.db2psmd
       int state;
 
       xmlNodeList = n.SelectNodes("./Variable");
-      foreach (XmlNode v in xmlNodeList) {
-        var = v;
+      foreach (XmlNode var in xmlNodeList) {
         if (var != null) {
           varRowId = int.Parse(var.SelectSingleNode("./@VarRowId").Value);
           visible = (int.Parse(var.InnerText) == 0 ? false : true);
