@@ -275,7 +275,7 @@ namespace IBM.Data.Tools.db2psmd
             // FileMark.LoopEnter
             LoopTrace.Entry("loop", traceDebugger, 8, fileName, FileMarks.LoopEnter);
 
-            bool outOfAcceptableBounds = false, hasMoreCommands = true;
+            bool isStopRequested = false, hasMoreCommands = true;
             Payload data = null;
             while (hasMoreCommands)
             {
@@ -294,23 +294,23 @@ namespace IBM.Data.Tools.db2psmd
 
             lock(this)
             {
-                outOfAcceptableBounds = mTerminated;
+                isStopRequested = mTerminated;
             }
-            if (outOfAcceptableBounds)
+            if (isStopRequested)
             {
                 // FileMark.LoopText0
                 LoopTrace.Text(FileMarks.LoopText0, "");
             }
             else if (mStopEvent != null)
             {
-                outOfAcceptableBounds = mStopEvent.WaitOne(0, false);
-                if (outOfAcceptableBounds)
+                isStopRequested = mStopEvent.WaitOne(0, false);
+                if (isStopRequested)
                 {
                     LoopTrace.Text(0, "");
                 }
             }
 
-            bool returnValue    = outOfAcceptableBounds;
+            bool returnValue    = isStopRequested;
             // FileMark.LoopExit
             LoopTrace.Exit(FileMarks.LoopExit, returnValue ? 1 : 0);
             return returnValue;
