@@ -21,9 +21,8 @@ namespace IBM.Data.Tools.db2psmd
         }
         public RouterFactory()
         {
-            String tFolder = ExtensionUtil.ToolsLocation;
             m_templateFile =
-                Path.Combine ( tFolder,DBGR._(42) ) ;
+                Path.Combine ( ExtensionUtil.ToolsLocation,DBGR._(42) ) ;
         }
         public RouterFactory(string templateFile)
         {
