@@ -332,8 +332,7 @@ namespace IBM.Data.Tools.db2psmd {
             try {
                 string commandsTemplateFile = null;
                 try {
-                    string toolsLocation = ExtensionUtil.ToolsLocation;
-                    commandsTemplateFile = toolsLocation + "Debugger\\YourCommands.xml";
+                    commandsTemplateFile = ExtensionUtil.ToolsLocation + "Debugger\\YourCommands.xml";
                 } 
                 catch (Exception e) {
                     ReadCommandXmlTemplateTrace.a(
@@ -390,8 +389,7 @@ namespace IBM.Data.Tools.db2psmd {
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.StartCommandBatchEnter);
             commandXmlDoc = new XmlDocument();
             binStream = new MemoryStream();
-            XmlElement di = commandXmlDoc.CreateElement("commands");
-            rootNode = commandXmlDoc.AppendChild(di);
+            rootNode = commandXmlDoc.AppendChild(commandXmlDoc.CreateElement("commands"));
             StartCommandBatchTrace.a(19, 0);
         }
 
