@@ -171,8 +171,7 @@ namespace IBM.Data.Tools.db2psmd
             // FileMark.RouterThreadCtorEnter
             RouterThreadCtorTrace.Entry("RouterThread", traceDebugger, 4, fileName, FileMarks.RouterThreadCtorEnter);
 
-            CommandComposer commandComposer = new CommandComposer(this, templateFile);
-            _init(commandComposer, debuggingSettings, controller);
+            _init(new CommandComposer(this, templateFile), debuggingSettings, controller);
 
             // FileMark.RouterThreadCtorExit
             RouterThreadCtorTrace.Exit(FileMarks.RouterThreadCtorExit, 0);
