@@ -249,7 +249,6 @@ namespace IBM.Data.Tools.db2psmd
 			Int32 rc = 0;
 			Payload payload = null;
 			ResultCodes result1;
-			ResultCodes result2;
 
 			DB2Parameter parm;
 
@@ -286,8 +285,7 @@ namespace IBM.Data.Tools.db2psmd
 			rc = (Int32)cm.Parameters[CPs.RETURN].Value;
 			result1 = (ResultCodes)Enum.Parse(typeof(ResultCodes), rc.ToString());
 
-			result2 = result1;
-			switch (result2)
+			switch (result1)
 			{
 				case ResultCodes.OK:
 					payload = new Payload();
@@ -331,7 +329,7 @@ namespace IBM.Data.Tools.db2psmd
 		public void send(Payload payload)
 		{
 			Int32 rc;
-			ResultCodes result1, result2;
+			ResultCodes result1;
 
 			DB2Parameter parm;
 
@@ -375,8 +373,7 @@ namespace IBM.Data.Tools.db2psmd
 
 			result1 = (ResultCodes)Enum.Parse(typeof(ResultCodes), rc.ToString());
 
-			result2 = result1;
-			switch (result2) 
+			switch (result1) 
 			{
 				case ResultCodes.DUPLICATE:
 				case ResultCodes.NOMEMORY:
@@ -401,7 +398,7 @@ namespace IBM.Data.Tools.db2psmd
 		public void initSession()
 		{
 			Int32 hr;
-			ResultCodes result1, result2;
+			ResultCodes result1;
 
 			InitSessionTrace._meth ( fileName, traceDebugger, 4, "", FileMarks.InitSessionEnter );
 
@@ -442,8 +439,7 @@ namespace IBM.Data.Tools.db2psmd
 
 			result1 = (ResultCodes)Enum.Parse(typeof(ResultCodes), hr.ToString());
 
-			result2 = result1;
-			switch (result2) 
+			switch (result1) 
 			{
 				case ResultCodes.DUPLICATE:
 				case ResultCodes.NOMEMORY:
@@ -469,7 +465,7 @@ namespace IBM.Data.Tools.db2psmd
 		{
 			Int32 rc;
 			bool wasActive = false;
-			ResultCodes result1, result2;
+			ResultCodes result1;
 
 			KillSessionTrace._meth ( fileName, traceDebugger, 4, "", FileMarks.KillSessionEnter );
 			KillSessionTrace._text ( FileMarks.KillSessionInfo, "mpid: " + mSessionId );
@@ -521,8 +517,7 @@ namespace IBM.Data.Tools.db2psmd
 				
 					result1 = (ResultCodes)Enum.Parse(typeof(ResultCodes), rc.ToString());
 
-					result2 = result1;
-					switch (result2) 
+					switch (result1) 
 					{
 						case ResultCodes.OK:
 							KillSessionTrace._text ( FileMarks.KillSessionText0, "" );
