@@ -139,7 +139,6 @@ namespace IBM.Data.Tools.db2psmd
 			String   platformDirectory = PlatformUtil.GetPlatformDirectory();
 			String   launcherName;
 	        
-	        String   vscodeBaseDir;
 	        String   programName;
 	        
 	        String   arguments;
@@ -159,8 +158,7 @@ namespace IBM.Data.Tools.db2psmd
 	        
             if (!File.Exists(programName))
             {
-	        	vscodeBaseDir = ExtensionUtil.ToolsLocation;
-	            programName = Path.Combine(vscodeBaseDir, "ZOS8Daemon.exe");
+	            programName = Path.Combine(ExtensionUtil.ToolsLocation, "ZOS8Daemon.exe");
 	            
 	            if (!File.Exists(programName))
 	            {
@@ -221,15 +219,12 @@ namespace IBM.Data.Tools.db2psmd
 				
 				Process				  process;
 				
-				String				  expectedOutput;
 				String				  actualOutput;
                 
 				StartProcessState	  processState;
 				
 				ProcessStartInfo	  processInfo;
 				String				  processInfoText;
-				
-				int       temp;
 				
 				processState = new StartProcessState();
 				processState.outputLock = new object();
@@ -270,12 +265,9 @@ namespace IBM.Data.Tools.db2psmd
 						processState.errorEvent,
 						processState.exitEvent};
 				
-				temp = WaitHandle.WaitAny(events, Timeout.Infinite, true);
-				
-				switch (temp)
+				switch (WaitHandle.WaitAny(events, Timeout.Infinite, true))
 				{
 					case 0:
-						expectedOutput = expectedOutputStart;
 						actualOutput = null;
 						
 						lock (processState.outputLock)
@@ -283,7 +275,7 @@ namespace IBM.Data.Tools.db2psmd
 							actualOutput = processState.outputLine;
 						}
                     
-						if (actualOutput == null || !actualOutput.StartsWith(expectedOutput))
+						if (actualOutput == null || !actualOutput.StartsWith(expectedOutputStart))
 						{
 							StartTrace.functionText(
 								0,
