@@ -142,8 +142,7 @@ namespace IBM.Data.Tools.db2psmd
       RoutineType routineType;
       XmlNodeList xmlNodeList, xmlNodeList2;
       string levelNumber, SPFullName, Type, line, hourMicrosec, indicator, SPOwner, SPName, SPSpecName;
-      string iid, variableType, address;
-      XmlNode report;
+      string iid, sqlMessage, address;
 
       Invoke0Trace.enter(Marks.placeHolder, traceDebugger, 4, Marks.placeHolder, 8);
       try {
@@ -160,8 +159,7 @@ namespace IBM.Data.Tools.db2psmd
         hourMicrosec = null;
         indicator = null;
 
-        foreach (XmlNode rep in xmlNodeList) {
-          report = rep;
+        foreach (XmlNode report in xmlNodeList) {
           switch (report.Name) {
             case "BreakReport":
               line = report.InnerText;
@@ -221,12 +219,12 @@ namespace IBM.Data.Tools.db2psmd
             case "ExceptionReport":
               line = report.InnerText;
               SPFullName = report.SelectSingleNode("./@sFullName").Value;
-              variableType = report.SelectSingleNode("./@sIBMMessageValue").Value;
+              sqlMessage = report.SelectSingleNode("./@sIBMMessageValue").Value;
               hourMicrosec = report.SelectSingleNode("./@sHourMicrosec").Value;
               indicator = report.SelectSingleNode("./@sIndicatorULongValue").Value;
 
               if (controller != null) {
-                controller.atException(int.Parse(levelNumber), SPFullName, int.Parse(line), int.Parse(indicator), hourMicrosec, variableType);
+                controller.atException(int.Parse(levelNumber), SPFullName, int.Parse(line), int.Parse(indicator), hourMicrosec, sqlMessage);
               }
               break;
 
@@ -276,7 +274,6 @@ namespace IBM.Data.Tools.db2psmd
       HandleDefineTrace.enter(Marks.placeHolder, traceDebugger, 4, Marks.placeHolder, 12);
 
       XmlNodeList xmlNodeList;
-      XmlNode var;
       XmlNode typeAttribute, valueAttribute;
 
       int varScale, varSegSize, varSegments, varBytes;
@@ -285,8 +282,7 @@ namespace IBM.Data.Tools.db2psmd
       xmlNodeList = null;
 
       xmlNodeList = n.SelectNodes("./Variable");
-      foreach (XmlNode v in xmlNodeList) {
-        var = v;
+      foreach (XmlNode var in xmlNodeList) {
         varScale = -1;
         varSegSize = -1;
         varSegments = -1;
@@ -373,11 +369,10 @@ namespace IBM.Data.Tools.db2psmd
     private void handleUpdate(XmlNode n, string rid, byte[] binData) {
       HandleUpdateTrace.enter(Marks.placeHolder, traceDebugger, 4, Marks.placeHolder, 19);
 
-      int bitOffset = -1;
-      int bitLength = 1;
+      int varRowId = -1;
+      int state = 1;
 
       XmlNodeList xmlNodeList;
-      XmlNode var;
 
       int offset = -1, bytes = -1;
       string value = null;
@@ -386,9 +381,8 @@ namespace IBM.Data.Tools.db2psmd
       int lobOffset = -1, lobBytes = -1, scale = -1, segSize = -1;
 
       xmlNodeList = n.SelectNodes("./Variable");
-      foreach (XmlNode v in xmlNodeList) {
-        var = v;
-        bitOffset = getIntNodeValue(var, Marks.placeHolder, -1);
+      foreach (XmlNode var in xmlNodeList) {
+        varRowId = getIntNodeValue(var, Marks.placeHolder, -1);
         switch (var.Name) {
           case "BitVariable":
             offset = getIntNodeValue(var, "./@Offset", -1);
@@ -403,7 +397,7 @@ namespace IBM.Data.Tools.db2psmd
               Array.Copy(binData, offset, varBinValue, 0, bytes);
 
               if (controller != null) {
-                controller.updateBitVariable(bitLength, rid, bitOffset, varBinValue, bytes);
+                controller.updateBitVariable(state, rid, varRowId, varBinValue, bytes);
               }
             }
             break;
@@ -422,7 +416,7 @@ namespace IBM.Data.Tools.db2psmd
               value = encoding.GetString(binData, offset, bytes);
 
               if (controller != null) {
-                controller.updateTextVariable(bitLength, rid, bitOffset, value);
+                controller.updateTextVariable(state, rid, varRowId, value);
               }
             }
             break;
@@ -443,7 +437,7 @@ namespace IBM.Data.Tools.db2psmd
               varBinValue = new byte[lobBytes];
               Array.Copy(binData, lobOffset, varBinValue, 0, lobBytes);
               if (controller != null) {
-                controller.updateLargeBitVariable(bitLength, rid, bitOffset, segSize, lobBytes, varBinValue);
+                controller.updateLargeBitVariable(state, rid, varRowId, segSize, lobBytes, varBinValue);
               }
             }
             break;
@@ -463,7 +457,7 @@ namespace IBM.Data.Tools.db2psmd
               value = encoding.GetString(binData, offset, bytes);
 
               if (controller != null) {
-                controller.updateLargeTextVariable(bitLength, rid, bitOffset, segSize, scale, value);
+                controller.updateLargeTextVariable(state, rid, varRowId, segSize, scale, value);
               }
             }
 
@@ -493,7 +487,6 @@ namespace IBM.Data.Tools.db2psmd
     private void handleVisibility(XmlNode n, string rid) {
       HandleVisibilityTrace.enter(Marks.placeHolder, traceDebugger, 4, Marks.placeHolder, 21);
 
-      XmlNode var;
       XmlNodeList xmlNodeList;
 
       int varRowId;
@@ -501,8 +494,7 @@ namespace IBM.Data.Tools.db2psmd
       int state;
 
       xmlNodeList = n.SelectNodes("./Variable");
-      foreach (XmlNode v in xmlNodeList) {
-        var = v;
+      foreach (XmlNode var in xmlNodeList) {
         if (var != null) {
           varRowId = int.Parse(var.SelectSingleNode("./@VarRowId").Value);
           visible = (int.Parse(var.InnerText) == 0 ? false : true);
