@@ -99,9 +99,9 @@ namespace IBM.Data.Tools.Debugger
             try
             {
                 string fontname;
-                IBM.Data.Tools.db2vcxml.al.o(out fontname);
+                IBM.Data.Tools.db2vcxml.DialogFont.GetName(out fontname);
                 float fontsize;
-                IBM.Data.Tools.db2vcxml.al.a(out fontsize);
+                IBM.Data.Tools.db2vcxml.DialogFont.GetSize(out fontsize);
                 resetConnectionsLabel.Font = new Font(fontname, fontsize, resetConnectionsLabel.Font.Style);
 
             }

@@ -17,7 +17,7 @@ namespace IBM.Data.Tools.Debugger
 			this.cancelButton.Text = (string)ResourceIDs.TaskStatusCancelButtonLabel;
 			this.cancelButton.Enabled = false;
 			db2vutlx.d.Write("control", (Control)this);
-			db2vcxml.al.a(this);
+			db2vcxml.DialogFont.Apply(this);
 		}
 
 		#region Properties

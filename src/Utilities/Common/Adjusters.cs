@@ -4,15 +4,15 @@ using Microsoft.VisualStudio.Shell;
 
 namespace IBM.Data.Tools.Utilities.Common
 {
-    /// <summary>Gives a control the IDE's dialog font (db2vcxml.al).</summary>
+    /// <summary>Gives a control the IDE's dialog font (db2vcxml.DialogFont).</summary>
     public static class ControlAdjuster
     {
-        public static void Adjust(System.Windows.Forms.Control control) { al.a(control); }
+        public static void Adjust(System.Windows.Forms.Control control) { DialogFont.Apply(control); }
     }
 
     public static class FormAdjuster
     {
-        public static void Adjust(Form form) { al.a(form); }
+        public static void Adjust(Form form) { DialogFont.Apply(form); }
     }
 
     /// <summary>Shows the help topic of an F1 keyword through the IDE's help service.</summary>

@@ -4,24 +4,24 @@ using System.Windows.Forms;
 namespace IBM.Data.Tools.db2vcxml
 {
     /// <summary>The dialog font of the IDE, for the package's own windows.</summary>
-    public static class al
+    public static class DialogFont
     {
-        public static void o(out string fontName)
+        public static void GetName(out string fontName)
         {
             fontName = SystemFonts.MessageBoxFont.Name;
         }
 
-        public static void a(out float fontSize)
+        public static void GetSize(out float fontSize)
         {
             fontSize = SystemFonts.MessageBoxFont.SizeInPoints;
         }
 
-        public static void a(Control control)
+        public static void Apply(Control control)
         {
             string fontName;
             float fontSize;
-            o(out fontName);
-            a(out fontSize);
+            GetName(out fontName);
+            GetSize(out fontSize);
             control.Font = new Font(fontName, fontSize);
         }
     }
