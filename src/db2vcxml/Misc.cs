@@ -32,7 +32,7 @@ namespace IBM.Data.Tools.db2vcxml
     }
 
     /// <summary>The session-manager configuration of the user, kept in an XML file in the application-data folder.</summary>
-    public static class cd
+    public static class SessionManagerSettings
     {
         private static string file { get { return Path.Combine(FileUtil.getAppDataLocation(), "SessionManager.xml"); } }
 

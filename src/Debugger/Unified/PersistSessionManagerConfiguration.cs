@@ -14,13 +14,13 @@ namespace IBM.Data.Tools.Debugger.Unified
         {
           string result;
 
-          cd.getConnectionName(out result);
+          SessionManagerSettings.getConnectionName(out result);
           return result;
         }
 
         set
         {
-          cd.setConnectionName(value);
+          SessionManagerSettings.setConnectionName(value);
         }
       }
 
@@ -30,12 +30,12 @@ namespace IBM.Data.Tools.Debugger.Unified
         {
           UInt16 result = 0;
 
-          cd.getPort (out result);
+          SessionManagerSettings.getPort (out result);
           return result;
         }
         set 
         {
-          cd.setPort (value);
+          SessionManagerSettings.setPort (value);
         }
       }
 
@@ -45,12 +45,12 @@ namespace IBM.Data.Tools.Debugger.Unified
         {
           string result;
 
-          cd.getDebugDaemonHost (out result);
+          SessionManagerSettings.getDebugDaemonHost (out result);
           return result;
         }
         set 
         {
-          cd.setDebugDaemonHost (value);
+          SessionManagerSettings.setDebugDaemonHost (value);
         }
       }
 
@@ -60,7 +60,7 @@ namespace IBM.Data.Tools.Debugger.Unified
         {
           UInt16 result = 0;
 
-          cd.getDebugDaemonPort(out result);
+          SessionManagerSettings.getDebugDaemonPort(out result);
           return result;
         }
         set 
