@@ -316,8 +316,8 @@ namespace IBM.Data.Tools.db2vdbg
 
             UInt32 lResult = DebuggerUtil.S_OK;
 
-            IBM.Data.Tools.db2vmdlx.d modelReader = IBM.Data.Tools.db2vmdlx.d.a((IBM.Data.Tools.db2vmdlx.b)null);
-            XmlNode routineNode = modelReader.a(FileName);
+            IBM.Data.Tools.db2vmdlx.ProjectModel modelReader = IBM.Data.Tools.db2vmdlx.ProjectModel.GetModel((IBM.Data.Tools.db2vmdlx.ProjectModelPart)null);
+            XmlNode routineNode = modelReader.FindRoutine(FileName);
 
             // No valid node? Return NULL.
             if (routineNode == null)

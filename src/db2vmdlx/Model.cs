@@ -6,23 +6,23 @@ using System.Xml;
 namespace IBM.Data.Tools.db2vmdlx
 {
     /// <summary>A part of the project model; none given means the whole model.</summary>
-    public class b
+    public class ProjectModelPart
     {
     }
 
     /// <summary>The project model: the routines whose source the package wrote to local files, each by its file.</summary>
-    public class d
+    public class ProjectModel
     {
         private static readonly Dictionary<string, XmlNode> s_routinesByFile = new Dictionary<string, XmlNode>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>The model reader of a part of the model.</summary>
-        public static d a(b part)
+        public static ProjectModel GetModel(ProjectModelPart part)
         {
-            return new d();
+            return new ProjectModel();
         }
 
         /// <summary>The routine whose source is the file given, null when the model has none.</summary>
-        public XmlNode a(string fileName)
+        public XmlNode FindRoutine(string fileName)
         {
             XmlNode routine;
             lock (s_routinesByFile)

@@ -70,7 +70,7 @@ namespace IBM.Data.Tools.Provider.Common
                 return null;
             string file = Path.Combine(Path.GetTempPath(), schema + "." + doc.SelectSingleNode("/coll/specificName").InnerText + ".sql");
             File.WriteAllText(file, doc.SelectSingleNode("/coll/text").InnerText);
-            db2vmdlx.d.Add(file, doc.DocumentElement);
+            db2vmdlx.ProjectModel.Add(file, doc.DocumentElement);
             return file;
         }
 
