@@ -56,12 +56,12 @@ namespace IBM.Data.Tools.db2vcxml
             ProviderName = Uri.UnescapeDataString(p[7]);
         }
 
-        private static string e(string s) { return Uri.EscapeDataString(s ?? ""); }
+        private static string Escape(string s) { return Uri.EscapeDataString(s ?? ""); }
 
         public override string ToString()
         {
-            return Prefix + Type + "/" + e(Schema) + "/" + e(Name) + "/" + e(SpecificSchema) + "/" + e(SpecificName) + "/" +
-                   e(Version) + "?" + e(ConnectionString) + "#" + e(ProviderName);
+            return Prefix + Type + "/" + Escape(Schema) + "/" + Escape(Name) + "/" + Escape(SpecificSchema) + "/" + Escape(SpecificName) + "/" +
+                   Escape(Version) + "?" + Escape(ConnectionString) + "#" + Escape(ProviderName);
         }
     }
 
