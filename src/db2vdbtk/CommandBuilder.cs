@@ -22,12 +22,12 @@ namespace IBM.Data.Tools.db2vdbtk
             return command;
         }
 
-        private static DB2Parameter P(string name, DB2Type type, ParameterDirection direction)
+        private static DB2Parameter Parameter(string name, DB2Type type, ParameterDirection direction)
         {
             return new DB2Parameter { ParameterName = name, DB2Type = type, Direction = direction };
         }
 
-        private static DB2Parameter Key() { return P(CPs.InPIPShmKey, DB2Type.Double, ParameterDirection.Input); }
+        private static DB2Parameter Key() { return Parameter(CPs.InPIPShmKey, DB2Type.Double, ParameterDirection.Input); }
 
         public DB2Command getInitSessionCommand() { return Call("PSM_INIT_SESSION", Key()); }
 
@@ -35,15 +35,15 @@ namespace IBM.Data.Tools.db2vdbtk
 
         public DB2Command getSendCommand()
         {
-            return Call("PSM_SEND", Key(), P(CPs.InPIXmlData, DB2Type.Clob, ParameterDirection.Input),
-                        P(CPs.InPIBinData, DB2Type.Blob, ParameterDirection.Input));
+            return Call("PSM_SEND", Key(), Parameter(CPs.InPIXmlData, DB2Type.Clob, ParameterDirection.Input),
+                        Parameter(CPs.InPIBinData, DB2Type.Blob, ParameterDirection.Input));
         }
 
         public DB2Command getReportCommand()
         {
-            return Call("PSM_GET_REPORT", Key(), P(CPs.InPIPTimeOut, DB2Type.Integer, ParameterDirection.Input),
-                        P(CPs.OUTPXmlData, DB2Type.Clob, ParameterDirection.Output), P(CPs.OUTPBinData, DB2Type.Blob, ParameterDirection.Output),
-                        P(CPs.OUTPIRcMessages, DB2Type.Integer, ParameterDirection.Output));
+            return Call("PSM_GET_REPORT", Key(), Parameter(CPs.InPIPTimeOut, DB2Type.Integer, ParameterDirection.Input),
+                        Parameter(CPs.OUTPXmlData, DB2Type.Clob, ParameterDirection.Output), Parameter(CPs.OUTPBinData, DB2Type.Blob, ParameterDirection.Output),
+                        Parameter(CPs.OUTPIRcMessages, DB2Type.Integer, ParameterDirection.Output));
         }
     }
 

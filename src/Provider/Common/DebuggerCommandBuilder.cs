@@ -22,14 +22,14 @@ namespace IBM.Data.Tools.Provider.Common
             return command;
         }
 
-        private static DbParameter P(string name, DB2Type type, ParameterDirection direction)
+        private static DbParameter Parameter(string name, DB2Type type, ParameterDirection direction)
         {
             return new DB2Parameter { ParameterName = name, DB2Type = type, Direction = direction };
         }
 
-        private static DbParameter In(string name, DB2Type type) { return P(name, type, ParameterDirection.Input); }
+        private static DbParameter In(string name, DB2Type type) { return Parameter(name, type, ParameterDirection.Input); }
 
-        private static DbParameter Out(string name, DB2Type type) { return P(name, type, ParameterDirection.Output); }
+        private static DbParameter Out(string name, DB2Type type) { return Parameter(name, type, ParameterDirection.Output); }
 
         private VSCommand Client(string procedure, params DbParameter[] more)
         {
