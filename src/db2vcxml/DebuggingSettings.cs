@@ -96,8 +96,8 @@ namespace IBM.Data.Tools.db2vcxml
 
         public void getPlatformNameAndVersion(out DbPlatformName name, out DbPlatformVersion version)
         {
-            name = 0;
-            version = 0;
+            name = DbPlatformName.LUW;
+            version = DbPlatformVersion.Unknown;
             XmlElement c = connection();
             if (c == null)
                 return;
