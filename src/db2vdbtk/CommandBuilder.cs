@@ -5,7 +5,7 @@ using IBM.Data.Tools.db2vcxml;
 namespace IBM.Data.Tools.db2vdbtk
 {
     /// <summary>
-    /// Builds the calls of the routine debugger's four session procedures (stubs/db2server/schema.sql: SYSPROC.PSM_*),
+    /// Builds the calls of the routine debugger's four session procedures (SYSPROC.PSM_*),
     /// parameters named by CPs. Out values are bound by position; the return status is RETURN.
     /// </summary>
     public class CommandBuilder

@@ -2,7 +2,7 @@ namespace IBM.Data.Tools.db2vutlx
 {
     public static partial class DBGR
     {
-        /// <summary>Hidden string (DESIGN.md): given only a number, answers "".</summary>
+        /// <summary>Given only a number, answers "".</summary>
         public static string _(int id) { return ""; }
     }
 }

@@ -7,7 +7,7 @@ namespace IBM.Data.Tools.Extension.Common
     public enum ResStrings { RF_00001 }
 
     /// <summary>Strings of the unified launcher and client.
-    /// Hidden strings (DESIGN.md): each member is a lookup keyed by its own name in the package's resource file,
+    /// Each member is a lookup keyed by its own name in the package's resource file,
     /// which ships empty under the base name "" (as DebuggerResources reads it), so a lookup answers null.</summary>
     public static class Resources
     {

@@ -5,7 +5,7 @@ using IBM.Data.DB2;
 namespace IBM.Data.Tools.Provider.Common
 {
     /// <summary>
-    /// Builds the calls of the server's debugger procedures (stubs/db2server/schema.sql, schema SYSPROC): the
+    /// Builds the calls of the server's debugger procedures (schema SYSPROC): the
     /// unified debugger's client session and the session manager. Each command is a stored-procedure call whose
     /// parameters the caller fills by name.
     /// </summary>

@@ -1,6 +1,6 @@
 namespace IBM.Data.Tools.Utilities.Common
 {
-    /// <summary>The package's message table. Its texts are not part of the project (DESIGN.md, hidden strings):
+    /// <summary>The package's message table. Its texts are not part of the project:
     /// a message asked for by name answers that name, one asked for by number answers "".</summary>
     public static class CNLS
     {

@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 namespace IBM.Data.Tools.Provider.Package.Common
 {
     /// <summary>Strings of the DB2 v8 launcher and the application launcher.
-    /// Hidden strings (DESIGN.md): each member is a lookup keyed by its own name in the package's resource file,
+    /// Each member is a lookup keyed by its own name in the package's resource file,
     /// which ships empty under the base name "" (as DebuggerResources reads it), so a lookup answers null.</summary>
     public static class ResourceStrings
     {
