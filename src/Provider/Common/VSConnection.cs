@@ -95,7 +95,13 @@ namespace IBM.Data.Tools.Provider.Common
 
         public bool DebugOn
         {
-            set { ((StandInConnection)DbConnectionInst).DebugOn = value; }
+            set
+            {
+                if (DbConnectionInst is IfxConnection)
+                    ((IfxConnection)DbConnectionInst).DebugOn = value;
+                else
+                    ((DB2Connection)DbConnectionInst).DebugOn = value;
+            }
         }
 
         /// <summary>The connection XML the debug settings carry (see db2vcxml.ConnectionXml).</summary>
