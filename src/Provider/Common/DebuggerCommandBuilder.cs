@@ -5,7 +5,7 @@ using IBM.Data.DB2;
 namespace IBM.Data.Tools.Provider.Common
 {
     /// <summary>
-    /// Builds the calls of the server's debugger procedures (stubs/db2server/schema.sql, schema SYSPROC): the
+    /// Builds the calls of the server's debugger procedures (schema SYSPROC): the
     /// unified debugger's client session and the session manager. Each command is a stored-procedure call whose
     /// parameters the caller fills by name.
     /// </summary>
@@ -22,14 +22,14 @@ namespace IBM.Data.Tools.Provider.Common
             return command;
         }
 
-        private static DbParameter P(string name, DB2Type type, ParameterDirection direction)
+        private static DbParameter Parameter(string name, DB2Type type, ParameterDirection direction)
         {
             return new DB2Parameter { ParameterName = name, DB2Type = type, Direction = direction };
         }
 
-        private static DbParameter In(string name, DB2Type type) { return P(name, type, ParameterDirection.Input); }
+        private static DbParameter In(string name, DB2Type type) { return Parameter(name, type, ParameterDirection.Input); }
 
-        private static DbParameter Out(string name, DB2Type type) { return P(name, type, ParameterDirection.Output); }
+        private static DbParameter Out(string name, DB2Type type) { return Parameter(name, type, ParameterDirection.Output); }
 
         private VSCommand Client(string procedure, params DbParameter[] more)
         {
