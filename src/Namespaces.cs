@@ -1,4 +1,4 @@
-// Namespaces that the first commit's files import (or alias) but use nothing from: declared so that those lines compile.
+// Namespaces that files import (or alias) but use nothing from: declared so that those lines compile.
 namespace IBM.Data.Common { }
 namespace IBM.Data.ToolsUI { }
 namespace IBM.Data.Tools.Common.VisualStudio.Util { }

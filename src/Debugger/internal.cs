@@ -57,7 +57,7 @@ namespace IBM.Data.Tools.Debugger
 			OnCompleted(this, new EventArgs());
         }
 
-        // Hidden strings (DESIGN.md): a member given a string answers it, one given only a number answers "".
+        // Hidden strings: a member given a string answers it, one given only a number answers "".
         internal static string b(string text, int id) { return text; }
         internal static string getFunctionTraceName(int id) { return ""; }
         internal static readonly string name = "";
@@ -66,7 +66,7 @@ namespace IBM.Data.Tools.Debugger
         internal static readonly string sm_blnBrkCmdLineArgsFilled2 = "";
     }
 
-    /// <summary>Hidden strings (DESIGN.md): answers the string it is given.</summary>
+    /// <summary>Hidden strings: answers the string it is given.</summary>
     internal static class ExceptionFormatter
     {
         internal static string Message(string text, int id) { return text; }
