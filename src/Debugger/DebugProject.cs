@@ -46,8 +46,6 @@ internal class DebugProject : IVsUIHierarchy, IVsProject, IDebugProject {
   private string fileName;
   private int level;
 
-  private const int FirstVsHPropId2 = -2092;
-
   #endregion Class Data
 
   #region Traces
@@ -581,7 +579,7 @@ internal class DebugProject : IVsUIHierarchy, IVsProject, IDebugProject {
       {
         name = ((__VSHPROPID)propId).ToString();
       }
-      else if (propId < (int)__VSHPROPID.VSHPROPID_FIRST && propId >= FirstVsHPropId2)
+      else if (propId < (int)__VSHPROPID.VSHPROPID_FIRST && propId >= (int)__VSHPROPID2.VSHPROPID_FIRST2)
       {
         name = ((__VSHPROPID2)propId).ToString();
       }

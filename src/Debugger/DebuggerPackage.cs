@@ -453,7 +453,7 @@ namespace IBM.Data.Tools.Debugger
 
                 hr = solution.AddVirtualProject(m_hierarchy, (uint)__VSADDVPFLAGS.ADDVP_ExcludeFromSCC);
 
-                if (ErrorHandler.Failed(hr) && hr != unchecked((int)0x80041FE3))
+                if (ErrorHandler.Failed(hr) && hr != VSConstants.VS_E_SOLUTIONNOTOPEN)
                 {
                     m_hierarchy = null;
                     throw Marshal.GetExceptionForHR(hr);
@@ -697,7 +697,7 @@ namespace IBM.Data.Tools.Debugger
             {
                 hr = Marshal.GetHRForException(e);
 
-                if (hr == unchecked((int)0x8004000C))
+                if (hr == VSConstants.OLE_E_PROMPTSAVECANCELLED)
                 {
                     // no need to show user a message box here
                     return;
@@ -1000,7 +1000,7 @@ namespace IBM.Data.Tools.Debugger
                 fileName,
                 0);
 
-            int hr = 0;
+            int hr = VSConstants.S_OK;
 
             try
             {
@@ -1031,7 +1031,7 @@ namespace IBM.Data.Tools.Debugger
         public int OnBeforeCloseSolution(object pUnkReserved)
         {
             IVsSolution solution = this.GetService <IVsSolution> ();
-            solution.RemoveVirtualProject(this.m_hierarchy, 1);
+            solution.RemoveVirtualProject(this.m_hierarchy, (uint)__VSREMOVEVPFLAGS.REMOVEVP_DontCloseHierarchy);
             return VSConstants.S_OK;
         }
 

@@ -10,7 +10,7 @@ namespace IBM.Data.Tools.Debugger
 {
     // Allows us to contain the project factory.
     [ComVisible(false)]
-    [Guid("6d7439a7-afd5-49f8-bdc8-42ceec53b260")]
+    [Guid(DebuggerGuids.ProjectFactory)]
     public class ProjectFactoryWrapper : 
         IVsProjectFactory,
         IVsAggregatableProjectFactoryCorrected,
@@ -23,7 +23,7 @@ namespace IBM.Data.Tools.Debugger
         {
             Guid clsid = new Guid(DebuggerGuids.ProjectFactory);
             Guid riid = VSConstants.IID_IUnknown;
-            uint ctx = 1; // CLSCTX_INPROC_SERVER
+            uint ctx = (uint)CLSCTX.CLSCTX_INPROC_SERVER;
             IntPtr ptr = IntPtr.Zero;
 
             // Ask the native QI to create the project and query for needed interfaces.
