@@ -524,14 +524,13 @@ internal class DebugProject : IVsUIHierarchy, IVsProject, IDebugProject {
     public int GetGuidProperty(uint itemid, int propid, out Guid pguid) {
 
       int returnValue;
-      int itemId = (int)propid;
 
       GetGuidPropertyTrace.WriteEntry(DebuggerResources.DebugProject_03, 
                                       Db2vutlxTrace.Category.Db2, level, fileName, 0);
 
       returnValue = VSConstants.S_OK;
 
-      switch((__VSHPROPID)itemId)
+      switch((__VSHPROPID)propid)
       {
         case __VSHPROPID.VSHPROPID_PreferredLanguageSID:
           pguid = new Guid(DebuggerConstants.VSHierarchy_IVsProjectGuid);
@@ -592,37 +591,35 @@ internal class DebugProject : IVsUIHierarchy, IVsProject, IDebugProject {
         case __VSHPROPID.VSHPROPID_Parent:
             if (m_documents.ContainsKey(itemId))
             {
-              propVal = (object) VSConstants.VSITEMID_ROOT;
+              propVal = VSConstants.VSITEMID_ROOT;
             }
             else
             {
-              propVal = (object) VSConstants.VSITEMID_NIL;
+              propVal = VSConstants.VSITEMID_NIL;
             }
             returnValue = VSConstants.S_OK;
             break;
 
         case __VSHPROPID.VSHPROPID_FirstChild:
-            propVal = (object) VSConstants.VSITEMID_NIL;
+            propVal = VSConstants.VSITEMID_NIL;
             if (itemId == VSConstants.VSITEMID_ROOT)
             {
                 m_documents_position = m_documents.GetEnumerator();
                 if (m_documents_position.MoveNext()) 
                 {
-                    KeyValuePair<uint, string> ntxt = m_documents_position.Current;
-                    propVal = (object) ntxt.Key;
+                    propVal = m_documents_position.Current.Key;
                 }
             }
             returnValue = VSConstants.S_OK;
             break;
 
         case __VSHPROPID.VSHPROPID_NextSibling:
-            propVal = (object) VSConstants.VSITEMID_NIL;
+            propVal = VSConstants.VSITEMID_NIL;
             if (m_documents.ContainsKey(itemId) && SeekToItem(itemId)) 
             {
                 if (m_documents_position.MoveNext()) 
                 {
-                    KeyValuePair<uint, string> ntxt = m_documents_position.Current;
-                    propVal = (object) ntxt.Key;
+                    propVal = m_documents_position.Current.Key;
                 }
             }
             returnValue = VSConstants.S_OK;
@@ -665,7 +662,7 @@ internal class DebugProject : IVsUIHierarchy, IVsProject, IDebugProject {
             break;
 
         case __VSHPROPID.VSHPROPID_Expandable:
-            propVal = (object) false;
+            propVal = false;
             returnValue = VSConstants.S_OK;
             break;
 
@@ -677,7 +674,7 @@ internal class DebugProject : IVsUIHierarchy, IVsProject, IDebugProject {
         case __VSHPROPID.VSHPROPID_ParentHierarchy:
             if (m_documents.ContainsKey(itemId))
             {
-              propVal = (object) this;
+              propVal = this;
             }
             else
             {
@@ -689,27 +686,27 @@ internal class DebugProject : IVsUIHierarchy, IVsProject, IDebugProject {
         case __VSHPROPID.VSHPROPID_ParentHierarchyItemid:
             if (m_documents.ContainsKey(itemId))
             {
-              propVal = (object) VSConstants.VSITEMID_ROOT;
+              propVal = VSConstants.VSITEMID_ROOT;
             }
             else
             {
-              propVal = (object) VSConstants.VSITEMID_NIL;
+              propVal = VSConstants.VSITEMID_NIL;
             }
             returnValue = VSConstants.S_OK;
             break;
 
         case __VSHPROPID.VSHPROPID_ShowOnlyItemCaption:
-            propVal = (object) true;
+            propVal = true;
             returnValue = VSConstants.S_OK;
             break;
 
         case __VSHPROPID.VSHPROPID_HasEnumerationSideEffects:
-            propVal = (object) false;
+            propVal = false;
             returnValue = VSConstants.S_OK;
             break;
 
         default:
-            propVal = (object) 0;
+            propVal = 0;
             returnValue = VSConstants.DISP_E_MEMBERNOTFOUND;
             break;
       }

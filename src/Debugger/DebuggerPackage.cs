@@ -153,7 +153,7 @@ namespace IBM.Data.Tools.Debugger
 
         private DebuggerTaskStatusWindowPane GetTaskStatusWindowPane()
         {
-            ToolWindowPane win = FindToolWindow(typeof(DebuggerTaskStatusWindowPane), 0, true) as ToolWindowPane;
+            ToolWindowPane win = FindToolWindow(typeof(DebuggerTaskStatusWindowPane), 0, true);
 
             if (win == null)
             {
@@ -893,7 +893,7 @@ namespace IBM.Data.Tools.Debugger
                 return;
             }
 
-            statusBar = s_Instance.GetService<IVsStatusbar>() as IVsStatusbar;
+            statusBar = s_Instance.GetService<IVsStatusbar>();
 
             if (statusBar == null)
             {
@@ -910,7 +910,7 @@ namespace IBM.Data.Tools.Debugger
         {
             if (s_Instance != null)
             {
-                IVsUIShell vsShell = s_Instance.GetService<IVsUIShell>() as IVsUIShell;
+                IVsUIShell vsShell = s_Instance.GetService<IVsUIShell>();
                 vsShell.SetWaitCursor();
             }
         }

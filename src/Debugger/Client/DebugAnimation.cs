@@ -51,7 +51,7 @@ namespace IBM.Data.Tools.Debugger.Client
 
                     if (ErrorHandler.Succeeded(spDebugger.GetMode(dbgMode)))
                     {
-                        if ((DBGMODE)((uint)dbgMode[0] & (uint)~DBGMODE.DBGMODE_EncMask) == DBGMODE.DBGMODE_Run)
+                        if ((dbgMode[0] & ~DBGMODE.DBGMODE_EncMask) == DBGMODE.DBGMODE_Run)
                         {
                             StartAnimation();
                         }
@@ -91,7 +91,7 @@ namespace IBM.Data.Tools.Debugger.Client
         {
             try
             {
-                DBGMODE dbgmodeOld = (DBGMODE)((int)dbgmodeNew & (int)~DBGMODE.DBGMODE_Enc);
+                DBGMODE dbgmodeOld = dbgmodeNew & ~DBGMODE.DBGMODE_Enc;
 
                 switch (dbgmodeOld)
                 {
