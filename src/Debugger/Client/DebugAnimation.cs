@@ -91,9 +91,9 @@ namespace IBM.Data.Tools.Debugger.Client
         {
             try
             {
-                DBGMODE dbgmodeOld = dbgmodeNew & ~DBGMODE.DBGMODE_Enc;
+                DBGMODE dbgmode = dbgmodeNew & ~DBGMODE.DBGMODE_Enc;
 
-                switch (dbgmodeOld)
+                switch (dbgmode)
                 {
                     case DBGMODE.DBGMODE_Break:
                         StopAnimation();
