@@ -46,8 +46,6 @@ internal class DebugProject : IVsUIHierarchy, IVsProject, IDebugProject {
   private string fileName;
   private int level;
 
-  private const int FirstVsHPropId2 = -2092;
-
   #endregion Class Data
 
   #region Traces
@@ -526,14 +524,13 @@ internal class DebugProject : IVsUIHierarchy, IVsProject, IDebugProject {
     public int GetGuidProperty(uint itemid, int propid, out Guid pguid) {
 
       int returnValue;
-      int itemId = (int)propid;
 
       GetGuidPropertyTrace.WriteEntry(DebuggerResources.DebugProject_03, 
                                       Db2vutlxTrace.Category.Db2, level, fileName, 0);
 
       returnValue = VSConstants.S_OK;
 
-      switch((__VSHPROPID)itemId)
+      switch((__VSHPROPID)propid)
       {
         case __VSHPROPID.VSHPROPID_PreferredLanguageSID:
           pguid = new Guid(DebuggerConstants.VSHierarchy_IVsProjectGuid);
@@ -581,7 +578,7 @@ internal class DebugProject : IVsUIHierarchy, IVsProject, IDebugProject {
       {
         name = ((__VSHPROPID)propId).ToString();
       }
-      else if (propId < (int)__VSHPROPID.VSHPROPID_FIRST && propId >= FirstVsHPropId2)
+      else if (propId < (int)__VSHPROPID.VSHPROPID_FIRST && propId >= (int)__VSHPROPID2.VSHPROPID_FIRST2)
       {
         name = ((__VSHPROPID2)propId).ToString();
       }
@@ -594,37 +591,35 @@ internal class DebugProject : IVsUIHierarchy, IVsProject, IDebugProject {
         case __VSHPROPID.VSHPROPID_Parent:
             if (m_documents.ContainsKey(itemId))
             {
-              propVal = (object) VSConstants.VSITEMID_ROOT;
+              propVal = VSConstants.VSITEMID_ROOT;
             }
             else
             {
-              propVal = (object) VSConstants.VSITEMID_NIL;
+              propVal = VSConstants.VSITEMID_NIL;
             }
             returnValue = VSConstants.S_OK;
             break;
 
         case __VSHPROPID.VSHPROPID_FirstChild:
-            propVal = (object) VSConstants.VSITEMID_NIL;
+            propVal = VSConstants.VSITEMID_NIL;
             if (itemId == VSConstants.VSITEMID_ROOT)
             {
                 m_documents_position = m_documents.GetEnumerator();
                 if (m_documents_position.MoveNext()) 
                 {
-                    KeyValuePair<uint, string> ntxt = m_documents_position.Current;
-                    propVal = (object) ntxt.Key;
+                    propVal = m_documents_position.Current.Key;
                 }
             }
             returnValue = VSConstants.S_OK;
             break;
 
         case __VSHPROPID.VSHPROPID_NextSibling:
-            propVal = (object) VSConstants.VSITEMID_NIL;
+            propVal = VSConstants.VSITEMID_NIL;
             if (m_documents.ContainsKey(itemId) && SeekToItem(itemId)) 
             {
                 if (m_documents_position.MoveNext()) 
                 {
-                    KeyValuePair<uint, string> ntxt = m_documents_position.Current;
-                    propVal = (object) ntxt.Key;
+                    propVal = m_documents_position.Current.Key;
                 }
             }
             returnValue = VSConstants.S_OK;
@@ -667,7 +662,7 @@ internal class DebugProject : IVsUIHierarchy, IVsProject, IDebugProject {
             break;
 
         case __VSHPROPID.VSHPROPID_Expandable:
-            propVal = (object) false;
+            propVal = false;
             returnValue = VSConstants.S_OK;
             break;
 
@@ -679,7 +674,7 @@ internal class DebugProject : IVsUIHierarchy, IVsProject, IDebugProject {
         case __VSHPROPID.VSHPROPID_ParentHierarchy:
             if (m_documents.ContainsKey(itemId))
             {
-              propVal = (object) this;
+              propVal = this;
             }
             else
             {
@@ -691,27 +686,27 @@ internal class DebugProject : IVsUIHierarchy, IVsProject, IDebugProject {
         case __VSHPROPID.VSHPROPID_ParentHierarchyItemid:
             if (m_documents.ContainsKey(itemId))
             {
-              propVal = (object) VSConstants.VSITEMID_ROOT;
+              propVal = VSConstants.VSITEMID_ROOT;
             }
             else
             {
-              propVal = (object) VSConstants.VSITEMID_NIL;
+              propVal = VSConstants.VSITEMID_NIL;
             }
             returnValue = VSConstants.S_OK;
             break;
 
         case __VSHPROPID.VSHPROPID_ShowOnlyItemCaption:
-            propVal = (object) true;
+            propVal = true;
             returnValue = VSConstants.S_OK;
             break;
 
         case __VSHPROPID.VSHPROPID_HasEnumerationSideEffects:
-            propVal = (object) false;
+            propVal = false;
             returnValue = VSConstants.S_OK;
             break;
 
         default:
-            propVal = (object) 0;
+            propVal = 0;
             returnValue = VSConstants.DISP_E_MEMBERNOTFOUND;
             break;
       }
