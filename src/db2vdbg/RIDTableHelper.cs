@@ -316,7 +316,7 @@ namespace IBM.Data.Tools.db2vdbg
 
             UInt32 lResult = DebuggerUtil.S_OK;
 
-            IBM.Data.Tools.db2vmdlx.ProjectModel modelReader = IBM.Data.Tools.db2vmdlx.ProjectModel.GetModel((IBM.Data.Tools.db2vmdlx.ProjectModelPart)null);
+            IBM.Data.Tools.db2vmdlx.ProjectModel modelReader = IBM.Data.Tools.db2vmdlx.ProjectModel.GetModel(null);
             XmlNode routineNode = modelReader.FindRoutine(FileName);
 
             // No valid node? Return NULL.
