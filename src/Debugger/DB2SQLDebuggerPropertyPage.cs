@@ -21,7 +21,7 @@ namespace IBM.Data.Tools.Debugger
             get { return isDirty; }
             set
             {
-                IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b("", TraceCategory, 4, fileName);
+                IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool("", TraceCategory, 4, fileName);
 
                 if (value != isDirty && !initializationInProgress)
                 {
@@ -43,16 +43,16 @@ namespace IBM.Data.Tools.Debugger
                         m_site.OnStatusChange(updateBitmask);
                 }
 
-                trace.a(0, 0);
+                trace.Record(0, 0);
             }
         }
 
         private bool IsPageValid()
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b("", TraceCategory, 7, fileName);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool("", TraceCategory, 7, fileName);
             ushort dummy;
             bool isValid = getSessionManagerPortValue(sessionManagerPortText.Text, out dummy);
-            trace.a(0, isValid ? 1 : 0);
+            trace.Record(0, isValid ? 1 : 0);
             return isValid;
         }
 
@@ -62,7 +62,7 @@ namespace IBM.Data.Tools.Debugger
         private const int WM_MOUSELAST = 0x020A;
         private const int SW_HIDE = 0;
 
-        private const IBM.Data.Tools.db2vutlx.d.a TraceCategory = (IBM.Data.Tools.db2vutlx.d.a)9;
+        private const IBM.Data.Tools.db2vutlx.MethodTrace.Area TraceCategory = (IBM.Data.Tools.db2vutlx.MethodTrace.Area)9;
 
         // while set, changes made by filling the page are not reported as dirty
         private bool initializationInProgress = true;
@@ -76,9 +76,9 @@ namespace IBM.Data.Tools.Debugger
 
         public DB2SQLDebuggerPropertyPage()
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b("", TraceCategory, 4, fileName);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool("", TraceCategory, 4, fileName);
             InitializeComponent();
-            trace.a(0, 0);
+            trace.Record(0, 0);
             sessionManagerConnectionLabel.Text = IBM.Data.Tools.Utilities.Common.CNLS.loadString("ACC_DPCONNECTION");
             label1.Text = IBM.Data.Tools.Utilities.Common.CNLS.loadString("ACC_DPCONNECTION");
             sessionManagerPortLabel.Text = IBM.Data.Tools.Utilities.Common.CNLS.loadString("ACC_DPPORT");
@@ -90,7 +90,7 @@ namespace IBM.Data.Tools.Debugger
             RECT[] pRect,
             int bModal)
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b("", TraceCategory, 2, fileName);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool("", TraceCategory, 2, fileName);
 
             // the actual instance might not use the passing in parent hWnd but some other control as
             // its elaborate parent window. So let us start by calling SetParent.
@@ -125,12 +125,12 @@ namespace IBM.Data.Tools.Debugger
                 }
             }
 
-            trace.a(0, 0);
+            trace.Record(0, 0);
         }
 
         public int Apply()
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b("", TraceCategory, 2, fileName);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool("", TraceCategory, 2, fileName);
 
             int retVal = VSConstants.S_OK;
             launcherCfg.DB2SQLDebuggingEnabled = enableDB2SQLDebugging.Checked;
@@ -148,13 +148,13 @@ namespace IBM.Data.Tools.Debugger
             launcherCfg.SessionManagerPort = sessionManagerPortValue;
 
             IsDirty = false;
-            trace.a(0, retVal);
+            trace.Record(0, retVal);
             return retVal;
         }
 
         private void InitializePage()
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b("", TraceCategory, 3, fileName);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool("", TraceCategory, 3, fileName);
             initializationInProgress = true;
             try
             {
@@ -194,7 +194,7 @@ namespace IBM.Data.Tools.Debugger
             finally
             {
                 initializationInProgress = false;
-                trace.a(0, 0);
+                trace.Record(0, 0);
             }
         }
 
@@ -204,7 +204,7 @@ namespace IBM.Data.Tools.Debugger
 
         public void GetPageInfo(PROPPAGEINFO[] pPageInfo)
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b("", TraceCategory, 3, fileName);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool("", TraceCategory, 3, fileName);
 
             PROPPAGEINFO pageInfo = new PROPPAGEINFO();
             pageInfo.cb = (uint) Marshal.SizeOf(typeof (PROPPAGEINFO));
@@ -220,7 +220,7 @@ namespace IBM.Data.Tools.Debugger
                 pPageInfo[0] = pageInfo;
             }
 
-            trace.a(0, 0);
+            trace.Record(0, 0);
         }
 
         public void Help(string pszHelpDir)
@@ -233,19 +233,19 @@ namespace IBM.Data.Tools.Debugger
 
         public int IsPageDirty()
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b("", TraceCategory, 5, fileName);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool("", TraceCategory, 5, fileName);
             int retVal;
             if (IsDirty)
                 retVal = VSConstants.S_OK;
             else
                 retVal = VSConstants.S_FALSE;
-            trace.a(0, retVal);
+            trace.Record(0, retVal);
             return retVal;
         }
 
         void IPropertyPage.Move(RECT[] pRect)
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b("", TraceCategory, 4, fileName);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool("", TraceCategory, 4, fileName);
 
             if (pRect == null)
             {
@@ -263,12 +263,12 @@ namespace IBM.Data.Tools.Debugger
                 throw new ArgumentNullException("pRect");
             }
 
-            trace.a(0, 0);
+            trace.Record(0, 0);
         }
 
         public void SetObjects(uint cObjects, object[] ppunk)
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b("", TraceCategory, 2, fileName);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool("", TraceCategory, 2, fileName);
 
             int i = 0;
 
@@ -298,7 +298,7 @@ namespace IBM.Data.Tools.Debugger
                 launcherCfg = null;
             }
 
-            trace.a(0, 0);
+            trace.Record(0, 0);
         }
 
         private DebuggerLauncherCfg GetFlavoredCfgFromIVsCfg(IVsCfg cfg)
@@ -308,14 +308,14 @@ namespace IBM.Data.Tools.Debugger
 
         public void SetPageSite(IPropertyPageSite pPageSite)
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b("", TraceCategory, 2, fileName);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool("", TraceCategory, 2, fileName);
             m_site = pPageSite;
-            trace.a(0, 0);
+            trace.Record(0, 0);
         }
 
         public void Show(uint nCmdShow)
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b("", TraceCategory, 2, fileName);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool("", TraceCategory, 2, fileName);
             if (nCmdShow == SW_HIDE)
             {
                 this.Hide();
@@ -324,7 +324,7 @@ namespace IBM.Data.Tools.Debugger
             {
                 this.Show();
             }
-            trace.a(0, 0);
+            trace.Record(0, 0);
         }
 
         public int TranslateAccelerator(MSG[] pMsg)
@@ -371,7 +371,7 @@ namespace IBM.Data.Tools.Debugger
         
         private void enableDB2SQLDebugging_CheckedChanged(object sender, EventArgs e)
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b("", TraceCategory, 3, fileName);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool("", TraceCategory, 3, fileName);
             bool oldState = false;
 
             oldState = launcherCfg.DB2SQLDebuggingEnabled;
@@ -379,12 +379,12 @@ namespace IBM.Data.Tools.Debugger
             {
                 IsDirty = true;
             }
-            trace.a(0, 0);
+            trace.Record(0, 0);
         }
 
         private void sessionManagerConnectionNameCombo_SelectedValueChanged(object sender, EventArgs e)
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b("", TraceCategory, 3, fileName);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool("", TraceCategory, 3, fileName);
             string oldSelection = "";
 
             oldSelection = launcherCfg.SessionManagerConnectionName;
@@ -392,13 +392,13 @@ namespace IBM.Data.Tools.Debugger
             {
                 IsDirty = true;
             }
-            trace.a(0, 0);
+            trace.Record(0, 0);
         }
 
 
         private void RefreshConnectionList()
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b("", TraceCategory, 3, fileName);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool("", TraceCategory, 3, fileName);
 
             List<string> connectionNames = null;
             DataExplorerConnectionManager connMgr = DebuggerPackage.s_Instance.GetService<DataExplorerConnectionManager>();
@@ -429,7 +429,7 @@ namespace IBM.Data.Tools.Debugger
                 IsDirty = (sessionManagerConnectionNameCombo.Text != previousConnectionString);
             }
 
-            trace.a(0, 0);
+            trace.Record(0, 0);
         }
 
         // helper that determines the value of sessionManagerPort w.r.t. the magic session manager port value.
@@ -467,13 +467,13 @@ namespace IBM.Data.Tools.Debugger
 
         private void txtHostName_TextChanged(object sender, EventArgs e)
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b("", TraceCategory, 3, fileName);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool("", TraceCategory, 3, fileName);
             string oldHostName = launcherCfg.SessionManagerHost;
             if (txtHostName.Text != oldHostName)
             {
                 IsDirty = true;
             }
-            trace.a(0, 0);
+            trace.Record(0, 0);
         }
 
         private void sessionManagerConnectionLabel_Click(object sender, EventArgs e)

@@ -33,14 +33,14 @@ namespace IBM.Data.Tools.Debugger
 
         static private string fileName = "DebugLaunchHelpers.cs";
 
-        static private d ExecuteWithoutDebuggingTrace = new d();
+        static private MethodTrace ExecuteWithoutDebuggingTrace = new MethodTrace();
 
         static internal void ExecuteWithoutDebugging(VSConnection vsConn, string procedureName, string schemaName, string uniqueName)
         {
             int
               iTraceItem = 0;
 
-            ExecuteWithoutDebuggingTrace = new d(iTraceItem++, d.a.METHODENTRY, 3, fileName, "g_ExecuteWithoutDebugging");
+            ExecuteWithoutDebuggingTrace = new MethodTrace(iTraceItem++, MethodTrace.Area.METHODENTRY, 3, fileName, "g_ExecuteWithoutDebugging");
             try
             {
                 if (schemaName == null || schemaName == "")
@@ -136,7 +136,7 @@ namespace IBM.Data.Tools.Debugger
             }
         }
 
-        static private d QueryStatusExecuteTrace = new d();
+        static private MethodTrace QueryStatusExecuteTrace = new MethodTrace();
 
         static internal void QueryStatusExecute(VSConnection connection,
             string procedureName,
@@ -148,7 +148,7 @@ namespace IBM.Data.Tools.Debugger
             int
               iTraceItem = 0;
 
-            QueryStatusExecuteTrace = new d(iTraceItem++, d.a.METHODENTRY, 7, fileName, "g_QueryStatusExecute");
+            QueryStatusExecuteTrace = new MethodTrace(iTraceItem++, MethodTrace.Area.METHODENTRY, 7, fileName, "g_QueryStatusExecute");
             visible = false;
             enabled = false;
             try
@@ -186,7 +186,7 @@ namespace IBM.Data.Tools.Debugger
             int
               iTraceItem = 0;
 
-            QueryStatusExecuteTrace = new d(iTraceItem++, d.a.METHODENTRY, 7, fileName, "g_QueryStatusExecute");
+            QueryStatusExecuteTrace = new MethodTrace(iTraceItem++, MethodTrace.Area.METHODENTRY, 7, fileName, "g_QueryStatusExecute");
             visible = false;
             enabled = false;
             try
@@ -215,7 +215,7 @@ namespace IBM.Data.Tools.Debugger
             }
         }
 
-        static private d ShowResultsInDataGridTrace = new d();
+        static private MethodTrace ShowResultsInDataGridTrace = new MethodTrace();
 
         static internal void ShowResultsInDataGrid(VSCommand cmd, DataSet ds, string schemaName, string procedureName, string dataConnectionName, VSConnection vsConn, string uniqueName)
         {
@@ -224,7 +224,7 @@ namespace IBM.Data.Tools.Debugger
                 iTraceItem = 0;
             IBMVSDesigner designer = null;
 
-            ShowResultsInDataGridTrace = new d(iTraceItem++, d.a.METHODENTRY, 3, fileName, "g_ShowResultsInDataGrid");
+            ShowResultsInDataGridTrace = new MethodTrace(iTraceItem++, MethodTrace.Area.METHODENTRY, 3, fileName, "g_ShowResultsInDataGrid");
 
             if (ds != null)
             {
@@ -287,11 +287,11 @@ namespace IBM.Data.Tools.Debugger
             ShowResultsInDataGridTrace.unwind(0);
         }
 
-        static private d RunProcedureOptionsDialogTrace = new d();
+        static private MethodTrace RunProcedureOptionsDialogTrace = new MethodTrace();
 
         static internal bool RunProcedureOptionsDialog(VSConnection vsConn, string procedureName, string schemaName, string uniqueName, string version, out ProcedureOptions procedureOptions)
         {
-            RunProcedureOptionsDialogTrace = new d(0, d.a.METHODENTRY, 3, fileName, "g_RunProcedureOptionsDialog");
+            RunProcedureOptionsDialogTrace = new MethodTrace(0, MethodTrace.Area.METHODENTRY, 3, fileName, "g_RunProcedureOptionsDialog");
             procedureOptions = null;
 
             ProcedureRunOptionsDlg runOptDlg = new ProcedureRunOptionsDlg(ProcParamDataView.MODE.DEBUG, vsConn, schemaName, uniqueName, procedureName);
@@ -336,7 +336,7 @@ namespace IBM.Data.Tools.Debugger
             int
                 iTraceItem = 0;
 
-            d startDaemonMgrTrace = new d(iTraceItem++, d.a.METHODENTRY, 3, fileName, "startDaemonManager - daemon manager with settings");
+            MethodTrace startDaemonMgrTrace = new MethodTrace(iTraceItem++, MethodTrace.Area.METHODENTRY, 3, fileName, "startDaemonManager - daemon manager with settings");
             #endregion
             try
             {
@@ -372,7 +372,7 @@ namespace IBM.Data.Tools.Debugger
             int
                 iTraceItem = 0;
 
-            d stopDaemonMgrTrace = new d(iTraceItem++, d.a.METHODENTRY, 3, fileName, "stopDaemonManager - daemon manager");
+            MethodTrace stopDaemonMgrTrace = new MethodTrace(iTraceItem++, MethodTrace.Area.METHODENTRY, 3, fileName, "stopDaemonManager - daemon manager");
             #endregion
   
             if (daemonManager != null)
@@ -397,7 +397,7 @@ namespace IBM.Data.Tools.Debugger
             int
                 iTraceItem = 0;
 
-            d CreateDebuggingSettings = new d(iTraceItem++, d.a.METHODENTRY, 3, fileName, "CreateDebuggingSettings");
+            MethodTrace CreateDebuggingSettings = new MethodTrace(iTraceItem++, MethodTrace.Area.METHODENTRY, 3, fileName, "CreateDebuggingSettings");
             #endregion
 
             IBM.Data.Tools.db2vcxml.DebuggingSettings debuggingSettings = null;

@@ -4,7 +4,7 @@ using ds = System.Runtime.InteropServices;
 using dt = System.Threading;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Shell.Interop;
-using dtd = IBM.Data.Tools.db2vutlx.d;
+using MethodTrace = IBM.Data.Tools.db2vutlx.MethodTrace;
 using IBM.Data.Common;
 
 namespace IBM.Data.Tools.Debugger
@@ -14,14 +14,14 @@ namespace IBM.Data.Tools.Debugger
 	{
 		public static void OutputDebugString( String message )
 		{
-			OutputDebugStringTrace.a( fileName, traceDebugger, 2, fileName, 
+			OutputDebugStringTrace.Record( fileName, traceDebugger, 2, fileName, 
 				FileMarks.OutputDebugStringEnter );
 
-			OutputDebugStringTrace.c( FileMarks.OutputDebugStringMessage, message );
+			OutputDebugStringTrace.Text( FileMarks.OutputDebugStringMessage, message );
 
 			lock( typeof( DebugOutput ) )
 			{
-				OutputDebugStringTrace.a( mDebugOutputList.Count > 0, FileMarks.OutputDebugStringAssert0, fileName );
+				OutputDebugStringTrace.Record( mDebugOutputList.Count > 0, FileMarks.OutputDebugStringAssert0, fileName );
 
 				foreach ( IDebugOutput debugOutput in mDebugOutputList )
 				{
@@ -36,7 +36,7 @@ namespace IBM.Data.Tools.Debugger
 			}
 
 
-			OutputDebugStringTrace.a( FileMarks.OutputDebugStringExit, 0 );
+			OutputDebugStringTrace.Record( FileMarks.OutputDebugStringExit, 0 );
 		}
 
 		public static void OutputDebugString( ResourceID resourceId )
@@ -56,7 +56,7 @@ namespace IBM.Data.Tools.Debugger
 
 		public static void AddDebugOutput( IDebugOutput output )
 		{
-			AddDebugOutputTrace.a( fileName, traceDebugger, 2, fileName,
+			AddDebugOutputTrace.Record( fileName, traceDebugger, 2, fileName,
 				FileMarks.AddDebugOutputEnter );
 
 			if ( output != null )
@@ -68,12 +68,12 @@ namespace IBM.Data.Tools.Debugger
 				}
 			}
 
-			AddDebugOutputTrace.a( FileMarks.AddDebugOutputExit, 0 );
+			AddDebugOutputTrace.Record( FileMarks.AddDebugOutputExit, 0 );
 		}
 
 		public static void RemoveDebugOutput( IDebugOutput output )
 		{
-			RemoveDebugOutputTrace.a( fileName, traceDebugger, 2, fileName,
+			RemoveDebugOutputTrace.Record( fileName, traceDebugger, 2, fileName,
 				FileMarks.RemoveDebugOutputEnter );
 
 			if ( output != null )
@@ -85,19 +85,19 @@ namespace IBM.Data.Tools.Debugger
 				}
 			}
 
-			RemoveDebugOutputTrace.a( FileMarks.RemoveDebugOutputExit, 0 );
+			RemoveDebugOutputTrace.Record( FileMarks.RemoveDebugOutputExit, 0 );
 		}
 
 		static DebugOutput()
 		{
-			OutputDebugStringTrace = new dtd();
-			AddDebugOutputTrace = new dtd();
-			RemoveDebugOutputTrace = new dtd();
+			OutputDebugStringTrace = new MethodTrace();
+			AddDebugOutputTrace = new MethodTrace();
+			RemoveDebugOutputTrace = new MethodTrace();
 
 			mDebugOutputList = new System.Collections.ArrayList();
 		}
 
-		const dtd.a traceDebugger = (dtd.a) 9;
+		const MethodTrace.Area traceDebugger = (MethodTrace.Area) 9;
 		struct FileMarks
 		{
 			public const int OutputDebugStringEnter = 1;
@@ -111,9 +111,9 @@ namespace IBM.Data.Tools.Debugger
 		}
 
 		const string fileName = "DebugOutput.cs";
-		static dtd OutputDebugStringTrace;
-		static dtd AddDebugOutputTrace;
-		static dtd RemoveDebugOutputTrace;
+		static MethodTrace OutputDebugStringTrace;
+		static MethodTrace AddDebugOutputTrace;
+		static MethodTrace RemoveDebugOutputTrace;
 
 		static System.Collections.IList mDebugOutputList;
 	}

@@ -50,7 +50,7 @@ namespace IBM.Data.Tools.Debugger
         private static string fileName = "DebuggerLauncherCfg.cs";      // Used in trace output
 
         // Trace component used for all trace output of this class
-        private const IBM.Data.Tools.db2vutlx.d.a TraceComponent = (IBM.Data.Tools.db2vutlx.d.a)9;
+        private const IBM.Data.Tools.db2vutlx.MethodTrace.Area TraceComponent = (IBM.Data.Tools.db2vutlx.MethodTrace.Area)9;
         
         /// <summary>
         /// This static function can be used to get the flavored project cfg from an IVsCgf object.
@@ -66,7 +66,7 @@ namespace IBM.Data.Tools.Debugger
         /// </summary>
         public DebuggerLauncherCfg(IVsCfg baseConfiguration, IVsProjectFlavorCfg innerConfiguration)
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("", 16), TraceComponent, 4, fileName);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("", 16), TraceComponent, 4, fileName);
             innerCfg = innerConfiguration;
             // save my base config
             this.baseCfg = baseConfiguration;
@@ -75,7 +75,7 @@ namespace IBM.Data.Tools.Debugger
 
             this.connectionMap = new ConnectionMap();
 
-            trace.a(0, 0);
+            trace.Record(0, 0);
         }
 
         #region IVsProjectFlavorCfg Members
@@ -84,7 +84,7 @@ namespace IBM.Data.Tools.Debugger
         /// </summary>
         public int Close()
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("", 14), TraceComponent, 2, fileName);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("", 14), TraceComponent, 2, fileName);
             int hr = VSConstants.S_OK;
 
             mapIVsCfgToFlavoredCfg.Remove(this.baseCfg);
@@ -113,7 +113,7 @@ namespace IBM.Data.Tools.Debugger
                 this.innerCfg = null;
             }
 
-            trace.a(0, hr);
+            trace.Record(0, hr);
             return hr;
         }
 
@@ -125,7 +125,7 @@ namespace IBM.Data.Tools.Debugger
         /// <param name="ppCfg">The requested configuration object.</param>
         public int get_CfgType(ref Guid iidCfg, out IntPtr ppCfg)
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("", 6), TraceComponent, 5, fileName);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("", 6), TraceComponent, 5, fileName);
             int hr = VSConstants.S_OK;
 
             ppCfg = IntPtr.Zero;
@@ -149,7 +149,7 @@ namespace IBM.Data.Tools.Debugger
                 }
             }
 
-            trace.a(0, hr);
+            trace.Record(0, hr);
             return hr;
         }
         #endregion IVsProjectFlavorCfg Members
@@ -161,7 +161,7 @@ namespace IBM.Data.Tools.Debugger
         /// </summary>
         public int DebugLaunch(UInt32 grfLaunch)
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("", 16), TraceComponent, 1, fileName, 0);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("", 16), TraceComponent, 1, fileName, 0);
 
             int hr = VSConstants.S_OK;
             VSProc procProvider = null;
@@ -176,13 +176,13 @@ namespace IBM.Data.Tools.Debugger
                         IVsDebuggableProjectCfg baseDebuggableCfg = baseCfg as IVsDebuggableProjectCfg;
                         if (baseDebuggableCfg == null)
                         {
-                            trace.a(0, VSConstants.E_NOTIMPL);
+                            trace.Record(0, VSConstants.E_NOTIMPL);
                             return VSConstants.E_NOTIMPL;
                         }
 
-                        trace.c(0, WaitForEventTask.b("", 16));
+                        trace.Text(0, WaitForEventTask.b("", 16));
                         hr = baseDebuggableCfg.DebugLaunch(grfLaunch);
-                        trace.a(0, hr);
+                        trace.Record(0, hr);
                         return hr;
                     }
 
@@ -192,7 +192,7 @@ namespace IBM.Data.Tools.Debugger
                     p = this.GetProject();
                     if (p == null)
                     {
-                        trace.a(0, WaitForEventTask.b("", 16), VSConstants.E_FAIL);
+                        trace.Record(0, WaitForEventTask.b("", 16), VSConstants.E_FAIL);
                         throw Marshal.GetExceptionForHR(VSConstants.E_FAIL);
                     }
 
@@ -243,7 +243,7 @@ namespace IBM.Data.Tools.Debugger
                 catch (Exception e)
                 {
                     hr = Marshal.GetHRForException(e);
-                    trace.a(0, e.ToString(), hr);
+                    trace.Record(0, e.ToString(), hr);
                 }
             }
             else
@@ -260,7 +260,7 @@ namespace IBM.Data.Tools.Debugger
                 }
             }
 
-            trace.a(0, hr);
+            trace.Record(0, hr);
             return hr;
         }
 
@@ -333,7 +333,7 @@ namespace IBM.Data.Tools.Debugger
         /// <param name="ppIVsOutput">The p I output.</param>
         public int OpenOutput(string szOutputCanonicalName, out IVsOutput ppIVsOutput)
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("", 10), TraceComponent, 10, fileName, 0);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("", 10), TraceComponent, 10, fileName, 0);
 
             int hr = VSConstants.S_OK;
             ppIVsOutput = null;
@@ -355,7 +355,7 @@ namespace IBM.Data.Tools.Debugger
                 }
             }
 
-            trace.a(0, hr);
+            trace.Record(0, hr);
             return hr;
         }
 
@@ -365,7 +365,7 @@ namespace IBM.Data.Tools.Debugger
         /// </summary>
         public int QueryDebugLaunch(UInt32 grfLaunch, out int pfCanLaunch)
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("", 19), TraceComponent, 8, fileName);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("", 19), TraceComponent, 8, fileName);
 
             int hr = VSConstants.S_OK;
             pfCanLaunch = 0;
@@ -387,13 +387,13 @@ namespace IBM.Data.Tools.Debugger
                 }
             }
 
-            trace.a(0, hr);
+            trace.Record(0, hr);
             return hr;
         }
 
         public int get_BuildableProjectCfg(out IVsBuildableProjectCfg ppIVsBuildableProjectCfg)
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("", 15), TraceComponent, 10, fileName, 0);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("", 15), TraceComponent, 10, fileName, 0);
 
             int hr = VSConstants.S_OK;
             ppIVsBuildableProjectCfg = null;
@@ -415,7 +415,7 @@ namespace IBM.Data.Tools.Debugger
                 }
             }
 
-            trace.a(0, hr);
+            trace.Record(0, hr);
             return hr;
         }
 
@@ -424,7 +424,7 @@ namespace IBM.Data.Tools.Debugger
         /// </summary>
         public int get_CanonicalName(out string pbstrCanonicalName)
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("", 8), TraceComponent, 10, fileName, 0);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("", 8), TraceComponent, 10, fileName, 0);
 
             int hr = VSConstants.S_OK;
             pbstrCanonicalName = null;
@@ -446,7 +446,7 @@ namespace IBM.Data.Tools.Debugger
                 }
             }
 
-            trace.a(0, hr);
+            trace.Record(0, hr);
             return hr;
         }
 
@@ -474,7 +474,7 @@ namespace IBM.Data.Tools.Debugger
         /// </summary>
         public int get_IsPackaged(out int pfIsPackaged)
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("", 0), TraceComponent, 10, fileName, 0);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("", 0), TraceComponent, 10, fileName, 0);
 
             int hr = VSConstants.S_OK;
             pfIsPackaged = 0;
@@ -496,7 +496,7 @@ namespace IBM.Data.Tools.Debugger
                 }
             }
 
-            trace.a(0, hr);
+            trace.Record(0, hr);
             return hr;
         }
 
@@ -511,11 +511,11 @@ namespace IBM.Data.Tools.Debugger
         /// </summary>
         public int get_IsSpecifyingOutputSupported(out int pfIsSpecifyingOutputSupported)
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("", 19), TraceComponent, 2, fileName, 0);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("", 19), TraceComponent, 2, fileName, 0);
 
             pfIsSpecifyingOutputSupported = 0;
 
-            trace.a(0, VSConstants.S_OK);
+            trace.Record(0, VSConstants.S_OK);
             return VSConstants.S_OK;
         }
 
@@ -524,11 +524,11 @@ namespace IBM.Data.Tools.Debugger
         /// </summary>
         public int get_Platform(out Guid pguidPlatform)
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("", 14), TraceComponent, 10, fileName, 0);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("", 14), TraceComponent, 10, fileName, 0);
 
             pguidPlatform = Guid.Empty;
 
-            trace.a(0, VSConstants.E_NOTIMPL);
+            trace.Record(0, VSConstants.E_NOTIMPL);
             return VSConstants.E_NOTIMPL;
         }
 
@@ -537,11 +537,11 @@ namespace IBM.Data.Tools.Debugger
         /// </summary>
         public int get_ProjectCfgProvider(out IVsProjectCfgProvider ppIVsProjectCfgProvider)
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("", 9), TraceComponent, 10, fileName, 0);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("", 9), TraceComponent, 10, fileName, 0);
 
             ppIVsProjectCfgProvider = null;
 
-            trace.a(0, VSConstants.E_NOTIMPL);
+            trace.Record(0, VSConstants.E_NOTIMPL);
             return VSConstants.E_NOTIMPL;
         }
 
@@ -550,11 +550,11 @@ namespace IBM.Data.Tools.Debugger
         /// </summary>
         public int get_RootURL(out string pbstrRootURL)
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("", 5), TraceComponent, 10, fileName, 0);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("", 5), TraceComponent, 10, fileName, 0);
 
             pbstrRootURL = null;
 
-            trace.a(0, VSConstants.E_NOTIMPL);
+            trace.Record(0, VSConstants.E_NOTIMPL);
             return VSConstants.E_NOTIMPL;
         }
 
@@ -563,11 +563,11 @@ namespace IBM.Data.Tools.Debugger
         /// </summary>
         public int get_TargetCodePage(out uint puiTargetCodePage)
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("", 14), TraceComponent, 10, fileName, 0);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("", 14), TraceComponent, 10, fileName, 0);
 
             puiTargetCodePage = 0;
 
-            trace.a(0, VSConstants.E_NOTIMPL);
+            trace.Record(0, VSConstants.E_NOTIMPL);
             return VSConstants.E_NOTIMPL;
         }
 
@@ -576,9 +576,9 @@ namespace IBM.Data.Tools.Debugger
         /// </summary>
         public int get_UpdateSequenceNumber(ULARGE_INTEGER[] puliUSN)
         {
-            IBM.Data.Tools.db2vutlx.b trace = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("", 14), TraceComponent, 10, fileName, 0);
+            IBM.Data.Tools.db2vutlx.TraceTool trace = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("", 14), TraceComponent, 10, fileName, 0);
 
-            trace.a(0, VSConstants.E_NOTIMPL);
+            trace.Record(0, VSConstants.E_NOTIMPL);
             return VSConstants.E_NOTIMPL;
         }
         #endregion IVsDebuggableProjectCfg Members

@@ -97,7 +97,7 @@ namespace IBM.Data.Tools.Debugger
         {
             object retObject = null;
 
-            GetServiceTrace.d(195, Db2vUtlxWrapper.Trace.ArgType.Char, 4, fileName, 0);
+            GetServiceTrace.Record(195, Db2vUtlxWrapper.Trace.ArgType.Char, 4, fileName, 0);
 
             try
             {
@@ -142,12 +142,12 @@ namespace IBM.Data.Tools.Debugger
             }
             catch (Exception e)
             {
-                GetServiceTrace.d(0, e.ToString(), 0);
+                GetServiceTrace.Record(0, e.ToString(), 0);
                 throw;
             }
             finally
             {
-                GetServiceTrace.d(0, (retObject == null) ? 0 : 1);
+                GetServiceTrace.Record(0, (retObject == null) ? 0 : 1);
             }
         }
 
@@ -184,7 +184,7 @@ namespace IBM.Data.Tools.Debugger
 
         protected override void Initialize()
         {
-            InitializeTrace.d(147, Db2vUtlxWrapper.Trace.ArgType.Char, 2, fileName, 0);
+            InitializeTrace.Record(147, Db2vUtlxWrapper.Trace.ArgType.Char, 2, fileName, 0);
 
             try
             {
@@ -215,12 +215,12 @@ namespace IBM.Data.Tools.Debugger
             }
             catch (Exception e)
             {
-                InitializeTrace.d(0, e.ToString(), 0);
+                InitializeTrace.Record(0, e.ToString(), 0);
                 throw;
             }
             finally
             {
-                InitializeTrace.d(0, 0);
+                InitializeTrace.Record(0, 0);
             }
         }
 
@@ -280,7 +280,7 @@ namespace IBM.Data.Tools.Debugger
 
         private object OnCreateService(IServiceContainer container, Type serviceType)
         {
-            OnCreateServiceTrace.d(195, Db2vUtlxWrapper.Trace.ArgType.Char, 2, fileName, 0);
+            OnCreateServiceTrace.Record(195, Db2vUtlxWrapper.Trace.ArgType.Char, 2, fileName, 0);
 
             object retObject = null;
 
@@ -317,18 +317,18 @@ namespace IBM.Data.Tools.Debugger
             }
             catch (Exception e)
             {
-                OnCreateServiceTrace.d(0, e.ToString(), 0);
+                OnCreateServiceTrace.Record(0, e.ToString(), 0);
                 throw;
             }
             finally
             {
-                OnCreateServiceTrace.d(0, 0);
+                OnCreateServiceTrace.Record(0, 0);
             }
         }
 
         protected override void Dispose(bool disposing)
         {
-            DisposeTrace.d(194, Db2vUtlxWrapper.Trace.ArgType.Char, 2, fileName, 0);
+            DisposeTrace.Record(194, Db2vUtlxWrapper.Trace.ArgType.Char, 2, fileName, 0);
 
             try
             {
@@ -351,30 +351,30 @@ namespace IBM.Data.Tools.Debugger
             }
             catch (Exception e)
             {
-                DisposeTrace.d(0, e.ToString(), 0);
+                DisposeTrace.Record(0, e.ToString(), 0);
                 throw;
             }
             finally
             {
-                DisposeTrace.d(0, 0);
+                DisposeTrace.Record(0, 0);
             }
         }
 
         protected override object GetAutomationObject(string propName)
         {
-            GetAutomationObjectTrace.d(196, Db2vUtlxWrapper.Trace.ArgType.Char, 1, fileName, 0);
+            GetAutomationObjectTrace.Record(196, Db2vUtlxWrapper.Trace.ArgType.Char, 1, fileName, 0);
 
             try
             {
                 if (propName == "IBM.Data.Tools.Debugger.IDB2DebugLaunch")
                 {
-                    GetAutomationObjectTrace.d(197, propName);
+                    GetAutomationObjectTrace.Record(197, propName);
 
                     return GetService(typeof(IDebugLaunch));
                 }
                 else if (propName == "IBM.Data.Tools.Debugger.IUnifiedDebugLaunch")
                 {
-                    GetAutomationObjectTrace.d(197, propName);
+                    GetAutomationObjectTrace.Record(197, propName);
 
                     return GetService(typeof(IDebugLaunchUnified));
                 }
@@ -383,7 +383,7 @@ namespace IBM.Data.Tools.Debugger
             }
             finally
             {
-                GetAutomationObjectTrace.d(0, 0);
+                GetAutomationObjectTrace.Record(0, 0);
             }
         }
 
@@ -405,7 +405,7 @@ namespace IBM.Data.Tools.Debugger
         // load the extension dlls
         internal void LoadRequiredPackages()
         {
-            LoadRequiredPackagesTrace.d(0,
+            LoadRequiredPackagesTrace.Record(0,
                 Db2vUtlxWrapper.Trace.ArgType.Char,
                 5,
                 fileName,
@@ -419,13 +419,13 @@ namespace IBM.Data.Tools.Debugger
             vsShell.LoadPackage(ref guidDT, out dummy);
             vsShell.LoadPackage(ref guidDesNative, out dummy);
 
-            LoadRequiredPackagesTrace.d(0, 0);
+            LoadRequiredPackagesTrace.Record(0, 0);
         }
 
         public void CreateVirtualProject()
         {
             Db2vUtlxWrapper.Trace CreateVirtualProjectTrace = new Db2vUtlxWrapper.Trace();
-            CreateVirtualProjectTrace.d(0,
+            CreateVirtualProjectTrace.Record(0,
                 Db2vUtlxWrapper.Trace.ArgType.Char,
                 3,
                 fileName,
@@ -435,7 +435,7 @@ namespace IBM.Data.Tools.Debugger
             {
                 if (m_hierarchy != null)
                 {
-                    CreateVirtualProjectTrace.d(0, "Debug virtual project already created");
+                    CreateVirtualProjectTrace.Record(0, "Debug virtual project already created");
                     return;
                 }
 
@@ -464,19 +464,19 @@ namespace IBM.Data.Tools.Debugger
             }
             catch (Exception theEx)
             {
-                CreateVirtualProjectTrace.d(0, theEx.ToString(), Marshal.GetHRForException(theEx));
+                CreateVirtualProjectTrace.Record(0, theEx.ToString(), Marshal.GetHRForException(theEx));
                 throw theEx;
             }
             finally
             {
-                CreateVirtualProjectTrace.d(0, 0);
+                CreateVirtualProjectTrace.Record(0, 0);
             }
         }
 
         internal void RemoveVirtualProject()
         {
             Db2vUtlxWrapper.Trace RemoveVirtualProjectTrace = new Db2vUtlxWrapper.Trace();
-            RemoveVirtualProjectTrace.d(0,
+            RemoveVirtualProjectTrace.Record(0,
                 Db2vUtlxWrapper.Trace.ArgType.Char,
                 3,
                 fileName,
@@ -491,7 +491,7 @@ namespace IBM.Data.Tools.Debugger
                 }
                 else
                 {
-                    RemoveVirtualProjectTrace.d(0, "Virtual project not created. Unable to remove it.");
+                    RemoveVirtualProjectTrace.Record(0, "Virtual project not created. Unable to remove it.");
                 }
 
                 if (m_solutionEventsCookie != 0)
@@ -502,18 +502,18 @@ namespace IBM.Data.Tools.Debugger
             }
             catch (Exception e)
             {
-                RemoveVirtualProjectTrace.d(0, e.ToString(), 0);
+                RemoveVirtualProjectTrace.Record(0, e.ToString(), 0);
             }
             finally
             {
-                RemoveVirtualProjectTrace.d(0, 0);
+                RemoveVirtualProjectTrace.Record(0, 0);
             }
         }
 
         private void RegisterDebugProtocol()
         {
             Db2vUtlxWrapper.Trace RegisterDebugProtocolTrace = new Db2vUtlxWrapper.Trace();
-            RegisterDebugProtocolTrace.d(0,
+            RegisterDebugProtocolTrace.Record(0,
                 Db2vUtlxWrapper.Trace.ArgType.Char,
                 3,
                 fileName,
@@ -544,7 +544,7 @@ namespace IBM.Data.Tools.Debugger
             }
             finally
             {
-                RegisterDebugProtocolTrace.d(0, 0);
+                RegisterDebugProtocolTrace.Record(0, 0);
             }
             
         }
@@ -553,7 +553,7 @@ namespace IBM.Data.Tools.Debugger
         {
             Db2vUtlxWrapper.Trace UnregisterDebugProtocolTrace = new Db2vUtlxWrapper.Trace();
 
-            UnregisterDebugProtocolTrace.d(0,
+            UnregisterDebugProtocolTrace.Record(0,
                 Db2vUtlxWrapper.Trace.ArgType.Char,
                 3,
                 fileName,
@@ -566,14 +566,14 @@ namespace IBM.Data.Tools.Debugger
                 dbgProtocol.RemoveDebuggableProtocol(s_debugProtocolPrefix);
             }
 
-            UnregisterDebugProtocolTrace.d(0, 0);
+            UnregisterDebugProtocolTrace.Record(0, 0);
         }
 
         private void RegisterDebugOutput()
         {
             Db2vUtlxWrapper.Trace RegisterDebugOutputTrace = new Db2vUtlxWrapper.Trace();
 
-            RegisterDebugOutputTrace.d(0,
+            RegisterDebugOutputTrace.Record(0,
                 Db2vUtlxWrapper.Trace.ArgType.Char,
                 3,
                 fileName,
@@ -585,11 +585,11 @@ namespace IBM.Data.Tools.Debugger
             }
             catch (Exception e)
             {
-                RegisterDebugOutputTrace.d(0, e.ToString(), 0);
+                RegisterDebugOutputTrace.Record(0, e.ToString(), 0);
             }
             finally
             {
-                RegisterDebugOutputTrace.d(0, 0);
+                RegisterDebugOutputTrace.Record(0, 0);
             }
         }
 
@@ -597,7 +597,7 @@ namespace IBM.Data.Tools.Debugger
         {
             Db2vUtlxWrapper.Trace UnregisterDebugOutputTrace = new Db2vUtlxWrapper.Trace();
 
-            UnregisterDebugOutputTrace.d(0,
+            UnregisterDebugOutputTrace.Record(0,
                 Db2vUtlxWrapper.Trace.ArgType.Char,
                 3,
                 fileName,
@@ -609,17 +609,17 @@ namespace IBM.Data.Tools.Debugger
             }
             catch (Exception e)
             {
-                UnregisterDebugOutputTrace.d(0, e.ToString(), 0);
+                UnregisterDebugOutputTrace.Record(0, e.ToString(), 0);
             }
             finally
             {
-                UnregisterDebugOutputTrace.d(0, 0);
+                UnregisterDebugOutputTrace.Record(0, 0);
             }
         }
 
         private bool InCmdLineMode()
         {
-            InCmdLineModeTrace.d(0,
+            InCmdLineModeTrace.Record(0,
                 Db2vUtlxWrapper.Trace.ArgType.Char,
                 3,
                 fileName,
@@ -641,7 +641,7 @@ namespace IBM.Data.Tools.Debugger
                 }
             }
 
-            InCmdLineModeTrace.d(0, retval ? 1 : 0);
+            InCmdLineModeTrace.Record(0, retval ? 1 : 0);
 
             return retval;
         }
@@ -650,7 +650,7 @@ namespace IBM.Data.Tools.Debugger
         {
             Db2vUtlxWrapper.Trace CreateDebugEnvironmentTrace = new Db2vUtlxWrapper.Trace();
 
-            CreateDebugEnvironmentTrace.d(0,
+            CreateDebugEnvironmentTrace.Record(0,
                 Db2vUtlxWrapper.Trace.ArgType.Char,
                 3,
                 fileName);
@@ -660,12 +660,12 @@ namespace IBM.Data.Tools.Debugger
                 m_debugEnvironment = new DebugEnvironment();
             }
 
-            CreateDebugEnvironmentTrace.d(0, 0);
+            CreateDebugEnvironmentTrace.Record(0, 0);
         }
 
         private bool InAutomationFunction()
         {
-            InAutomationFunctionTrace.d(0,
+            InAutomationFunctionTrace.Record(0,
                 Db2vUtlxWrapper.Trace.ArgType.Char,
                 3,
                 fileName,
@@ -684,14 +684,14 @@ namespace IBM.Data.Tools.Debugger
                 retval = (res != 0);
             }
 
-            InAutomationFunctionTrace.d(0, retval ? 1 : 0);
+            InAutomationFunctionTrace.Record(0, retval ? 1 : 0);
 
             return retval;
         }
 
         internal void ReportException(Exception e, ResourceID title)
         {
-            ReportExceptionTrace.d(212, Db2vUtlxWrapper.Trace.ArgType.Char, 2, fileName, 0);
+            ReportExceptionTrace.Record(212, Db2vUtlxWrapper.Trace.ArgType.Char, 2, fileName, 0);
             int hr;
             try
             {
@@ -727,7 +727,7 @@ namespace IBM.Data.Tools.Debugger
             }
             finally
             {
-                ReportExceptionTrace.d(0, 0);
+                ReportExceptionTrace.Record(0, 0);
             }
         }
 
@@ -751,7 +751,7 @@ namespace IBM.Data.Tools.Debugger
 
         internal void WriteDebugMessage(string message)
         {
-            WriteDebugMessageTrace.d(0,
+            WriteDebugMessageTrace.Record(0,
                 Db2vUtlxWrapper.Trace.ArgType.Char,
                 3,
                 fileName,
@@ -759,12 +759,12 @@ namespace IBM.Data.Tools.Debugger
 
             if (message == null || message.Length <= 0)
             {
-                WriteDebugMessageTrace.d(0, "NULL message");
-                WriteDebugMessageTrace.d(0, 0);
+                WriteDebugMessageTrace.Record(0, "NULL message");
+                WriteDebugMessageTrace.Record(0, 0);
                 return;
             }
 
-            WriteDebugMessageTrace.d(0, message);
+            WriteDebugMessageTrace.Record(0, message);
 
             Guid pane_guid = new Guid(PaneConstants.debugPaneGuidString);
             IVsOutputWindow outWindow = (IVsOutputWindow)GetService(typeof(IVsOutputWindow));
@@ -777,13 +777,13 @@ namespace IBM.Data.Tools.Debugger
                 outPane.OutputStringThreadSafe(message);
             }
 
-            WriteDebugMessageTrace.d(0, 0);
+            WriteDebugMessageTrace.Record(0, 0);
         }
 
         internal static string CorrectConnectionStringInConnectionXml(string connectionXml)
         {
             Db2vUtlxWrapper.Trace SettingsTrace = new Db2vUtlxWrapper.Trace();
-            SettingsTrace.d(0,
+            SettingsTrace.Record(0,
                                      Db2vUtlxWrapper.Trace.ArgType.Char,
                                      5,
                                      fileName);
@@ -796,7 +796,7 @@ namespace IBM.Data.Tools.Debugger
 
             MVSDataHelpers.CorrectConnectionStringInConnectionXml(connectionManager, providerManager, connectionFactory, ref connectionXml);
 
-            SettingsTrace.d(0, 0);
+            SettingsTrace.Record(0, 0);
             
             return connectionXml;
         }
@@ -861,7 +861,7 @@ namespace IBM.Data.Tools.Debugger
         internal static bool RemovePassword(ref string connectionString)
         {
             Db2vUtlxWrapper.Trace RemovePasswordTrace = new Db2vUtlxWrapper.Trace();
-            RemovePasswordTrace.d(0,
+            RemovePasswordTrace.Record(0,
                 Db2vUtlxWrapper.Trace.ArgType.Char,
                 3,
                 fileName);
@@ -874,7 +874,7 @@ namespace IBM.Data.Tools.Debugger
             builder.Remove("PWD");
             connectionString = builder.ConnectionString;
 
-            RemovePasswordTrace.d(0, ok ? 1 : 0);
+            RemovePasswordTrace.Record(0, ok ? 1 : 0);
 
             return ok;
         }
@@ -994,7 +994,7 @@ namespace IBM.Data.Tools.Debugger
         public int OnAfterOpenSolution(object pUnkReserved, int fNewSolution)
         {
             Db2vUtlxWrapper.Trace OnAfterOpenSolutionTrace = new Db2vUtlxWrapper.Trace();
-            OnAfterOpenSolutionTrace.d(0,
+            OnAfterOpenSolutionTrace.Record(0,
                 Db2vUtlxWrapper.Trace.ArgType.Char,
                 2,
                 fileName,
@@ -1014,12 +1014,12 @@ namespace IBM.Data.Tools.Debugger
             }
             catch (Exception e)
             {
-                OnAfterOpenSolutionTrace.d(0, e.ToString(), 0);
+                OnAfterOpenSolutionTrace.Record(0, e.ToString(), 0);
                 throw;
             }
             finally
             {
-                OnAfterOpenSolutionTrace.d(0, 0);
+                OnAfterOpenSolutionTrace.Record(0, 0);
             }
         }
 

@@ -8,7 +8,7 @@ namespace IBM.Data.Tools.Debugger
     [ComVisible(false)]
     public class ExceptionHandlers
     {
-        public static void HandleDB2Exception(d who, DB2Exception what, int where)
+        public static void HandleDB2Exception(MethodTrace who, DB2Exception what, int where)
         {
             for (var i = 0; i < what.Errors.Count; i++)
             {
@@ -18,15 +18,15 @@ namespace IBM.Data.Tools.Debugger
                           e.NativeError + " " +
                           e.Source + " " +
                           e.SQLState;
-                who.a(where, msg, 0);
+                who.Record(where, msg, 0);
             }
 
-            who.a(where, what.ToString(), 0);
+            who.Record(where, what.ToString(), 0);
         }
 
-        public static void HandleException(d who, Exception what, int where)
+        public static void HandleException(MethodTrace who, Exception what, int where)
         {
-            who.a(where, what.ToString(), 0);
+            who.Record(where, what.ToString(), 0);
         }
     }
 }

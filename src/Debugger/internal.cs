@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using System.Threading;
 using System.Text;
 using System.Runtime.InteropServices;
-using static IBM.Data.Tools.db2vutlx.d;
+using static IBM.Data.Tools.db2vutlx.MethodTrace;
 using IBM.Data.Tools.db2vutlx;
 using IBM.Data.Tools.Provider.Common;
 

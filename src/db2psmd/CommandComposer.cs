@@ -19,7 +19,7 @@ namespace IBM.Data.Tools.db2psmd {
     ]
     public class CommandComposer : IRouter {
 
-        private const d.a traceDebugger = d.a.debuggerService;
+        private const MethodTrace.Area traceDebugger = MethodTrace.Area.debuggerService;
         private const string fileName = "CommandComposer.cs";
 
         [ComVisible(false)]
@@ -167,46 +167,46 @@ namespace IBM.Data.Tools.db2psmd {
         /// </summary>
         private RouterThread mThread;
 
-        private static d CommandComposerCtorTrace = new d();
-        private static d CommandComposerCtor0Trace = new d();
-        private static d CommandComposerCtor1Trace = new d();
-        private static d GetCommandQueueTrace = new d();
-        private static d EnqueueTrace = new d();
-        private static d DequeueTrace = new d();
-        private static d ReadCommandXmlTemplateTrace = new d();
-        private static d ReadCommandXmlTemplate1Trace = new d();
-        private static d StartCommandBatchTrace = new d();
-        private static d EndCommandBatchTrace = new d();
-        private static d AddToRootTrace = new d();
-        private static d GetSessionTimeoutTrace = new d();
-        private static d SetSessionTimeoutTrace = new d();
-        private static d GetMaxVarReportSizeTrace = new d();
-        private static d SetMaxVarReportSizeTrace = new d();
-        private static d GetLogXMLTrace = new d();
-        private static d SetLogXMLTrace = new d();
-        private static d RegisterRoutineTrace = new d();
-        private static d UnregisterRoutineTrace = new d();
-        private static d StartRunTrace = new d();
-        private static d EndRunTrace = new d();
-        private static d StepIntoTrace = new d();
-        private static d StepOutTrace = new d();
-        private static d StepOverTrace = new d();
-        private static d StepReturnTrace = new d();
-        private static d StepRunTrace = new d();
-        private static d StepRunToLineTrace = new d();
-        private static d StepBreakTrace = new d();
-        private static d AddLineBreakpointTrace = new d();
-        private static d AddVariableBreakpointTrace = new d();
-        private static d UpdateBreakpointTrace = new d();
-        private static d RemoveBreakpointTrace = new d();
-        private static d SetTextVariableValueTrace = new d();
-        private static d SetLargeTextVariableValueTrace = new d();
-        private static d SetBitVariableValueTrace = new d();
-        private static d SetLargeBitVariableValueTrace = new d();
-        private static d SetLargeBitVariableRangeTrace = new d();
-        private static d ShutdownTrace = new d();
-        private static d TerminateTrace = new d();
-        private static d SetLargeTextVariableRangeTrace = new d();
+        private static MethodTrace CommandComposerCtorTrace = new MethodTrace();
+        private static MethodTrace CommandComposerCtor0Trace = new MethodTrace();
+        private static MethodTrace CommandComposerCtor1Trace = new MethodTrace();
+        private static MethodTrace GetCommandQueueTrace = new MethodTrace();
+        private static MethodTrace EnqueueTrace = new MethodTrace();
+        private static MethodTrace DequeueTrace = new MethodTrace();
+        private static MethodTrace ReadCommandXmlTemplateTrace = new MethodTrace();
+        private static MethodTrace ReadCommandXmlTemplate1Trace = new MethodTrace();
+        private static MethodTrace StartCommandBatchTrace = new MethodTrace();
+        private static MethodTrace EndCommandBatchTrace = new MethodTrace();
+        private static MethodTrace AddToRootTrace = new MethodTrace();
+        private static MethodTrace GetSessionTimeoutTrace = new MethodTrace();
+        private static MethodTrace SetSessionTimeoutTrace = new MethodTrace();
+        private static MethodTrace GetMaxVarReportSizeTrace = new MethodTrace();
+        private static MethodTrace SetMaxVarReportSizeTrace = new MethodTrace();
+        private static MethodTrace GetLogXMLTrace = new MethodTrace();
+        private static MethodTrace SetLogXMLTrace = new MethodTrace();
+        private static MethodTrace RegisterRoutineTrace = new MethodTrace();
+        private static MethodTrace UnregisterRoutineTrace = new MethodTrace();
+        private static MethodTrace StartRunTrace = new MethodTrace();
+        private static MethodTrace EndRunTrace = new MethodTrace();
+        private static MethodTrace StepIntoTrace = new MethodTrace();
+        private static MethodTrace StepOutTrace = new MethodTrace();
+        private static MethodTrace StepOverTrace = new MethodTrace();
+        private static MethodTrace StepReturnTrace = new MethodTrace();
+        private static MethodTrace StepRunTrace = new MethodTrace();
+        private static MethodTrace StepRunToLineTrace = new MethodTrace();
+        private static MethodTrace StepBreakTrace = new MethodTrace();
+        private static MethodTrace AddLineBreakpointTrace = new MethodTrace();
+        private static MethodTrace AddVariableBreakpointTrace = new MethodTrace();
+        private static MethodTrace UpdateBreakpointTrace = new MethodTrace();
+        private static MethodTrace RemoveBreakpointTrace = new MethodTrace();
+        private static MethodTrace SetTextVariableValueTrace = new MethodTrace();
+        private static MethodTrace SetLargeTextVariableValueTrace = new MethodTrace();
+        private static MethodTrace SetBitVariableValueTrace = new MethodTrace();
+        private static MethodTrace SetLargeBitVariableValueTrace = new MethodTrace();
+        private static MethodTrace SetLargeBitVariableRangeTrace = new MethodTrace();
+        private static MethodTrace ShutdownTrace = new MethodTrace();
+        private static MethodTrace TerminateTrace = new MethodTrace();
+        private static MethodTrace SetLargeTextVariableRangeTrace = new MethodTrace();
 
         /// <summary>
         /// Ctor. The current directory (e.g., PSM\js) is the one assumed to
@@ -217,7 +217,7 @@ namespace IBM.Data.Tools.db2psmd {
         /// <param name="commandXMLFileName">Can be YourCommands.xml.
         /// Can also be null.</param>
         public CommandComposer(RouterThread thread, string commandXMLFileName) {
-            CommandComposerCtorTrace.a(
+            CommandComposerCtorTrace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.CommandComposerCtorEnter);
             mCommandQueue = new Queue(16);
             mThread = thread;
@@ -225,7 +225,7 @@ namespace IBM.Data.Tools.db2psmd {
                 commandXMLTemplate = readCommandXmlTemplate();
             }
             else commandXMLTemplate = readCommandXmlTemplate(commandXMLFileName);
-            CommandComposerCtorTrace.a(2, 0);
+            CommandComposerCtorTrace.Record(2, 0);
         }
 
         /// <summary>
@@ -233,12 +233,12 @@ namespace IBM.Data.Tools.db2psmd {
         /// </summary>
         /// <param name="thread">RouterThread</param>
         public CommandComposer(RouterThread thread) {
-            CommandComposerCtor1Trace.a(
+            CommandComposerCtor1Trace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.CommandComposerCtorEnter);
             mCommandQueue = new Queue(16);
             mThread = thread;
             commandXMLTemplate = readCommandXmlTemplate();
-            CommandComposerCtor1Trace.a(2, 0);
+            CommandComposerCtor1Trace.Record(2, 0);
         }
 
         /// <summary>
@@ -247,10 +247,10 @@ namespace IBM.Data.Tools.db2psmd {
         /// <param name="commandQueue">Passed when RouterThread has been
         /// created and we can't do the creation in both places.</param>
         public CommandComposer(Queue commandQueue) {
-            CommandComposerCtor0Trace.a(
+            CommandComposerCtor0Trace.Record(
                 "CommandComposer", traceDebugger, 2, fileName, FileMarks.CommandComposerCtor0Enter);
             mCommandQueue = commandQueue;
-            CommandComposerCtor0Trace.a(79, 0);
+            CommandComposerCtor0Trace.Record(79, 0);
         }
 
         /// <summary>
@@ -258,16 +258,16 @@ namespace IBM.Data.Tools.db2psmd {
         /// </summary>
         public Queue commandQueue {
             get {
-                GetCommandQueueTrace.a(
+                GetCommandQueueTrace.Record(
                     "CommandComposer", traceDebugger, 2, fileName, FileMarks.GetCommandQueueEnter);
                 Queue cq = null;
-                GetCommandQueueTrace.c(FileMarks.GetCommandQueueLocking, fileName);
+                GetCommandQueueTrace.Text(FileMarks.GetCommandQueueLocking, fileName);
                 lock (mCommandQueue) {
-                    GetCommandQueueTrace.c(FileMarks.GetCommandQueueLocked, fileName);
+                    GetCommandQueueTrace.Text(FileMarks.GetCommandQueueLocked, fileName);
                     cq = mCommandQueue;
                 }
-                GetCommandQueueTrace.c(FileMarks.GetCommandQueueUnlocked, fileName);
-                GetCommandQueueTrace.a(FileMarks.GetCommandQueueExit, null != cq ? 1 : 0);
+                GetCommandQueueTrace.Text(FileMarks.GetCommandQueueUnlocked, fileName);
+                GetCommandQueueTrace.Record(FileMarks.GetCommandQueueExit, null != cq ? 1 : 0);
                 return cq;
             }
         }
@@ -277,7 +277,7 @@ namespace IBM.Data.Tools.db2psmd {
         /// together with the stream of variable data, to the command queue.
         /// </summary>
         private void enqueue() {
-            EnqueueTrace.a(
+            EnqueueTrace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.EnqueueEnter);
             UTF8StringWriter utf8Sw = new UTF8StringWriter();
             commandXmlDoc.Save(utf8Sw);
@@ -285,17 +285,17 @@ namespace IBM.Data.Tools.db2psmd {
             binStream.Close();
             byte[] enqueuedArray = binStream.ToArray();
             Payload payload = new Payload(enqueuedString, enqueuedArray);
-            EnqueueTrace.a(16, enqueuedString);
+            EnqueueTrace.Record(16, enqueuedString);
             if (enqueuedArray.Length > 0) {
-                EnqueueTrace.a(FileMarks.EnqueueData0, fileName, enqueuedArray);
+                EnqueueTrace.Record(FileMarks.EnqueueData0, fileName, enqueuedArray);
             }
-            EnqueueTrace.c(FileMarks.EnqueueLocking, fileName);
+            EnqueueTrace.Text(FileMarks.EnqueueLocking, fileName);
             lock (mCommandQueue) {
-                EnqueueTrace.c(FileMarks.EnqueueLocked, fileName);
+                EnqueueTrace.Text(FileMarks.EnqueueLocked, fileName);
                 mCommandQueue.Enqueue(payload);
             }
-            EnqueueTrace.c(FileMarks.EnqueueUnlocked, fileName);
-            EnqueueTrace.a(FileMarks.EnqueueExit, 0);
+            EnqueueTrace.Text(FileMarks.EnqueueUnlocked, fileName);
+            EnqueueTrace.Record(FileMarks.EnqueueExit, 0);
         }
     
         /// <summary>
@@ -306,18 +306,18 @@ namespace IBM.Data.Tools.db2psmd {
         /// </summary>
         /// <returns>A Payload, or null</returns>
         public Payload dequeue() {
-            DequeueTrace.a(
+            DequeueTrace.Record(
                 "CommandComposer", traceDebugger, 8, fileName, FileMarks.DequeueEnter);
             Payload payload = null;
-            DequeueTrace.c(FileMarks.DequeueLocking, fileName);
+            DequeueTrace.Text(FileMarks.DequeueLocking, fileName);
             lock(mCommandQueue) {
-                DequeueTrace.c(FileMarks.DequeueLocked, fileName);
+                DequeueTrace.Text(FileMarks.DequeueLocked, fileName);
                 if(mCommandQueue.Count > 0)
                   payload =
                     (Payload)mCommandQueue.Dequeue();
             }
-            DequeueTrace.c(FileMarks.DequeueUnlocked, fileName);
-            DequeueTrace.a(FileMarks.DequeueExit, null != payload ? 1 : 0);
+            DequeueTrace.Text(FileMarks.DequeueUnlocked, fileName);
+            DequeueTrace.Record(FileMarks.DequeueExit, null != payload ? 1 : 0);
             return payload;
         }
 
@@ -327,7 +327,7 @@ namespace IBM.Data.Tools.db2psmd {
         /// <returns>Xml document as read from the tools location.</returns> 
         private XmlDocument readCommandXmlTemplate() {
             XmlDocument commandXmlTemplate = null;
-            ReadCommandXmlTemplateTrace.a(
+            ReadCommandXmlTemplateTrace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.ReadCommandXmlTemplateEnter);
             try {
                 string commandsTemplateFile = null;
@@ -335,13 +335,13 @@ namespace IBM.Data.Tools.db2psmd {
                     commandsTemplateFile = ExtensionUtil.ToolsLocation + "Debugger\\YourCommands.xml";
                 } 
                 catch (Exception e) {
-                    ReadCommandXmlTemplateTrace.a(
+                    ReadCommandXmlTemplateTrace.Record(
                         0, e.ToString(), 0);
                 }
                 commandXmlTemplate = readCommandXmlTemplate(commandsTemplateFile);
             }
             finally {
-                ReadCommandXmlTemplateTrace.a(
+                ReadCommandXmlTemplateTrace.Record(
                     FileMarks.ReadCommandXmlTemplateExit, null != commandXmlTemplate ? 1 : 0);
             }
             return commandXmlTemplate;
@@ -354,7 +354,7 @@ namespace IBM.Data.Tools.db2psmd {
         /// <returns>Xml document as read from named file.</returns> 
         private XmlDocument readCommandXmlTemplate(string commandsTemplateFile) {
             XmlDocument commandXmlTemplate = null;
-            ReadCommandXmlTemplate1Trace.a(
+            ReadCommandXmlTemplate1Trace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.ReadCommandXmlTemplateEnter);
             try {
                 try {
@@ -364,18 +364,18 @@ namespace IBM.Data.Tools.db2psmd {
                     commandXmlTemplate.PreserveWhitespace = true;
                     string cmd = sr.ReadToEnd();
                     sr.Close();
-                    ReadCommandXmlTemplate1Trace.a(
+                    ReadCommandXmlTemplate1Trace.Record(
                         FileMarks.ReadCommandXmlTemplateXml, cmd);
                     commandXmlTemplate.LoadXml(cmd);
                 }
                 catch (Exception e) {
-                    ReadCommandXmlTemplate1Trace.a(
+                    ReadCommandXmlTemplate1Trace.Record(
                         0, e.ToString(), 0);
                     throw;
                 }
             }
             finally {
-                ReadCommandXmlTemplate1Trace.a(
+                ReadCommandXmlTemplate1Trace.Record(
                     FileMarks.ReadCommandXmlTemplateExit, null != commandXmlTemplate ? 1 : 0);
             }
             return commandXmlTemplate;
@@ -385,22 +385,22 @@ namespace IBM.Data.Tools.db2psmd {
         /// Strings together commands.
         /// </summary>
         public void startCommandBatch() {
-            StartCommandBatchTrace.a(
+            StartCommandBatchTrace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.StartCommandBatchEnter);
             commandXmlDoc = new XmlDocument();
             binStream = new MemoryStream();
             rootNode = commandXmlDoc.AppendChild(commandXmlDoc.CreateElement("commands"));
-            StartCommandBatchTrace.a(19, 0);
+            StartCommandBatchTrace.Record(19, 0);
         }
 
         /// <summary>
         /// Params are appended to the RouterThread's command queue.
         /// </summary>
         public void endCommandBatch() {
-            EndCommandBatchTrace.a(
+            EndCommandBatchTrace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.EndCommandBatchEnter);
             enqueue();
-            EndCommandBatchTrace.a(21, 0);
+            EndCommandBatchTrace.Record(21, 0);
         }
 
         /// <summary>
@@ -409,11 +409,11 @@ namespace IBM.Data.Tools.db2psmd {
         /// </summary>
         /// <param name="commandElement">Name of element in well-known commands file</param>
         private XmlNode addToRoot(string commandElement) {
-            AddToRootTrace.a(
+            AddToRootTrace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.AddToRootEnter);
             XmlNode cmdNode = commandXMLTemplate.SelectSingleNode("/commands/" + commandElement);
             cmdNode = cmdNode.CloneNode(true);
-            AddToRootTrace.a(23, 0);
+            AddToRootTrace.Record(23, 0);
             return rootNode.AppendChild(commandXmlDoc.ImportNode(cmdNode, true));
         }
 
@@ -422,18 +422,18 @@ namespace IBM.Data.Tools.db2psmd {
         /// </summary>
         public int SessionTimeout {
             get {
-                GetSessionTimeoutTrace.a(
+                GetSessionTimeoutTrace.Record(
                     "CommandComposer", traceDebugger, 4, fileName, FileMarks.GetSessionTimeoutEnter);
-                GetSessionTimeoutTrace.a(25, mSessionTimeout);
+                GetSessionTimeoutTrace.Record(25, mSessionTimeout);
                 return (mSessionTimeout);
             }
             set {
-                SetSessionTimeoutTrace.a(
+                SetSessionTimeoutTrace.Record(
                     "CommandComposer", traceDebugger, 4, fileName, FileMarks.SetSessionTimeoutEnter);
                 mSessionTimeout = value;
                 XmlNode timeoutNode = addToRoot("sessionTimeout");
                 timeoutNode.InnerText = value.ToString();
-                SetSessionTimeoutTrace.a(27, value);
+                SetSessionTimeoutTrace.Record(27, value);
             }
         }
     
@@ -442,18 +442,18 @@ namespace IBM.Data.Tools.db2psmd {
         /// </summary>
         public int MaxVarReportSize {
             get {
-                GetMaxVarReportSizeTrace.a(
+                GetMaxVarReportSizeTrace.Record(
                     "CommandComposer", traceDebugger, 4, fileName, FileMarks.GetMaxVarReportSizeEnter);
-                GetMaxVarReportSizeTrace.a(29, mMaxVarReportSize);
+                GetMaxVarReportSizeTrace.Record(29, mMaxVarReportSize);
                 return (mMaxVarReportSize);
             }
             set {
-                SetMaxVarReportSizeTrace.a(
+                SetMaxVarReportSizeTrace.Record(
                     "CommandComposer", traceDebugger, 4, fileName, FileMarks.SetMaxVarReportSizeEnter);
                 mMaxVarReportSize = value;
                 XmlNode reportSizeNode = addToRoot("maxVarReportSize");
                 reportSizeNode.InnerText = value.ToString();
-                SetMaxVarReportSizeTrace.a(31, value);
+                SetMaxVarReportSizeTrace.Record(31, value);
             }
         }
     
@@ -462,23 +462,23 @@ namespace IBM.Data.Tools.db2psmd {
         /// </summary>
         public bool LogXML {
             get {
-                GetLogXMLTrace.a(
+                GetLogXMLTrace.Record(
                     "CommandComposer", traceDebugger, 4, fileName, FileMarks.GetLogXMLEnter);
-                GetLogXMLTrace.a(33, mLogXML ? 1 : 0 );
+                GetLogXMLTrace.Record(33, mLogXML ? 1 : 0 );
                 return (mLogXML);
             }
             set {
-                SetLogXMLTrace.a(
+                SetLogXMLTrace.Record(
                     "CommandComposer", traceDebugger, 4, fileName, FileMarks.SetLogXMLEnter);
                 mLogXML = value;
                 XmlNode logXMLNode = addToRoot("logXML");
                 logXMLNode.InnerText = ( value ? "true" : "false" );
-                SetLogXMLTrace.a(77, (value ? 1 : 0));
+                SetLogXMLTrace.Record(77, (value ? 1 : 0));
             }
         }
     
         public void registerRoutine(string RID, string Schema, string Name, string Specific, RoutineType Type) {
-            RegisterRoutineTrace.a(
+            RegisterRoutineTrace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.RegisterRoutineEnter);
             XmlNode regNode = addToRoot("registerRoutine");
             regNode.SelectSingleNode("@rid").InnerText = RID;
@@ -486,7 +486,7 @@ namespace IBM.Data.Tools.db2psmd {
             regNode.SelectSingleNode("@name").Value = Name;
             regNode.SelectSingleNode("@specific").Value = Specific;
             regNode.SelectSingleNode("@type").Value = Type.ToString();
-            RegisterRoutineTrace.a(35, 0);
+            RegisterRoutineTrace.Record(35, 0);
         }
     
         public void registerVariable(string RID, int Line, string Name, int VID) {
@@ -498,11 +498,11 @@ namespace IBM.Data.Tools.db2psmd {
         }
     
         public void unregisterRoutine(string RID) {
-            UnregisterRoutineTrace.a(
+            UnregisterRoutineTrace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.UnregisterRoutineEnter);
             XmlNode unregNode = addToRoot("unregisterRoutine");
             unregNode.SelectSingleNode("@rid").Value = RID;
-            UnregisterRoutineTrace.a(37, 0);
+            UnregisterRoutineTrace.Record(37, 0);
         }
     
         /// <summary>
@@ -512,93 +512,93 @@ namespace IBM.Data.Tools.db2psmd {
         }
     
         public void startRun() {
-            StartRunTrace.a(
+            StartRunTrace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.StartRunEnter);
             addToRoot("startRun");
-            StartRunTrace.a(41, 0);
+            StartRunTrace.Record(41, 0);
         }
     
         public void endRun() {
-            EndRunTrace.a(
+            EndRunTrace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.EndRunEnter);
             addToRoot("endRun");
-            EndRunTrace.a(43, 0);
+            EndRunTrace.Record(43, 0);
         }
     
         public void stepInto() {
-            StepIntoTrace.a(
+            StepIntoTrace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.StepIntoEnter);
             addToRoot("stepInto");
-            StepIntoTrace.a(75, 0);
+            StepIntoTrace.Record(75, 0);
         }
     
         public void stepOut() {
-            StepOutTrace.a(
+            StepOutTrace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.StepOutEnter);
             addToRoot("stepOut");
-            StepOutTrace.a(73, 0);
+            StepOutTrace.Record(73, 0);
         }
     
         public void stepOver() {
-            StepOverTrace.a(
+            StepOverTrace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.StepOverEnter);
             addToRoot("stepOver");
-            StepOverTrace.a(71, 0);
+            StepOverTrace.Record(71, 0);
         }
     
         public void stepReturn() {
-            StepReturnTrace.a(
+            StepReturnTrace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.StepReturnEnter);
             addToRoot("stepReturn");
-            StepReturnTrace.a(69, 0);
+            StepReturnTrace.Record(69, 0);
         }
     
         public void stepRun() {
-            StepRunTrace.a(
+            StepRunTrace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.StepRunEnter);
             addToRoot("stepRun");
-            StepRunTrace.a(67, 0);
+            StepRunTrace.Record(67, 0);
         }
     
         public void stepRunToLine(string RID, int line) {
-            StepRunToLineTrace.a(
+            StepRunToLineTrace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.StepRunToLineEnter);
             XmlNode rtlNode = addToRoot("stepRunToLine");
             rtlNode.InnerText = line.ToString();
-            StepRunToLineTrace.a(65, 0);
+            StepRunToLineTrace.Record(65, 0);
         }
     
         public void stepBreak() {
-            StepBreakTrace.a(
+            StepBreakTrace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.StepBreakEnter);
             addToRoot("stepBreak");
-            StepBreakTrace.a(63, 0);
+            StepBreakTrace.Record(63, 0);
         }
     
         public void addLineBreakPoint(string RID, int BID, bool IsEnabled, int Line, int Nth, PassCountMode Mode) {
-            AddLineBreakpointTrace.a(
+            AddLineBreakpointTrace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.AddLineBreakpointEnter);
             XmlNode addNode = addToRoot("addLineBreakpoint");
             addNode.SelectSingleNode("@rid").Value = RID;
             addNode.SelectSingleNode("@line").Value = Line.ToString();
             addNode.SelectSingleNode("@enabled").Value = (IsEnabled ? "true" : "false");
             addNode.SelectSingleNode("@bid").InnerText = BID.ToString();
-            AddLineBreakpointTrace.a(61, 0);
+            AddLineBreakpointTrace.Record(61, 0);
         }
     
         public void addVariableBreakPoint(string RID, int BID, bool IsEnabled, int VID, int Nth, PassCountMode Mode) {
-            AddVariableBreakpointTrace.a(
+            AddVariableBreakpointTrace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.AddVariableBreakpointEnter);
             XmlNode addNode = addToRoot("addVariableBreakpoint");
             addNode.SelectSingleNode("@rid").Value = RID;
             addNode.SelectSingleNode("@vid").Value = VID.ToString();
             addNode.SelectSingleNode("@enabled").Value = (IsEnabled ? "true" : "false");
             addNode.SelectSingleNode("@bid").InnerText = BID.ToString();
-            AddVariableBreakpointTrace.a(59, 0);
+            AddVariableBreakpointTrace.Record(59, 0);
         }
     
         public void updateBreakpoint(string RID, int BID, bool IsEnabled, int Nth, PassCountMode Mode) {
-            UpdateBreakpointTrace.a(
+            UpdateBreakpointTrace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.UpdateBreakpointEnter);
             XmlNode updateNode = null;
             if (IsEnabled) {
@@ -609,20 +609,20 @@ namespace IBM.Data.Tools.db2psmd {
             }
             updateNode.SelectSingleNode("@rid").Value = RID;
             updateNode.SelectSingleNode("@bid").InnerText = BID.ToString();
-            UpdateBreakpointTrace.a(57, 0);
+            UpdateBreakpointTrace.Record(57, 0);
         }
     
         public void removeBreakpoint(string RID, int BID) {
-            RemoveBreakpointTrace.a(
+            RemoveBreakpointTrace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.RemoveBreakpointEnter);
             XmlNode removeNode = addToRoot("removeBreakpoint");
             removeNode.SelectSingleNode("@rid").Value = RID;
             removeNode.SelectSingleNode("@bid").InnerText = BID.ToString();
-            RemoveBreakpointTrace.a(55, 0);
+            RemoveBreakpointTrace.Record(55, 0);
         }
     
         public void setTextVariableValue(int FID, string RID, int VID, string Value, bool IsNull) {
-            SetTextVariableValueTrace.a(
+            SetTextVariableValueTrace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.SetTextVariableValueEnter);
             if (!IsNull) {
                 byte[] valueBytes = encoding.GetBytes(Value);
@@ -640,11 +640,11 @@ namespace IBM.Data.Tools.db2psmd {
                 setTextNull.SelectSingleNode("@rid").Value = RID;
                 setTextNull.SelectSingleNode("@vid").Value = VID.ToString();
             }
-            SetTextVariableValueTrace.a(53, 0);
+            SetTextVariableValueTrace.Record(53, 0);
         }
     
         public void setLargeTextVariableValue(int FID, string RID, int VID, string Value, int Offset, bool IsNull) {
-            SetLargeTextVariableValueTrace.a(
+            SetLargeTextVariableValueTrace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.SetLargeTextVariableValueEnter);
             if (!IsNull) {
                 byte[] valueBytes = encoding.GetBytes(Value);
@@ -663,11 +663,11 @@ namespace IBM.Data.Tools.db2psmd {
                 setTextNull.SelectSingleNode("@rid").Value = RID;
                 setTextNull.SelectSingleNode("@vid").Value = VID.ToString();
             }
-            SetLargeTextVariableValueTrace.a(51, 0);
+            SetLargeTextVariableValueTrace.Record(51, 0);
         }
       
         public void setBitVariableValue(int FID, string RID, int VID, byte[] Value, bool IsNull) {
-            SetBitVariableValueTrace.a(
+            SetBitVariableValueTrace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.SetBitVariableValueEnter);
             if (!IsNull) {
                 XmlNode setBitNode = addToRoot("setBitVariableValue");
@@ -682,11 +682,11 @@ namespace IBM.Data.Tools.db2psmd {
                 setBitNull.SelectSingleNode("@rid").Value = RID;
                 setBitNull.SelectSingleNode("@vid").Value = VID.ToString();
             }
-            SetBitVariableValueTrace.a(49, 0);
+            SetBitVariableValueTrace.Record(49, 0);
         }
       
         public void setLargeBitVariableValue(int FID, string RID, int VID, byte[] Value, int Offset, int Size, bool IsNull) {
-            SetLargeBitVariableValueTrace.a(
+            SetLargeBitVariableValueTrace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.SetLargeBitVariableValueEnter);
             if (!IsNull) {
                 XmlNode setBitNode = addToRoot("setLargeBitVariableValue");
@@ -702,18 +702,18 @@ namespace IBM.Data.Tools.db2psmd {
                 setBitNull.SelectSingleNode("@rid").Value = RID;
                 setBitNull.SelectSingleNode("@vid").Value = VID.ToString();
             }
-            SetLargeBitVariableValueTrace.a(47, 0);
+            SetLargeBitVariableValueTrace.Record(47, 0);
         }
       
         public void setLargeBitVariableRange(int FID, string RID, int VID, int Offset, int Size) {
-            SetLargeBitVariableRangeTrace.a(
+            SetLargeBitVariableRangeTrace.Record(
                 "CommandComposer", traceDebugger, 4, fileName, FileMarks.SetLargeBitVariableRangeEnter);
             XmlNode setBitNode = addToRoot("setLargeBitVariableValue");
             setBitNode.SelectSingleNode("@rid").Value = RID;
             setBitNode.SelectSingleNode("@vid").Value = VID.ToString();
             setBitNode.SelectSingleNode("@offset").Value = Offset.ToString();
             setBitNode.SelectSingleNode("@byteLength").Value = Size.ToString();
-            SetLargeBitVariableRangeTrace.a(45, 0);
+            SetLargeBitVariableRangeTrace.Record(45, 0);
         }
     
         /// <summary>
@@ -722,7 +722,7 @@ namespace IBM.Data.Tools.db2psmd {
         /// <param name="force">If set to true, the thread is aborted
         /// on the spot instead of being shut down.</param>
         public void shutdown(bool force) {
-            ShutdownTrace.a(
+            ShutdownTrace.Record(
                 "CommandComposer", traceDebugger, 2, fileName, FileMarks.ShutdownEnter);
             if (null != mThread) {
                 if (force) {
@@ -732,25 +732,25 @@ namespace IBM.Data.Tools.db2psmd {
                     mThread.shutdown();
                 }
             }
-            ShutdownTrace.a(86, 0);
+            ShutdownTrace.Record(86, 0);
         }
     
         public void setLargeTextVariableRange(int FID, string RID, int VID, int Offset, int Size) {
-            SetLargeTextVariableRangeTrace.a(
+            SetLargeTextVariableRangeTrace.Record(
                 "CommandComposer", traceDebugger, 2, fileName, FileMarks.SetLargeTextVariableRangeEnter);
             XmlNode setTextNode = addToRoot("setLargeTextVariableValue");
             setTextNode.SelectSingleNode("@rid").Value = RID;
             setTextNode.SelectSingleNode("@vid").Value = VID.ToString();
             setTextNode.SelectSingleNode("@offset").Value = Offset.ToString();
             setTextNode.SelectSingleNode("@length").Value = Size.ToString();
-            SetLargeTextVariableRangeTrace.a(88, 0);
+            SetLargeTextVariableRangeTrace.Record(88, 0);
         }
     
         public void terminate() {
-            TerminateTrace.a(
+            TerminateTrace.Record(
                 "CommandComposer", traceDebugger, 2, fileName, FileMarks.TerminateEnter);
             addToRoot("terminate");
-            TerminateTrace.a(90, 0);
+            TerminateTrace.Record(90, 0);
         }
     }
 }

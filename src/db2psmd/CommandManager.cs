@@ -23,7 +23,7 @@ namespace IBM.Data.Tools.db2psmd
 		// *********************************************************************
 		// Trace
 
-		const db2vutlx.d.a traceDebugger = db2vutlx.d.a.DebugAddin;
+		const db2vutlx.MethodTrace.Area traceDebugger = db2vutlx.MethodTrace.Area.DebugAddin;
 		const String fileName = "CommandManager.cs";
 
 		[ComVisible(false)]
@@ -109,17 +109,17 @@ namespace IBM.Data.Tools.db2psmd
 			public const Int32 CommandManagerDtorAssert0					= 80;
 		}
 
-		private static db2vutlx.d CommandManagerCtorTrace					= new db2vutlx.d();
-		private static db2vutlx.d CommandManagerDtorTrace					= new db2vutlx.d();
-		private static db2vutlx.d InitTrace									= new db2vutlx.d();
-		private static db2vutlx.d GetHasMoreReportsTrace					= new db2vutlx.d();
-		private static db2vutlx.d GetActiveSessionTrace						= new db2vutlx.d();
-		private static db2vutlx.d ConnectTrace								= new db2vutlx.d();
-		private static db2vutlx.d GetReportTrace							= new db2vutlx.d();
-		private static db2vutlx.d SendTrace									= new db2vutlx.d();
-		private static db2vutlx.d InitSessionTrace							= new db2vutlx.d();
-		private static db2vutlx.d KillSessionTrace							= new db2vutlx.d();
-		private static db2vutlx.d CloseTrace								= new db2vutlx.d();
+		private static db2vutlx.MethodTrace CommandManagerCtorTrace					= new db2vutlx.MethodTrace();
+		private static db2vutlx.MethodTrace CommandManagerDtorTrace					= new db2vutlx.MethodTrace();
+		private static db2vutlx.MethodTrace InitTrace									= new db2vutlx.MethodTrace();
+		private static db2vutlx.MethodTrace GetHasMoreReportsTrace					= new db2vutlx.MethodTrace();
+		private static db2vutlx.MethodTrace GetActiveSessionTrace						= new db2vutlx.MethodTrace();
+		private static db2vutlx.MethodTrace ConnectTrace								= new db2vutlx.MethodTrace();
+		private static db2vutlx.MethodTrace GetReportTrace							= new db2vutlx.MethodTrace();
+		private static db2vutlx.MethodTrace SendTrace									= new db2vutlx.MethodTrace();
+		private static db2vutlx.MethodTrace InitSessionTrace							= new db2vutlx.MethodTrace();
+		private static db2vutlx.MethodTrace KillSessionTrace							= new db2vutlx.MethodTrace();
+		private static db2vutlx.MethodTrace CloseTrace								= new db2vutlx.MethodTrace();
 
 		// *********************************************************************
 

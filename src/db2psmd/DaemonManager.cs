@@ -13,13 +13,13 @@ namespace IBM.Data.Tools.db2psmd
     [ComVisible(false)]    
 	public class DaemonManagerFactory
 	{
-        private static db2vutlx.d CreateDaemonManagerTrace = new db2vutlx.d();
-        private const db2vutlx.d.a traceDebugger = db2vutlx.d.a.DEBUGGER;
+        private static db2vutlx.MethodTrace CreateDaemonManagerTrace = new db2vutlx.MethodTrace();
+        private const db2vutlx.MethodTrace.Area traceDebugger = db2vutlx.MethodTrace.Area.DEBUGGER;
         private const string fileName = "DaemonManagerFactory.cs";
 
         public static IDaemonManager CreateDaemonManager(DebuggingSettings debuggingSettings)
 		{
-            CreateDaemonManagerTrace.a(WaitForEventTask.source, traceDebugger, 4, WaitForEventTask.name, 0);
+            CreateDaemonManagerTrace.Record(WaitForEventTask.source, traceDebugger, 4, WaitForEventTask.name, 0);
             IDaemonManager newDM = null;
             DbPlatformName dbPlatformName = 0;
             DbPlatformVersion dbPlatformVersion = 0;
@@ -28,21 +28,21 @@ namespace IBM.Data.Tools.db2psmd
             {
                 if (dbPlatformVersion == DbPlatformVersion.ZOS81 || dbPlatformVersion == DbPlatformVersion.ZOS91)
                 {
-                    CreateDaemonManagerTrace.c(0, WaitForEventTask.name);
+                    CreateDaemonManagerTrace.Text(0, WaitForEventTask.name);
                     newDM = new ZOS8DaemonManager(debuggingSettings);
                 }
                 else
                 {
-                    CreateDaemonManagerTrace.c(0, WaitForEventTask.name);
+                    CreateDaemonManagerTrace.Text(0, WaitForEventTask.name);
                     newDM = new NoDaemonManager();
                 }
             }
             else
             {
-                CreateDaemonManagerTrace.c(0, WaitForEventTask.name);
+                CreateDaemonManagerTrace.Text(0, WaitForEventTask.name);
                 newDM = new NoDaemonManager();
             }
-            CreateDaemonManagerTrace.a(0, 0);
+            CreateDaemonManagerTrace.Record(0, 0);
             return newDM;
         }
 	}

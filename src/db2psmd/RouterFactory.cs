@@ -29,17 +29,17 @@ namespace IBM.Data.Tools.db2psmd
             m_templateFile = templateFile;
         }
 
-        private const d.a traceDebugger =
-            d.a.Database ;
+        private const MethodTrace.Area traceDebugger =
+            MethodTrace.Area.Database ;
         private const String fileName =
             "RouterFactory.cs" ;
-        private static d CreateRouterTrace ;
+        private static MethodTrace CreateRouterTrace ;
 
         public IRouter CreateRouter(string DebuggingSettings, IController processor, int unused)
         {
-            CreateRouterTrace.a(
+            CreateRouterTrace.Record(
                 DBGR._(39),
-                d.a.Database,
+                MethodTrace.Area.Database,
                 4,
                 DBGR._(40),1);
 
@@ -52,7 +52,7 @@ namespace IBM.Data.Tools.db2psmd
                 throw new ArgumentException ( DBGR._(38));
             }
 
-            CreateRouterTrace.a ( 0, DebuggingSettings ) ;
+            CreateRouterTrace.Record ( 0, DebuggingSettings ) ;
 
             IRouter router = null ;
 
@@ -73,12 +73,12 @@ namespace IBM.Data.Tools.db2psmd
 
                 rt.start ();
 
-                CreateRouterTrace.a ( 2, router == null ? 0 : 1 ) ;
+                CreateRouterTrace.Record ( 2, router == null ? 0 : 1 ) ;
             }
             catch ( Exception ex )
             {
-                CreateRouterTrace.a( 0, ex.Message, 0 );
-                CreateRouterTrace.a(0, ex.StackTrace, 0);
+                CreateRouterTrace.Record( 0, ex.Message, 0 );
+                CreateRouterTrace.Record(0, ex.StackTrace, 0);
                 throw ;
             }
 
@@ -88,7 +88,7 @@ namespace IBM.Data.Tools.db2psmd
         private String m_templateFile ;
         static RouterFactory()
         {
-            CreateRouterTrace = new d();
+            CreateRouterTrace = new MethodTrace();
         }
     }
 }

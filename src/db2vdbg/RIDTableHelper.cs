@@ -2,7 +2,7 @@ using EnvDTE;
 using IBM.Data.Tools.Debugger;
 using IBM.Data.Tools.Debugger.Tools;
 using IBM.Data.Tools.db2vcxml;
-using d = IBM.Data.Tools.db2vutlx.d;
+using MethodTrace = IBM.Data.Tools.db2vutlx.MethodTrace;
 using IBM.Data.Tools.IBMObjects;
 using IBM.Data.Tools.Provider.Common;
 using System;
@@ -71,25 +71,25 @@ namespace IBM.Data.Tools.db2vdbg
         }
         #endregion Structures
         #region private variables
-        private const d.a traceDebugger = (d.a)9;
+        private const MethodTrace.Area traceDebugger = (MethodTrace.Area)9;
         private const String fileName = "RIDTableHelper.cs";
         private String m_connectionString;
         private String m_providerName;
         private DbConnection m_cachedConnection;
-        private static d RIDTableHelperCtorTrace = new d();
-        private static d GetFileNameAndLineRangeByRoutineTrace = new d();
-        private static d GetFileNameAndLineRangeByRoutine0Trace = new d();
-        private static d GetFileNameAndLineRangeByRoutine1Trace = new d();
-        private static d LookupRoutineByFileNameTrace = new d();
-        private static d GetInnerTextFromNodeTrace = new d();
-        private static d BumperThreadRunTrace = new d();
+        private static MethodTrace RIDTableHelperCtorTrace = new MethodTrace();
+        private static MethodTrace GetFileNameAndLineRangeByRoutineTrace = new MethodTrace();
+        private static MethodTrace GetFileNameAndLineRangeByRoutine0Trace = new MethodTrace();
+        private static MethodTrace GetFileNameAndLineRangeByRoutine1Trace = new MethodTrace();
+        private static MethodTrace LookupRoutineByFileNameTrace = new MethodTrace();
+        private static MethodTrace GetInnerTextFromNodeTrace = new MethodTrace();
+        private static MethodTrace BumperThreadRunTrace = new MethodTrace();
         #endregion
         #region constructor
         public RIDTableHelper()
         {
             const int currId = 1;
-            RIDTableHelperCtorTrace.a(Util.FI(currId), traceDebugger, 4, Util.FI(currId), FileMarks.RIDTableHelperCtorEnter);
-            RIDTableHelperCtorTrace.a(FileMarks.RIDTableHelperCtorExit, 0);
+            RIDTableHelperCtorTrace.Record(Util.FI(currId), traceDebugger, 4, Util.FI(currId), FileMarks.RIDTableHelperCtorEnter);
+            RIDTableHelperCtorTrace.Record(FileMarks.RIDTableHelperCtorExit, 0);
         }
         #endregion
         #region public methods (IRIDTableHelper methods)
@@ -102,15 +102,15 @@ namespace IBM.Data.Tools.db2vdbg
                             out String FileName, out UInt32 StartLine, out UInt32 EndLine)
         {
             const int currId = 3;
-            GetFileNameAndLineRangeByRoutineTrace.a(Util.FI(currId), traceDebugger, 2, Util.FI(currId), FileMarks.GetFileNameAndLineRangeByRoutineEnter);
-            GetFileNameAndLineRangeByRoutineTrace.a(false, FileMarks.GetFileNameAndLineRangeByRoutineAssert0, Util.FI(currId));
+            GetFileNameAndLineRangeByRoutineTrace.Record(Util.FI(currId), traceDebugger, 2, Util.FI(currId), FileMarks.GetFileNameAndLineRangeByRoutineEnter);
+            GetFileNameAndLineRangeByRoutineTrace.Record(false, FileMarks.GetFileNameAndLineRangeByRoutineAssert0, Util.FI(currId));
 
             FileName = null;
             StartLine = 0;
             EndLine = 0;
 
             UInt32 lResult = 0x80000001;
-            GetFileNameAndLineRangeByRoutineTrace.a(FileMarks.GetFileNameAndLineRangeByRoutineExit, unchecked((Int32)lResult));
+            GetFileNameAndLineRangeByRoutineTrace.Record(FileMarks.GetFileNameAndLineRangeByRoutineExit, unchecked((Int32)lResult));
             return lResult;
         }
         /// <summary>
@@ -129,7 +129,7 @@ namespace IBM.Data.Tools.db2vdbg
                             out String FileName, out UInt32 StartLine, out UInt32 EndLine)
         {
             const int currId = 1;
-            GetFileNameAndLineRangeByRoutine1Trace.a(Util.FI(currId), traceDebugger, 2, Util.FI(currId), FileMarks.GetFileNameAndLineRangeByRoutine0Enter);
+            GetFileNameAndLineRangeByRoutine1Trace.Record(Util.FI(currId), traceDebugger, 2, Util.FI(currId), FileMarks.GetFileNameAndLineRangeByRoutine0Enter);
             UInt32 lResult = DebuggerUtil.S_OK;
             FileName = "";
             StartLine = 0;
@@ -161,12 +161,12 @@ namespace IBM.Data.Tools.db2vdbg
             }
             catch (VSCacheException e)
             {
-				GetFileNameAndLineRangeByRoutine1Trace.c(0, e.ToString());
-				GetFileNameAndLineRangeByRoutine1Trace.a(0, 1);
+				GetFileNameAndLineRangeByRoutine1Trace.Text(0, e.ToString());
+				GetFileNameAndLineRangeByRoutine1Trace.Record(0, 1);
                 lResult = 1;
 			}
 
-			GetFileNameAndLineRangeByRoutine1Trace.a(0, 0);
+			GetFileNameAndLineRangeByRoutine1Trace.Record(0, 0);
             return lResult;
         }
 
@@ -174,7 +174,7 @@ namespace IBM.Data.Tools.db2vdbg
             out String FileName, out UInt32 StartLine, out UInt32 EndLine)
         {
             const int currId = 18;
-            GetFileNameAndLineRangeByRoutine0Trace.a(Util.FI(currId), traceDebugger, 2, Util.FI(currId), FileMarks.GetFileNameAndLineRangeByRoutine0Enter);
+            GetFileNameAndLineRangeByRoutine0Trace.Record(Util.FI(currId), traceDebugger, 2, Util.FI(currId), FileMarks.GetFileNameAndLineRangeByRoutine0Enter);
             UInt32 lResult = DebuggerUtil.S_OK;
             DbConnection lOpenedConnection = null;
 
@@ -198,7 +198,7 @@ namespace IBM.Data.Tools.db2vdbg
                     String.IsNullOrEmpty(Schema) && String.IsNullOrEmpty(Name) && String.IsNullOrEmpty(Specific))
                 {
                     // We are in a situation where we are just refreshing the cached connection.
-					GetFileNameAndLineRangeByRoutine0Trace.c(0, WaitForEventTask.sm_blnBrkCmdLineArgsFilled2);
+					GetFileNameAndLineRangeByRoutine0Trace.Text(0, WaitForEventTask.sm_blnBrkCmdLineArgsFilled2);
 					DbConnection connection = provider.CreateDbConnection();
                     connection.ConnectionString = ConnectionString;
                     connection.Open();
@@ -218,12 +218,12 @@ namespace IBM.Data.Tools.db2vdbg
                         m_connectionString != null && m_connectionString == ConnectionString &&
                         m_providerName != null && m_providerName == ProviderName)
                     {
-						GetFileNameAndLineRangeByRoutine0Trace.c(0, WaitForEventTask.sm_blnBrkCmdLineArgsFilled2);
+						GetFileNameAndLineRangeByRoutine0Trace.Text(0, WaitForEventTask.sm_blnBrkCmdLineArgsFilled2);
 						vsConnection = provider.CreateConnection(m_cachedConnection);
                     }
                     else
                     {
-						GetFileNameAndLineRangeByRoutine0Trace.c(0, WaitForEventTask.sm_blnBrkCmdLineArgsFilled2);
+						GetFileNameAndLineRangeByRoutine0Trace.Text(0, WaitForEventTask.sm_blnBrkCmdLineArgsFilled2);
 						DbConnection connection = provider.CreateDbConnection();
                         lOpenedConnection = connection;
                         connection.ConnectionString = ConnectionString;
@@ -232,22 +232,22 @@ namespace IBM.Data.Tools.db2vdbg
                         vsConnection = provider.CreateConnection(connection);
                     }
 
-					GetFileNameAndLineRangeByRoutine0Trace.c(0, WaitForEventTask.sm_blnBrkCmdLineArgsFilled2);
+					GetFileNameAndLineRangeByRoutine0Trace.Text(0, WaitForEventTask.sm_blnBrkCmdLineArgsFilled2);
 					VSProviderObject<IProcedure> procedures = vsConnection.ProceduresFolderProvider;
 
-					GetFileNameAndLineRangeByRoutine0Trace.c(0, WaitForEventTask.sm_blnBrkCmdLineArgsFilled2);
+					GetFileNameAndLineRangeByRoutine0Trace.Text(0, WaitForEventTask.sm_blnBrkCmdLineArgsFilled2);
 					FileName = procedures.GetRoutineSource(Schema, Specific, Name);
-					GetFileNameAndLineRangeByRoutine0Trace.c(0, WaitForEventTask.sm_blnBrkCmdLineArgsFilled2);
+					GetFileNameAndLineRangeByRoutine0Trace.Text(0, WaitForEventTask.sm_blnBrkCmdLineArgsFilled2);
 
                     if (String.IsNullOrEmpty(FileName))
                     {
-						GetFileNameAndLineRangeByRoutine0Trace.c(FileMarks.GetFileNameAndLineRangeByRoutine0Text2, String.Format(CultureInfo.InvariantCulture, WaitForEventTask.sm_blnBrkCmdLineArgsFilled1, Schema, Specific, Name));
-						GetFileNameAndLineRangeByRoutine0Trace.a(FileMarks.GetFileNameAndLineRangeByRoutine0Exit1, 1);
+						GetFileNameAndLineRangeByRoutine0Trace.Text(FileMarks.GetFileNameAndLineRangeByRoutine0Text2, String.Format(CultureInfo.InvariantCulture, WaitForEventTask.sm_blnBrkCmdLineArgsFilled1, Schema, Specific, Name));
+						GetFileNameAndLineRangeByRoutine0Trace.Record(FileMarks.GetFileNameAndLineRangeByRoutine0Exit1, 1);
                         lResult = 1;
                     }
                     else
                     {
-						GetFileNameAndLineRangeByRoutine0Trace.c(FileMarks.GetFileNameAndLineRangeByRoutine0Text0, String.Format(CultureInfo.InvariantCulture, WaitForEventTask.sm_blnBrkCmdLineArgsFilled1, FileName));
+						GetFileNameAndLineRangeByRoutine0Trace.Text(FileMarks.GetFileNameAndLineRangeByRoutine0Text0, String.Format(CultureInfo.InvariantCulture, WaitForEventTask.sm_blnBrkCmdLineArgsFilled1, FileName));
 						using (StreamReader inputFile = File.OpenText(FileName))
                         {
                             while (inputFile.ReadLine() != null)
@@ -259,27 +259,27 @@ namespace IBM.Data.Tools.db2vdbg
                             
                             StartLine = lStartLine;
                             EndLine = lEndLine;
-							GetFileNameAndLineRangeByRoutine0Trace.c(FileMarks.GetFileNameAndLineRangeByRoutine0Text1, String.Format(CultureInfo.InvariantCulture, WaitForEventTask.sm_blnBrkCmdLineArgsFilled1, StartLine, EndLine));
+							GetFileNameAndLineRangeByRoutine0Trace.Text(FileMarks.GetFileNameAndLineRangeByRoutine0Text1, String.Format(CultureInfo.InvariantCulture, WaitForEventTask.sm_blnBrkCmdLineArgsFilled1, StartLine, EndLine));
 						}
                     }
                 }
             }
 			catch (FileNotFoundException exFNFE)
 			{
-				GetFileNameAndLineRangeByRoutine0Trace.c(FileMarks.GetFileNameAndLineRangeByRoutine0Text3, exFNFE.ToString());
-				GetFileNameAndLineRangeByRoutine0Trace.a(FileMarks.GetFileNameAndLineRangeByRoutine0Exit2, 1);
+				GetFileNameAndLineRangeByRoutine0Trace.Text(FileMarks.GetFileNameAndLineRangeByRoutine0Text3, exFNFE.ToString());
+				GetFileNameAndLineRangeByRoutine0Trace.Record(FileMarks.GetFileNameAndLineRangeByRoutine0Exit2, 1);
 				lResult = 1;
 			}
 			catch (DirectoryNotFoundException exDNFE)
 			{
-				GetFileNameAndLineRangeByRoutine0Trace.c(FileMarks.GetFileNameAndLineRangeByRoutine0Text5, exDNFE.ToString());
-				GetFileNameAndLineRangeByRoutine0Trace.a(FileMarks.GetFileNameAndLineRangeByRoutine0Exit3, 1);
+				GetFileNameAndLineRangeByRoutine0Trace.Text(FileMarks.GetFileNameAndLineRangeByRoutine0Text5, exDNFE.ToString());
+				GetFileNameAndLineRangeByRoutine0Trace.Record(FileMarks.GetFileNameAndLineRangeByRoutine0Exit3, 1);
 				lResult = 1;
 			}
 			catch (Exception e)
             {
                 lResult = (UInt32)Marshal.GetHRForException(e);
-				GetFileNameAndLineRangeByRoutine0Trace.a(0, e.ToString(), unchecked((Int32)lResult));
+				GetFileNameAndLineRangeByRoutine0Trace.Record(0, e.ToString(), unchecked((Int32)lResult));
             }
             finally
             {
@@ -287,7 +287,7 @@ namespace IBM.Data.Tools.db2vdbg
                 {
                     lOpenedConnection.Close();
                 }
-				GetFileNameAndLineRangeByRoutine0Trace.a(0, unchecked((Int32)lResult));
+				GetFileNameAndLineRangeByRoutine0Trace.Record(0, unchecked((Int32)lResult));
             }
 
             return lResult;
@@ -303,7 +303,7 @@ namespace IBM.Data.Tools.db2vdbg
         public UInt32 LookupRoutineByFileName(String FileName, out IRoutine Routine)
         {
             const int currId = 9;
-            LookupRoutineByFileNameTrace.a(Util.FI(currId), traceDebugger, 2, Util.FI(currId), FileMarks.LookupRoutineByFileNameEnter);
+            LookupRoutineByFileNameTrace.Record(Util.FI(currId), traceDebugger, 2, Util.FI(currId), FileMarks.LookupRoutineByFileNameEnter);
             // rid, name, specific, schemaQualifiedName, schemaQualifiedSpecific, routineType
             String rid = null;
             String specific = null;
@@ -322,8 +322,8 @@ namespace IBM.Data.Tools.db2vdbg
             // No valid node? Return NULL.
             if (routineNode == null)
             {
-				LookupRoutineByFileNameTrace.c(FileMarks.LookupRoutineByFileNameText0, WaitForEventTask.sm_blnBrkCmdLineArgsFilled2);
-				LookupRoutineByFileNameTrace.a(FileMarks.LookupRoutineByFileNameExit0, 1);
+				LookupRoutineByFileNameTrace.Text(FileMarks.LookupRoutineByFileNameText0, WaitForEventTask.sm_blnBrkCmdLineArgsFilled2);
+				LookupRoutineByFileNameTrace.Record(FileMarks.LookupRoutineByFileNameExit0, 1);
                 lResult = 1;
             }
             else
@@ -336,10 +336,10 @@ namespace IBM.Data.Tools.db2vdbg
                 version = GetVersionFromNode(routineNode);
 
                 Routine = new IBM.Data.Tools.Debugger.Client.Routine(rid, specific, name, schema, db2psmd.RoutineType.SP, schemaQualifiedSpecific, version);
-				LookupRoutineByFileNameTrace.c(FileMarks.LookupRoutineByFileNameText1, String.Format(CultureInfo.InvariantCulture, WaitForEventTask.sm_blnBrkCmdLineArgsFilled1, rid, name, specific, schema));
+				LookupRoutineByFileNameTrace.Text(FileMarks.LookupRoutineByFileNameText1, String.Format(CultureInfo.InvariantCulture, WaitForEventTask.sm_blnBrkCmdLineArgsFilled1, rid, name, specific, schema));
             }
 
-			LookupRoutineByFileNameTrace.a(FileMarks.LookupRoutineByFileNameExit1, unchecked((Int32)lResult));
+			LookupRoutineByFileNameTrace.Record(FileMarks.LookupRoutineByFileNameExit1, unchecked((Int32)lResult));
             return lResult;
         }
         #endregion
@@ -413,22 +413,22 @@ namespace IBM.Data.Tools.db2vdbg
         private String GetInnerTextFromNode(XmlNode routineNode, String xpathQuery)
         {
             const int currId = 14;
-            GetInnerTextFromNodeTrace.a(Util.FI(currId), traceDebugger, 3, Util.FI(currId), FileMarks.GetInnerTextFromNodeEnter);
+            GetInnerTextFromNodeTrace.Record(Util.FI(currId), traceDebugger, 3, Util.FI(currId), FileMarks.GetInnerTextFromNodeEnter);
             String lResult = null;
             XmlNode onode = routineNode.SelectSingleNode(xpathQuery);
 
             // Check the result and make sure it exists.
             if (onode == null)
             {
-				GetInnerTextFromNodeTrace.c(FileMarks.GetInnerTextFromNodeText1, String.Format(CultureInfo.InvariantCulture, WaitForEventTask.sm_blnBrkCmdLineArgsFilled1, xpathQuery));
-				GetInnerTextFromNodeTrace.a(FileMarks.GetInnerTextFromNodeXml0, routineNode.OuterXml);
-				GetInnerTextFromNodeTrace.a(FileMarks.GetInnerTextFromNodeExit0, 1);
+				GetInnerTextFromNodeTrace.Text(FileMarks.GetInnerTextFromNodeText1, String.Format(CultureInfo.InvariantCulture, WaitForEventTask.sm_blnBrkCmdLineArgsFilled1, xpathQuery));
+				GetInnerTextFromNodeTrace.Record(FileMarks.GetInnerTextFromNodeXml0, routineNode.OuterXml);
+				GetInnerTextFromNodeTrace.Record(FileMarks.GetInnerTextFromNodeExit0, 1);
 				throw new COMException(StringUtils.GetString(Constants.ERR_INTERNAL), 1);
 			}
 
             lResult = onode.InnerText;
-			GetInnerTextFromNodeTrace.c(FileMarks.GetInnerTextFromNodeText0, "" + lResult);
-			GetInnerTextFromNodeTrace.a(FileMarks.GetInnerTextFromNodeExit1, 0);
+			GetInnerTextFromNodeTrace.Text(FileMarks.GetInnerTextFromNodeText0, "" + lResult);
+			GetInnerTextFromNodeTrace.Record(FileMarks.GetInnerTextFromNodeExit1, 0);
 			return lResult;
 		}
         #endregion private methods

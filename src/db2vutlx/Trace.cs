@@ -4,18 +4,18 @@ namespace IBM.Data.Tools.db2vutlx
 {
     /// <summary>The package's one trace writer: every tracer name below hands its records on to <see cref="Write"/>,
     /// which writes them to System.Diagnostics.Trace.</summary>
-    public class d
+    public class MethodTrace
     {
-        public enum a { i, METHODENTRY, Database, DBGR_TRACEAREAID, EXT_TD_CODES_CLIENT_DEBUGGER, Debugger, DebugAddin, DEBUGGER, debuggerService }
+        public enum Area { i, METHODENTRY, Database, DBGR_TRACEAREAID, EXT_TD_CODES_CLIENT_DEBUGGER, Debugger, DebugAddin, DEBUGGER, debuggerService }
 
         public static void Write(string kind, params object[] parts)
         {
             System.Diagnostics.Trace.WriteLine(kind + ": " + string.Join(" ", Array.ConvertAll(parts ?? new object[0], p => Convert.ToString(p))));
         }
 
-        public d(params object[] entry) { if (entry.Length > 0) Write("entry", entry); }
-        public void b(params object[] args) { Write("data", args); }
-        public void c(params object[] args) { Write("text", args); }
+        public MethodTrace(params object[] entry) { if (entry.Length > 0) Write("entry", entry); }
+        public void Record(params object[] args) { Write("trace", args); }
+        public void Text(params object[] args) { Write("text", args); }
         public void SRC_FileName1(params object[] args) { Write("entry", args); }
         public void SRC_MsgL_InNN(params object[] args) { Write("text", args); }
         public void SRC_MsgL_InNS(params object[] args) { Write("text", args); }
@@ -34,10 +34,10 @@ namespace IBM.Data.Tools.db2vutlx
         public void _error(params object[] args) { Write("error", args); }
     }
 
-    public class b : d { public b(params object[] entry) : base(entry) { } }
+    public class TraceTool : MethodTrace { public TraceTool(params object[] entry) : base(entry) { } }
 
     public enum Tc { tcDebugger }
-    public class Trace : d
+    public class Trace : MethodTrace
     {
         public enum TraceArea { Debugger }
         public Trace(params object[] entry) : base(entry) { }
@@ -45,11 +45,10 @@ namespace IBM.Data.Tools.db2vutlx
         public void Exit(params object[] args) { Write("exit", args); }
         public void Entry(params object[] args) { Write("entry", args); }
         public void Assert(params object[] args) { Write("assert", args); }
-        public void Text(params object[] args) { Write("text", args); }
         public void Exception(params object[] args) { Write("error", args); }
     }
 
-    public class Tracer : d
+    public class Tracer : MethodTrace
     {
         public enum Component { Debugger, DB2PSMD_TRACE }
         public Tracer(params object[] entry) : base(entry) { }
@@ -66,7 +65,7 @@ namespace IBM.Data.Tools.db2vutlx
         public void functionText(params object[] args) { Write("text", args); }
     }
 
-    public class TraceRouter : d
+    public class TraceRouter : MethodTrace
     {
         public enum Component { Debugger }
         public TraceRouter(params object[] entry) : base(entry) { }
@@ -77,20 +76,19 @@ namespace IBM.Data.Tools.db2vutlx
         public void Exit(params object[] args) { Write("exit", args); }
     }
 
-    public class D : d
+    public class DebugTrace : MethodTrace
     {
         public const long TRC_COMPONENT_DEBUGGER = 9;
         public const int COMMON_TRACE_POINT_START = 1;
         public const int COMMON_ERROR_GENERAL = -1;
-        public D(params object[] entry) : base(entry) { }
+        public DebugTrace(params object[] entry) : base(entry) { }
         public void ParamEnter(params object[] args) { Write("data", args); }
         public void Exit(params object[] args) { Write("exit", args); }
-        public void Text(params object[] args) { Write("text", args); }
     }
 
     public enum TraceComponent { Debugger }
     public enum DB2DebugTraceComponent { Debugger }
-    public class DB2Trace : d
+    public class DB2Trace : MethodTrace
     {
         public enum componentTrace { DEBUGGER }
         public DB2Trace(params object[] entry) : base(entry) { }
@@ -104,7 +102,7 @@ namespace IBM.Data.Tools.db2vutlx
     }
 
     public enum VsaiTraceComponent { Debugger }
-    public class VsaiTracePoint : d
+    public class VsaiTracePoint : MethodTrace
     {
         public VsaiTracePoint(params object[] entry) : base(entry) { }
         public void Trace(params object[] args) { Write("trace", args); }
@@ -115,16 +113,16 @@ namespace IBM.Data.Tools.db2vutlx
         public enum MethodNames { AdviseDebugEvents, ExecuteCommandDebug, LaunchDebugger, OnModeChange, Run, RunProcedureDialog, RunScript, SetDataSet, ShowResultsInDataGrid, StartDebugger, TaskAdded, TaskCompleted, TaskManagerShuttingDown, TaskMessageAdded, TaskRemovePending, TaskRemoved, TaskResultSetAdded }
         public enum DataNames { EXCEPTION }
         public enum TraceScope { DEBUGGER }
-        public static void TraceEntry(params object[] args) { d.Write("entry", args); }
-        public static void TraceData(params object[] args) { d.Write("data", args); }
-        public static void TraceExit(params object[] args) { d.Write("exit", args); }
-        public static void FncEntry(params object[] args) { d.Write("entry", args); }
-        public static void FncData(params object[] args) { d.Write("data", args); }
-        public static void FncRetcode(params object[] args) { d.Write("exit", args); }
+        public static void TraceEntry(params object[] args) { MethodTrace.Write("entry", args); }
+        public static void TraceData(params object[] args) { MethodTrace.Write("data", args); }
+        public static void TraceExit(params object[] args) { MethodTrace.Write("exit", args); }
+        public static void FncEntry(params object[] args) { MethodTrace.Write("entry", args); }
+        public static void FncData(params object[] args) { MethodTrace.Write("data", args); }
+        public static void FncRetcode(params object[] args) { MethodTrace.Write("exit", args); }
     }
 
     public enum Traces { Debugger }
-    public class CodeLogging : d
+    public class CodeLogging : MethodTrace
     {
         public CodeLogging(params object[] entry) : base(entry) { }
         public void TraceInformation(params object[] args) { Write("text", args); }
@@ -134,7 +132,7 @@ namespace IBM.Data.Tools.db2vutlx
     }
 
     public static class LogSettings { public enum Component { Debugger } }
-    public class Logger : d
+    public class Logger : MethodTrace
     {
         public Logger(params object[] entry) : base(entry) { }
         public void FunctionData(params object[] args) { Write("data", args); }
@@ -143,7 +141,7 @@ namespace IBM.Data.Tools.db2vutlx
     }
 
     public static class TraceLog { public enum Component { Debugger } }
-    public class AutoLog : d
+    public class AutoLog : MethodTrace
     {
         public AutoLog(params object[] entry) : base(entry) { }
         public void TraceInfo(params object[] args) { Write("info", args); }
@@ -151,7 +149,7 @@ namespace IBM.Data.Tools.db2vutlx
         public void TraceExit(params object[] args) { Write("exit", args); }
     }
 
-    public class Db2vutlxTrace : d
+    public class Db2vutlxTrace : MethodTrace
     {
         public enum Category { Db2 }
         public Db2vutlxTrace(params object[] entry) : base(entry) { }
@@ -163,25 +161,14 @@ namespace IBM.Data.Tools.db2vutlx
     public class Db2vutlxMethodTrace : Db2vutlxTrace { public Db2vutlxMethodTrace(params object[] entry) : base(entry) { } }
 }
 
-namespace IBM.Data.Tools
-{
-    /// <summary>The call form <c>d.a(...)</c>: its name is taken by the nested enum, so it stands here, in the namespace
-    /// that holds every caller.</summary>
-    public static class dTraceCalls
-    {
-        public static void a(this IBM.Data.Tools.db2vutlx.d trace, params object[] args) { IBM.Data.Tools.db2vutlx.d.Write("trace", args); }
-    }
-}
-
 namespace IBM.Data.Tools.Debugger.Helper
 {
-    /// <summary>The package's tracer under this name hands on to <see cref="IBM.Data.Tools.db2vutlx.d"/>.</summary>
+    /// <summary>The package's tracer under this name hands on to <see cref="IBM.Data.Tools.db2vutlx.MethodTrace"/>.</summary>
     public static class Db2vUtlxWrapper
     {
-        public class Trace : IBM.Data.Tools.db2vutlx.d
+        public class Trace : IBM.Data.Tools.db2vutlx.MethodTrace
         {
             public enum ArgType { Char }
-            public void d(params object[] args) { Write("trace", args); }
         }
     }
 }
@@ -189,10 +176,10 @@ namespace IBM.Data.Tools.Debugger.Helper
 namespace IBM.Data.Tools.Task.Common
 {
     public enum DiagLevels { Process }
-    public class EtwTrace : IBM.Data.Tools.db2vutlx.d
+    public class EtwTrace : IBM.Data.Tools.db2vutlx.MethodTrace
     {
         public EtwTrace(params object[] entry) : base(entry) { }
-        /// <summary>Hidden string (DESIGN.md): answers the string it is given.</summary>
+        /// <summary>Answers the string it is given.</summary>
         public static string getTraceString(string text, int id) { return text; }
         public void echo(params object[] args) { Write("text", args); }
         public void exit(params object[] args) { Write("exit", args); }
@@ -201,7 +188,7 @@ namespace IBM.Data.Tools.Task.Common
 
 namespace IBM.Data.Tools.Debugger
 {
-    public static class Debug { public static void D(string text) { IBM.Data.Tools.db2vutlx.d.Write("debug", text); } }
+    public static class Debug { public static void Write(string text) { IBM.Data.Tools.db2vutlx.MethodTrace.Write("debug", text); } }
 
     [AttributeUsage(AttributeTargets.Method)]
     public class DB2TraceFunctionAttribute : Attribute

@@ -633,7 +633,7 @@ namespace IBM.Data.Tools.Debugger.Unified
                     }
                     catch (Exception ex)
                     {
-                        Debug.D(ex.ToString());
+                        Debug.Write(ex.ToString());
                     }
 
                     if (m_debugger.Release() == 0)
@@ -659,7 +659,7 @@ namespace IBM.Data.Tools.Debugger.Unified
                 }
                 catch (Exception ex)
                 {
-                    Debug.D(ex.ToString());
+                    Debug.Write(ex.ToString());
                 }
 
                 DebuggerPackage.SetStatusBarText(ResourceIDs.StatusNotRunning);

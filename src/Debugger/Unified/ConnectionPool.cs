@@ -32,7 +32,7 @@ namespace IBM.Data.Tools.Debugger.Unified
 
 		public ConnectionPool( string connectionString, string providerName )
 		{
-			CodeLogging ccl_03d2f94f = new CodeLogging( typeof( DebuggerResourceManager ).Name, traceDebugger, 4, DebuggerResourceManager.ResourceManager.GetString( "DEBUG_ENTER_LOG" ) );
+			CodeLogging log = new CodeLogging( typeof( DebuggerResourceManager ).Name, traceDebugger, 4, DebuggerResourceManager.ResourceManager.GetString( "DEBUG_ENTER_LOG" ) );
 
 			// Patch connection string so that any password saved on the initial connection is attached to it.
 			DebuggerPackage.ConnectionStringWithPasswordFromConnectionStringWithoutPassword( providerName, ref connectionString );
@@ -53,25 +53,25 @@ namespace IBM.Data.Tools.Debugger.Unified
 					case ConnectionState.Executing:
 					case ConnectionState.Fetching:
 						{
-							ccl_03d2f94f.Assert( false, 0, DebuggerResourceManager.ResourceManager.GetString( "ASSERT_DEBUGCONNECTIONPOOL_ConnectedState" ) + m_vsDbConnection.State );
+							log.Assert( false, 0, DebuggerResourceManager.ResourceManager.GetString( "ASSERT_DEBUGCONNECTIONPOOL_ConnectedState" ) + m_vsDbConnection.State );
 							break;
 						}
 
 					case ConnectionState.Closed:
 					case ConnectionState.Broken:
 						{
-							ccl_03d2f94f.TraceInformation( 0, "This command is only for debugging. Debugger tries to open database connection. " );
+							log.TraceInformation( 0, "This command is only for debugging. Debugger tries to open database connection. " );
 							m_vsDbConnection.Open();
 							break;
 						}
 				}
 			}
-			ccl_03d2f94f.Exit( 0, 0 );
+			log.Exit( 0, 0 );
 		}
 
 		public DbConnection NewConnection()
 		{
-			CodeLogging ccl_f16a5348 = new CodeLogging( typeof( DebuggerResourceManager ).Name, traceDebugger, 4, DebuggerResourceManager.ResourceManager.GetString( "DEBUG_ENTER_LOG" ) );
+			CodeLogging log = new CodeLogging( typeof( DebuggerResourceManager ).Name, traceDebugger, 4, DebuggerResourceManager.ResourceManager.GetString( "DEBUG_ENTER_LOG" ) );
 			DbConnection dbConnection = null;
 			EventWaitHandle signal = new EventWaitHandle( false, EventResetMode.ManualReset );
 
@@ -94,7 +94,7 @@ namespace IBM.Data.Tools.Debugger.Unified
 			{
 				dbConnection = newConnTask.Connection;
 			}
-			ccl_f16a5348.Exit( 0, ( dbConnection == null ) ? 0 : 1 );
+			log.Exit( 0, ( dbConnection == null ) ? 0 : 1 );
 			return dbConnection;
 		}
 
@@ -113,14 +113,14 @@ namespace IBM.Data.Tools.Debugger.Unified
 
 		public void ReturnConnection( DbConnection connection )
 		{
-			CodeLogging ccl_14aaedb0 = new CodeLogging( typeof( DebuggerResourceManager ).Name, traceDebugger, 4, DebuggerResourceManager.ResourceManager.GetString( "DEBUG_ENTER_LOG" ) );
+			CodeLogging log = new CodeLogging( typeof( DebuggerResourceManager ).Name, traceDebugger, 4, DebuggerResourceManager.ResourceManager.GetString( "DEBUG_ENTER_LOG" ) );
 
 			if( connection != null )
 			{
 				if( connection.State != ConnectionState.Open )
 				{
 					// Close the connection once it reaches the open state
-					ccl_14aaedb0.TraceInformation( 0, "Connection is not open, waiting for state change. State: " + connection.State );
+					log.TraceInformation( 0, "Connection is not open, waiting for state change. State: " + connection.State );
 					connection.StateChange += new StateChangeEventHandler( connection_StateChange );
 				}
 				else
@@ -137,18 +137,18 @@ namespace IBM.Data.Tools.Debugger.Unified
 
 					try
 					{
-						ccl_14aaedb0.TraceInformation( 0, "Closing debugger connection." );
+						log.TraceInformation( 0, "Closing debugger connection." );
 						connection.Close();
-						ccl_14aaedb0.TraceInformation( 0, "Debugger connection closed." );
+						log.TraceInformation( 0, "Debugger connection closed." );
 					}
 					catch( Exception e )
 					{
-						ccl_14aaedb0.TraceError( 0, e.ToString(), Marshal.GetHRForException( e ) );
+						log.TraceError( 0, e.ToString(), Marshal.GetHRForException( e ) );
 					}
 				}
 			}
 
-			ccl_14aaedb0.Exit( 0, 0 );
+			log.Exit( 0, 0 );
 		}
 
 		void connection_StateChange( object sender, StateChangeEventArgs e )
@@ -168,7 +168,7 @@ namespace IBM.Data.Tools.Debugger.Unified
 
 		public VSConnection AttachConnection( DbConnection connection )
 		{
-			CodeLogging ccl_40307a2c = new CodeLogging( typeof( DebuggerResourceManager ).Name, traceDebugger, 2, DebuggerResourceManager.ResourceManager.GetString( "DEBUG_ENTER_LOG" ) );
+			CodeLogging log = new CodeLogging( typeof( DebuggerResourceManager ).Name, traceDebugger, 2, DebuggerResourceManager.ResourceManager.GetString( "DEBUG_ENTER_LOG" ) );
 			VSConnection dataConn = null;
 
 			try
@@ -180,25 +180,25 @@ namespace IBM.Data.Tools.Debugger.Unified
 			}
 			catch( Exception e )
 			{
-				ccl_40307a2c.TraceError( 0, e.ToString(), Marshal.GetHRForException( e ) );
+				log.TraceError( 0, e.ToString(), Marshal.GetHRForException( e ) );
 			}
 
-			ccl_40307a2c.Exit( 0, ( dataConn == null ) ? 0 : 1 );
+			log.Exit( 0, ( dataConn == null ) ? 0 : 1 );
 			return dataConn;
 		}
 
 		public void DetachConnection()
 		{
-			CodeLogging ccl_b71e34fa = new CodeLogging( typeof( DebuggerResourceManager ).Name, traceDebugger, 2, DebuggerResourceManager.ResourceManager.GetString( "DEBUG_ENTER_LOG" ) );
+			CodeLogging log = new CodeLogging( typeof( DebuggerResourceManager ).Name, traceDebugger, 2, DebuggerResourceManager.ResourceManager.GetString( "DEBUG_ENTER_LOG" ) );
 
 			AttachConnection( m_vsDbConnection );
 
-			ccl_b71e34fa.Exit( 0, 0 );
+			log.Exit( 0, 0 );
 		}
 
 		public void Dispose()
 		{
-			CodeLogging ccl_d24ced5c = new CodeLogging( typeof( DebuggerResourceManager ).Name, traceDebugger, 2, DebuggerResourceManager.ResourceManager.GetString( "DEBUG_ENTER_LOG" ) );
+			CodeLogging log = new CodeLogging( typeof( DebuggerResourceManager ).Name, traceDebugger, 2, DebuggerResourceManager.ResourceManager.GetString( "DEBUG_ENTER_LOG" ) );
 			if( m_vsDbConnection != null )
 			{
 				// Make sure that the underlying database connection is closed.
@@ -207,7 +207,7 @@ namespace IBM.Data.Tools.Debugger.Unified
 				m_vsConnection = null;
 			}
 
-			ccl_d24ced5c.Exit( 0, 0 );
+			log.Exit( 0, 0 );
 		}
 	}
 }

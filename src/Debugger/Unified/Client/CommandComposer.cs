@@ -15,7 +15,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
     {       
         private Encoding encoding = new UTF8Encoding() ;
         
-        private const IBM.Data.Tools.db2vutlx.d.a traceDebugger = IBM.Data.Tools.db2vutlx.d.a.EXT_TD_CODES_CLIENT_DEBUGGER ;
+        private const IBM.Data.Tools.db2vutlx.MethodTrace.Area traceDebugger = IBM.Data.Tools.db2vutlx.MethodTrace.Area.EXT_TD_CODES_CLIENT_DEBUGGER ;
         private const String fileName = "CommandComposerUD.cs";
         private XmlDocument commandXmlDoc; 
         private XmlDocument requestsXmlDoc;
@@ -31,26 +31,26 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
         {
 
 #if TRACE_ENABLED
-             IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E65771377CA514AE6527BB85538BB805", 0), traceDebugger, 4, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 0));
+             IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E65771377CA514AE6527BB85538BB805", 0), traceDebugger, 4, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 0));
 #endif
              mRequestQueue = new Queue<Request>(16);
              mThread = thread;
 
 #if TRACE_ENABLED
-             pdtTraceTool.a(0,0); 
+             pdtTraceTool.Record(0,0); 
 #endif
         }
 
         public CommandComposer(Queue<Request> commandQueue)
         {
 #if TRACE_ENABLED
-              IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E4C5984250EC25990527BB85538BB805", 2), traceDebugger, 4, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 2), 0);
+              IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E4C5984250EC25990527BB85538BB805", 2), traceDebugger, 4, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 2), 0);
 #endif
        
              mRequestQueue = commandQueue;
 
 #if TRACE_ENABLED
-             pdtTraceTool.a(0,0); 
+             pdtTraceTool.Record(0,0); 
 #endif
           
         }
@@ -60,24 +60,24 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             get
             {
 #if TRACE_ENABLED
-                IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E5F4B9E59E51E88D65E53A33AA05EB0", 10), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 10));
+                IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E5F4B9E59E51E88D65E53A33AA05EB0", 10), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 10));
 #endif
                 Queue<Request> _commandQueue = null;
 
 #if TRACE_ENABLED
-                pdtTraceTool.c(0, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E4C5984250EC25990527BB85538BB805", 10)) ;
+                pdtTraceTool.Text(0, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E4C5984250EC25990527BB85538BB805", 10)) ;
 #endif
                 lock (mRequestQueue)
                 {
 #if TRACE_ENABLED
-                    pdtTraceTool.c(0, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E4C5984250EC25990527BB85538BB805", 10)) ;
+                    pdtTraceTool.Text(0, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E4C5984250EC25990527BB85538BB805", 10)) ;
 #endif
                     _commandQueue = mRequestQueue;
                 }
 
 #if TRACE_ENABLED
-                pdtTraceTool.c(0, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E5F4B9E59E51E88D65E53A33AA05EB0", 10)) ;
-                pdtTraceTool.a(0, (null != _commandQueue ? 1 : 0));
+                pdtTraceTool.Text(0, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E5F4B9E59E51E88D65E53A33AA05EB0", 10)) ;
+                pdtTraceTool.Record(0, (null != _commandQueue ? 1 : 0));
 #endif
 
                 return _commandQueue;
@@ -90,7 +90,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
         private void enqueue()
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E544C7F0A02A133A5AFAF095171D9A3", 3), traceDebugger, 4, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 3));     
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E544C7F0A02A133A5AFAF095171D9A3", 3), traceDebugger, 4, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 3));     
 #endif
             Request request;
             String requestString = null ;
@@ -121,32 +121,32 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             request = new Request(requestString, commandString, binByte, mRID, mFID, mConnectionID);
 
 #if TRACE_ENABLED
-            pdtTraceTool.a(0, requestString); 
-            pdtTraceTool.a(0, commandString); 
+            pdtTraceTool.Record(0, requestString); 
+            pdtTraceTool.Record(0, commandString); 
 
             if (binByte != null && binByte.Length > 0)
             {
-                pdtTraceTool.a(0,WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E4C58BA51", 3),binByte); 
+                pdtTraceTool.Record(0,WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E4C58BA51", 3),binByte); 
             }
 #endif
 
             // only needs to be thread safe when enqueuing
 #region ENCUE_THREAD_SAEF
 #if TRACE_ENABLED
-            pdtTraceTool.c(0, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E5F4B9E59E51E88D65E53A33AA05EB0", 3)) ;
+            pdtTraceTool.Text(0, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E5F4B9E59E51E88D65E53A33AA05EB0", 3)) ;
 #endif
             lock (mRequestQueue)
             {           
 #if TRACE_ENABLED
-               pdtTraceTool.c(0, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E5F4B9E59E51E88D65E53A33AA05EB0", 3)) ;
+               pdtTraceTool.Text(0, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E5F4B9E59E51E88D65E53A33AA05EB0", 3)) ;
 #endif
                mRequestQueue.Enqueue(request);
             }
 #endregion
 
 #if TRACE_ENABLED
-            pdtTraceTool.c(0, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E5F4B9E59E51E88D65E53A33AA05EB0", 3));
-            pdtTraceTool.a(0,0); 
+            pdtTraceTool.Text(0, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E5F4B9E59E51E88D65E53A33AA05EB0", 3));
+            pdtTraceTool.Record(0,0); 
 #endif
         }
 
@@ -157,18 +157,18 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
         public Request dequeue()
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E535DFEA388E95F11B458C4EFB7DECD", 10), traceDebugger, 8, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 10));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E535DFEA388E95F11B458C4EFB7DECD", 10), traceDebugger, 8, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 10));
 #endif
             Request request = null;
 
 #if TRACE_ENABLED
-            pdtTraceTool.c(0, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E4C5984250EC25990527BB85538BB805", 10)) ;
+            pdtTraceTool.Text(0, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E4C5984250EC25990527BB85538BB805", 10)) ;
 #endif
 
             lock (mRequestQueue)
             {
 #if TRACE_ENABLED
-                pdtTraceTool.c(0,WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E40FC796D41A9EB71A72CFA07D630A9", 10)); 
+                pdtTraceTool.Text(0,WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E40FC796D41A9EB71A72CFA07D630A9", 10)); 
 #endif
 
                 if (mRequestQueue.Count > 0)
@@ -178,8 +178,8 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             }
 
 #if TRACE_ENABLED
-            pdtTraceTool.c(0, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E4C5984250EC25990527BB85538BB805", 10)) ;
-            pdtTraceTool.a(0, (null != request ? 1 : 0));
+            pdtTraceTool.Text(0, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E4C5984250EC25990527BB85538BB805", 10)) ;
+            pdtTraceTool.Record(0, (null != request ? 1 : 0));
 #endif
             return request;
         } 
@@ -193,7 +193,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
         public void startCommandBatch()
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E375731916389EBB153D8CF239F3121", 0), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 0));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E375731916389EBB153D8CF239F3121", 0), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 0));
 #endif
             getCommandXmlDoc() ;
             getRequestsXmlDoc() ;
@@ -203,7 +203,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             mConnectionID = null ;
 
 #if TRACE_ENABLED
-            pdtTraceTool.a(0,0); 
+            pdtTraceTool.Record(0,0); 
 #endif
         }
 
@@ -216,7 +216,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
         public XmlDocument getCommandXmlDoc()
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E362D1A7C49FC4BE60F82CB2DFD9EAA", 9), traceDebugger, 5, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 9));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E362D1A7C49FC4BE60F82CB2DFD9EAA", 9), traceDebugger, 5, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 9));
 #endif
             if (commandXmlDoc == null)
             {
@@ -231,7 +231,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             }
 
 #if TRACE_ENABLED
-            pdtTraceTool.a(0, (null != commandXmlDoc ? 1 : 0));
+            pdtTraceTool.Record(0, (null != commandXmlDoc ? 1 : 0));
 #endif
             return commandXmlDoc;
         }
@@ -242,7 +242,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
         public XmlDocument getRequestsXmlDoc()
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E555E6192F3907DA744EC5B1082CF3E", 17), traceDebugger, 5, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 17));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E555E6192F3907DA744EC5B1082CF3E", 17), traceDebugger, 5, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 17));
 #endif
             if (requestsXmlDoc == null)
             {
@@ -257,7 +257,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             }
 
 #if TRACE_ENABLED
-            pdtTraceTool.a(0, (null != requestsXmlDoc ? 1 : 0));
+            pdtTraceTool.Record(0, (null != requestsXmlDoc ? 1 : 0));
 #endif
 
             return requestsXmlDoc;
@@ -273,14 +273,14 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
         public void endCommandBatch()
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E431C3A652D6DE4A75BE7AF4D415B23", 13), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 13));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E431C3A652D6DE4A75BE7AF4D415B23", 13), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 13));
 #endif
             enqueue();
             requestsXmlDoc = null ;
             commandXmlDoc = null ;
             binStream = null ;
 #if TRACE_ENABLED
-            pdtTraceTool.a(0,0); 
+            pdtTraceTool.Record(0,0); 
 #endif
         }
 
@@ -291,7 +291,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
       {
 
 #if TRACE_ENABLED
-        IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E185F27DB310256BDDC9C5C657D932A", 8), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 8));
+        IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E185F27DB310256BDDC9C5C657D932A", 8), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 8));
 #endif
        XmlElement clientElement = getClientRequestElement(clientID);
 
@@ -300,7 +300,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             getOrCreateAttribute(clientElement, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E7E40AB75A5B3F85F", 8), key);
 
 #if TRACE_ENABLED
-            pdtTraceTool.a(0,0); 
+            pdtTraceTool.Record(0,0); 
 
 #endif
         }
@@ -308,21 +308,21 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
         public void Terminate(string clientID)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E1D5F2ACF0332F13A687BD525E402F9", 10), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 10))  ;
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E1D5F2ACF0332F13A687BD525E402F9", 10), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 10))  ;
       
 #endif
             XmlElement clientElement = getClientRequestElement(clientID);
 
             getOrCreateElement(clientElement, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E7543790AB1", 10));
 #if TRACE_ENABLED
-            pdtTraceTool.a(0,0); 
+            pdtTraceTool.Record(0,0); 
 #endif
         }
 
         public void SetSessionTimeout(String clientID, long timeout)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E174E181B94A9B9B19C5CA8651C68462173502C242A0C", 12), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 12));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E174E181B94A9B9B19C5CA8651C68462173502C242A0C", 12), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 12));
 #endif
             XmlElement clientElement = getClientRequestElement(clientID);
 
@@ -330,14 +330,14 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             getOrCreateAttribute(timeoutElement, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E7E40AB75A5B3F85F", 12), timeout.ToString());
 
 #if TRACE_ENABLED
-            pdtTraceTool.a(0,0); 
+            pdtTraceTool.Record(0,0); 
 #endif
         }
 
         public void SetMaxVarReportSize(String clientID, long size)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E034A81A066423A0C144ED774234F0D", 12), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 12));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E034A81A066423A0C144ED774234F0D", 12), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 12));
 #endif
             XmlElement clientElement = getClientRequestElement(clientID);
 
@@ -345,14 +345,14 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             getOrCreateAttribute(sizeElement, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E7E40AB75A5B3F85F", 12), size.ToString());
 
 #if TRACE_ENABLED
-            pdtTraceTool.a(0,0); 
+            pdtTraceTool.Record(0,0); 
 #endif
         }
 
         public void Pause(String clientID, String connectionID)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E771C3623E49BC58BCBD1B48F67A06C", 19), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 19));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E771C3623E49BC58BCBD1B48F67A06C", 19), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 19));
 #endif
             XmlElement connectionElement = getConnectionRequestElement(clientID, connectionID);
 
@@ -362,14 +362,14 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             setConnectionID(connectionID);
 
 #if TRACE_ENABLED
-            pdtTraceTool.a(0,0); 
+            pdtTraceTool.Record(0,0); 
 #endif
         }
 
         public void StepInto(String clientID, String connectionID)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E42BC44A2BD5FF83994FA573BD629AB", 8), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 8));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E42BC44A2BD5FF83994FA573BD629AB", 8), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 8));
 #endif
             XmlElement connectionElement = getConnectionRequestElement(clientID, connectionID);
 
@@ -379,14 +379,14 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             setConnectionID(connectionID);
 
 #if TRACE_ENABLED
-            pdtTraceTool.a(0,0); 
+            pdtTraceTool.Record(0,0); 
 #endif
         }
 
         public void StepOut(String clientID, String connectionID)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E034C883A9ED1F83B1E36C5829F2500", 4), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 4));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E034C883A9ED1F83B1E36C5829F2500", 4), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 4));
 #endif
             XmlElement connectionElement = getConnectionRequestElement(clientID, connectionID);
 
@@ -396,7 +396,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             setConnectionID(connectionID);
 
 #if TRACE_ENABLED
-            pdtTraceTool.a(0,0); 
+            pdtTraceTool.Record(0,0); 
 #endif
         }
 
@@ -404,7 +404,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
         public void StepOver(String clientID, String connectionID)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E771C6F27A33D9C8036A2F3797F6D92", 12), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 12));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E771C6F27A33D9C8036A2F3797F6D92", 12), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 12));
 #endif
           XmlElement connectionElement = getConnectionRequestElement(clientID, connectionID);
 
@@ -414,14 +414,14 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
           setConnectionID(connectionID);
 
 #if TRACE_ENABLED
-          pdtTraceTool.a(0,0); 
+          pdtTraceTool.Record(0,0); 
 #endif
         }
 
         public void StepReturn(String clientID, String connectionID)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E5B5D2BA11A0BB9A00CEF8D71F0C1B2", 2), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 2));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E5B5D2BA11A0BB9A00CEF8D71F0C1B2", 2), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 2));
 #endif
           XmlElement connectionElement = getConnectionRequestElement(clientID, connectionID);
 
@@ -431,14 +431,14 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             setConnectionID(connectionID);
 
 #if TRACE_ENABLED
-            pdtTraceTool.a(0,0); 
+            pdtTraceTool.Record(0,0); 
 #endif
         }
 
         public void Run(String clientID, String connectionID)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E4D419CF991284E40F24ABD24D16A65", 14), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 14));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E4D419CF991284E40F24ABD24D16A65", 14), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 14));
 #endif
             XmlElement connectionElement = getConnectionRequestElement(clientID, connectionID);
             createElement(connectionElement, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E7225D48280C216E465B13604", 14));
@@ -446,14 +446,14 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             // Record the connectionID in our queue so that the sessions stay synchronized
             setConnectionID(connectionID);
 #if TRACE_ENABLED
-            pdtTraceTool.a(0,0); 
+            pdtTraceTool.Record(0,0); 
 #endif
         }
 
         public void RunToLine(String clientID, String connectionID, String rid, int line)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E72D5973A5EF2A9E24AD50C9B71C5A2", 16), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 16));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E72D5973A5EF2A9E24AD50C9B71C5A2", 16), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 16));
 #endif
             XmlElement connectionElement = getConnectionRequestElement(clientID, connectionID);
 
@@ -464,26 +464,26 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             // Record the connectionID in our queue so that the sessions stay synchronized
             setConnectionID(connectionID);
 #if TRACE_ENABLED
-            pdtTraceTool.a(0,0); 
+            pdtTraceTool.Record(0,0); 
 #endif
         }
 
         public void RemoveAllBreakpoints(String clientID, String rid)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E5E22EEFC10C62882A3E09735B7A92E", 1), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 1));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E5E22EEFC10C62882A3E09735B7A92E", 1), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 1));
 #endif
             XmlElement routineElement = getRoutineRequestsElement(clientID, rid);
             createElement(routineElement, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E7254BC39CCBCE73BC7C7ADD083", 1));
 #if TRACE_ENABLED
-            pdtTraceTool.a(0,0); 
+            pdtTraceTool.Record(0,0); 
 #endif
         }
 
         public void AddLineBreakpoint(String clientID, String rid, long bid, int line, bool state, int hitCount, HitMode hitMode)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E7806C1751AAC2A0EC2D2A520F40C858425C6722C0E80", 15), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 15));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E7806C1751AAC2A0EC2D2A520F40C858425C6722C0E80", 15), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 15));
 #endif
             XmlElement routineElement = getRoutineRequestsElement(clientID, rid);
 
@@ -506,14 +506,14 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             }
 
 #if TRACE_ENABLED
-            pdtTraceTool.a(0,0); 
+            pdtTraceTool.Record(0,0); 
 #endif
         }
 
       public void AddVariableBreakpoint(String clientID, String rid, long bid, String vid, String varName, String scope, bool state, int hitCount, HitMode hitMode)
       {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E51E06BCC542123ECFB58AEDA85964C8BBFFE2450723F94", 11), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 11));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E51E06BCC542123ECFB58AEDA85964C8BBFFE2450723F94", 11), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 11));
 #endif
             XmlElement routineElement = getRoutineRequestsElement(clientID, rid);
 
@@ -535,14 +535,14 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             createAttribute(breakpointElement, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E75587D0178501A4474", 11), hitMode.ToString());
 
 #if TRACE_ENABLED
-            pdtTraceTool.a(0,0); 
+            pdtTraceTool.Record(0,0); 
 #endif
         }
 
         public void RemoveBreakpoint(String clientID, String rid, long bid)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E7E019118276CB6680DD6D281454A1E", 18), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 18));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E7E019118276CB6680DD6D281454A1E", 18), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 18));
 #endif
             XmlElement routineElement = getRoutineRequestsElement(clientID, rid);
 
@@ -550,14 +550,14 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             createAttribute(breakpointElement, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E69586491", 18), bid.ToString());
 
 #if TRACE_ENABLED
-            pdtTraceTool.a(0,0); 
+            pdtTraceTool.Record(0,0); 
 #endif
         }
 
         public void EnableBreakpoint(String clientID, String rid, String bid)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E734F4E18075FE91E8FCC0B2E91E1078EEB4B015ABB309E", 4), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 4));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E734F4E18075FE91E8FCC0B2E91E1078EEB4B015ABB309E", 4), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 4));
 #endif
             XmlElement routineElement = getRoutineRequestsElement(clientID, rid);
 
@@ -566,14 +566,14 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             createAttribute(breakpointElement, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E69586491", 4), bid);
 
 #if TRACE_ENABLED
-            pdtTraceTool.a(0,0); 
+            pdtTraceTool.Record(0,0); 
 #endif
         }
 
         public void DisableBreakpoint(String clientID, String rid, String bid)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E714B2C1D40062CA6424BB98BE72EBC8C2F6629176AD9F4", 13), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 13));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E714B2C1D40062CA6424BB98BE72EBC8C2F6629176AD9F4", 13), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 13));
 #endif
             XmlElement routineElement = getRoutineRequestsElement(clientID, rid);
 
@@ -582,14 +582,14 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             createAttribute(breakpointElement, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E69586491", 13), bid);
 
 #if TRACE_ENABLED
-            pdtTraceTool.a(0,0); 
+            pdtTraceTool.Record(0,0); 
 #endif
         }
 
         public void SetTextVariableValue(String clientID, String connectionID, long fid, String rid, String vid, long size, bool isNull, String value)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E71476682B9C9CFA618BE1E2AFCD50EAED9733CA1E1522E", 19), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 19));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E71476682B9C9CFA618BE1E2AFCD50EAED9733CA1E1522E", 19), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 19));
 #endif
             long boffset = binStream.Position ;
             int bcount = 0;
@@ -612,14 +612,14 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             setConnectionID(connectionID);
 
 #if TRACE_ENABLED
-            pdtTraceTool.a(0,0); 
+            pdtTraceTool.Record(0,0); 
 #endif
         }
 
         public void SetLargeTextVariableValue(String clientID, String connectionID, long fid, String rid, String vid, long offset, long size, bool isNull, String value)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E1E6B1EF84432D7F37BC90C12FCC57E6BA4C7811EFAD203", 15), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 15));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E1E6B1EF84432D7F37BC90C12FCC57E6BA4C7811EFAD203", 15), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 15));
 #endif
             long boffset = binStream.Position;
             int bcount = 0;
@@ -643,14 +643,14 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             setConnectionID(connectionID);
 
 #if TRACE_ENABLED
-            pdtTraceTool.a(0,0); 
+            pdtTraceTool.Record(0,0); 
 #endif
         }
 
         public void GetLargeTextVariableValue(String clientID, String connectionID, long fid, String rid, String vid, long offset, long size, bool isNull, String value)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E7F7412683EFE74F9BE106B7B591D6E1DBE4F71437E3016", 0), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 0));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E7F7412683EFE74F9BE106B7B591D6E1DBE4F71437E3016", 0), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 0));
 #endif
             if (!isNull)
             {
@@ -668,14 +668,14 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             setConnectionID(connectionID);
 
 #if TRACE_ENABLED
-            pdtTraceTool.a(0,0); 
+            pdtTraceTool.Record(0,0); 
 #endif
         }
 
         public void SetBitVariableValue(String clientID, String connectionID, long fid, String rid, String vid, long size, bool isNull, Byte[] value)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E1D0004166A83BB84C54F2FF720DF3E69AAB6BCC5F009A", 17), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 17));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E1D0004166A83BB84C54F2FF720DF3E69AAB6BCC5F009A", 17), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 17));
 #endif
             long boffset = binStream.Position;
             int bcount = 0;
@@ -696,14 +696,14 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             mFID = fid;
             setConnectionID(connectionID);
 #if TRACE_ENABLED
-            pdtTraceTool.a(0,0); 
+            pdtTraceTool.Record(0,0); 
 #endif
         }
 
         public void SetLargeBitVariableValue(String clientID, String connectionID, long fid, String rid, String vid, long offset, long size, bool isNull, Byte[] value)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E35E0A21F85AD8176BCC87FAC64077B3D071A45AB0D061A", 0), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 0));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E35E0A21F85AD8176BCC87FAC64077B3D071A45AB0D061A", 0), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 0));
 #endif
             long boffset = binStream.Position;
             int bcount = 0;
@@ -726,14 +726,14 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             setConnectionID(connectionID);
 
 #if TRACE_ENABLED
-            pdtTraceTool.a(0,0); 
+            pdtTraceTool.Record(0,0); 
 #endif
         }
 
         public void GetLargeBitVariableValue(String clientID, String connectionID, long fid, String rid, String vid, long offset, long size, bool isNull, Byte[] value)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E1579BBD118EFD928454817419A7A8365D709ACC891FF1F", 3), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 3));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E1579BBD118EFD928454817419A7A8365D709ACC891FF1F", 3), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 3));
 #endif
             if (!isNull)
             {
@@ -750,20 +750,20 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             setConnectionID(connectionID);
 
 #if TRACE_ENABLED
-            pdtTraceTool.a(0,0); 
+            pdtTraceTool.Record(0,0); 
 #endif
         }
 
       XmlElement createElement(XmlElement parentElement, String name)
       {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E6A0201676D737AFD71DE4ADC27810E", 12), traceDebugger, 5, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 12));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E6A0201676D737AFD71DE4ADC27810E", 12), traceDebugger, 5, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 12));
 #endif
          XmlElement newElement = parentElement.OwnerDocument.CreateElement(name);
          parentElement.AppendChild(newElement);
 
 #if TRACE_ENABLED
-            pdtTraceTool.a(0, (null != newElement ? 1 : 0));
+            pdtTraceTool.Record(0, (null != newElement ? 1 : 0));
 #endif
 
             return newElement;
@@ -772,14 +772,14 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
         XmlAttribute createAttribute(XmlElement parentElement, String name, String value)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E6E5226795E5710CE69D50BC52019AB4870A252E92906B3", 3), traceDebugger, 5, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 3));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E6E5226795E5710CE69D50BC52019AB4870A252E92906B3", 3), traceDebugger, 5, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 3));
 #endif
             XmlAttribute newAttribute = parentElement.OwnerDocument.CreateAttribute(name);
             newAttribute.Value = value;
             parentElement.SetAttributeNode(newAttribute);
 
 #if TRACE_ENABLED
-            pdtTraceTool.a(0, (null != newAttribute ? 1 : 0));
+            pdtTraceTool.Record(0, (null != newAttribute ? 1 : 0));
 #endif
             return newAttribute;
         }
@@ -791,7 +791,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
         XmlElement getRoutineRequestsElement(String clientID, String rid)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E5D13D1E0562B4B1C1DF20F9BE8A8E7", 4), traceDebugger, 5, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 4));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E5D13D1E0562B4B1C1DF20F9BE8A8E7", 4), traceDebugger, 5, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 4));
 #endif
             XmlElement docElement = null;
             String xpath = String.Format(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E6D5B0A7F203F2948306ECC53231ECC534F3E19EA180E0A26424902DBF94FE34E1170D94142FB6C2E08CDE364D4251EF3B56C74E5EA", 4), clientID, rid);
@@ -808,7 +808,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
                 createAttribute(docElement, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E4E0D085C", 4), rid);
             }
 #if TRACE_ENABLED
-            pdtTraceTool.a(0, (null != docElement ? 1 : 0));
+            pdtTraceTool.Record(0, (null != docElement ? 1 : 0));
 #endif
             return docElement;
         }
@@ -816,7 +816,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
         XmlElement getConnectionRequestElement(String clientID, String connectionID)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E72577A35A81A9443BAFB417A40032F", 16), traceDebugger, 5, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 16));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E72577A35A81A9443BAFB417A40032F", 16), traceDebugger, 5, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 16));
 #endif
             XmlElement docElement = null;
             String xpath = String.Format(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E6D5B0A7F203F2948306ECC53231ECC534F3E19EA180E0A2642490697C373690EB34D2D7A62852722688EAC8A1EA46F0B21C5C7D4234EFF171D6E75D7", 16), clientID, connectionID);
@@ -834,7 +834,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             }
 
 #if TRACE_ENABLED
-            pdtTraceTool.a(0, (null != docElement ? 1 : 0));
+            pdtTraceTool.Record(0, (null != docElement ? 1 : 0));
 #endif
             return docElement;
         }
@@ -842,7 +842,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
         XmlElement getClientRequestElement(String clientID)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E7549333B2FE8B3BFEFDF0DA2FD88BBEDCD310B94D2E8A0", 4), traceDebugger, 5, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 4));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E7549333B2FE8B3BFEFDF0DA2FD88BBEDCD310B94D2E8A0", 4), traceDebugger, 5, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 4));
 #endif
             XmlElement requestElement = null;
             String xpath = String.Format(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E7C557C4683FB9E1DF05F46B58DBA0F5058B1A50860AAE2B11C98B8F827B098B730C035B6", 4), clientID);
@@ -858,7 +858,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
                 createAttribute(requestElement, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E6844630F7C", 4), clientID);
             }
 #if TRACE_ENABLED
-            pdtTraceTool.a(0, (null != requestElement ? 1 : 0));
+            pdtTraceTool.Record(0, (null != requestElement ? 1 : 0));
 #endif
             return requestElement;
         }
@@ -866,7 +866,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
         XmlElement getInitializeClientElement(String clientID)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E14C02B0229C6226D52BC2688FE9BA2", 10), traceDebugger, 5, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 10));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E14C02B0229C6226D52BC2688FE9BA2", 10), traceDebugger, 5, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 10));
 #endif
             XmlElement requestElement = null;
             String xpath = String.Format(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E7C557C4683FB9E1DF05F46B58DBA0F5058B1A50860AAE2B11C98B8F827B098B730C035B6", 10), clientID);
@@ -882,7 +882,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
                 createAttribute(requestElement, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E6844630F7C", 10), clientID);
             }
 #if TRACE_ENABLED
-            pdtTraceTool.a(0, (null != requestElement ? 1 : 0));
+            pdtTraceTool.Record(0, (null != requestElement ? 1 : 0));
 #endif
             return requestElement;
         }
@@ -890,7 +890,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
         XmlAttribute getOrCreateAttribute(XmlElement parentElement, String name, string value)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E756E382148F65B393B90C59785AFE72FEFC0243D008213", 3), traceDebugger, 5, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 3));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E756E382148F65B393B90C59785AFE72FEFC0243D008213", 3), traceDebugger, 5, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 3));
 #endif
             XmlAttribute attribute = null;
             attribute = parentElement.GetAttributeNode(name);
@@ -906,7 +906,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             }
 
 #if TRACE_ENABLED
-            pdtTraceTool.a(0, (null != attribute ? 1 : 0));
+            pdtTraceTool.Record(0, (null != attribute ? 1 : 0));
 #endif
             return attribute;
         }
@@ -915,7 +915,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
         private XmlElement getOrCreateElement(XmlElement parentElement, String name)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E440E260128F83298DCF188A296368A", 14), traceDebugger, 5, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 14));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E440E260128F83298DCF188A296368A", 14), traceDebugger, 5, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 14));
 #endif
             XmlNode node=null;
             node = parentElement.SelectSingleNode(name);
@@ -926,7 +926,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             }
 
 #if TRACE_ENABLED
-            pdtTraceTool.a(0, (null != node ? 1 : 0));
+            pdtTraceTool.Record(0, (null != node ? 1 : 0));
 #endif
             return (XmlElement)node;
         }
@@ -935,27 +935,27 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
         public void shutdown()
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E775B3759A2D1CA53928A6BE025422B", 8), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 8));
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E775B3759A2D1CA53928A6BE025422B", 8), traceDebugger, 2, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 8));
 #endif
             if (mThread != null)
             {
                 mThread.shutdown();
             }
 #if TRACE_ENABLED
-            pdtTraceTool.a(0,0); 
+            pdtTraceTool.Record(0,0); 
 #endif
         }
 
         private void setConnectionID(string connectionID)
         {
 #if TRACE_ENABLED
-            IBM.Data.Tools.db2vutlx.b pdtTraceTool = new IBM.Data.Tools.db2vutlx.b(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E51E50E8DC2CE8E4CEFAD368AE1C5909425F540457787CC", 11), traceDebugger, 4, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 11));
-            pdtTraceTool.c(0, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E441B57693E084E533CCC52C4216438", 11) + connectionID);
+            IBM.Data.Tools.db2vutlx.TraceTool pdtTraceTool = new IBM.Data.Tools.db2vutlx.TraceTool(WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E51E50E8DC2CE8E4CEFAD368AE1C5909425F540457787CC", 11), traceDebugger, 4, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E7C3E76DD8720CF4DB7D3E", 11));
+            pdtTraceTool.Text(0, WaitForEventTask.b("655BCC36C8247529B7DA1317EB0E441B57693E084E533CCC52C4216438", 11) + connectionID);
 #endif
             mConnectionID = connectionID;
 
 #if TRACE_ENABLED
-            pdtTraceTool.a(0,0); 
+            pdtTraceTool.Record(0,0); 
 #endif
         }
 

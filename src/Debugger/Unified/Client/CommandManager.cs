@@ -35,19 +35,19 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 	public class CommandManager
 	{
 		#region Defines
-		private const db2vutlx.d.a traceDebugger = db2vutlx.d.a.DBGR_TRACEAREAID;
+		private const db2vutlx.MethodTrace.Area traceDebugger = db2vutlx.MethodTrace.Area.DBGR_TRACEAREAID;
 		private const string  fileName = "CommandManagerUD.cs";
-		static private db2vutlx.d CommandManagerCtorTrace = new db2vutlx.d();
-		static private db2vutlx.d CommandManagerDtorTrace = new db2vutlx.d();
-		static private db2vutlx.d InitTrace = new db2vutlx.d();
-		static private db2vutlx.d GetHasMoreReportsTrace = new db2vutlx.d();
-		static private db2vutlx.d GetActiveSessionTrace = new db2vutlx.d();
-		static private db2vutlx.d ConnectTrace = new db2vutlx.d();
-		static private db2vutlx.d GetReportTrace = new db2vutlx.d();
-		static private db2vutlx.d SendTrace = new db2vutlx.d();
-		static private db2vutlx.d InitSessionTrace = new db2vutlx.d();
-		static private db2vutlx.d KillSessionTrace = new db2vutlx.d();
-		static private db2vutlx.d CloseTrace = new db2vutlx.d();
+		static private db2vutlx.MethodTrace CommandManagerCtorTrace = new db2vutlx.MethodTrace();
+		static private db2vutlx.MethodTrace CommandManagerDtorTrace = new db2vutlx.MethodTrace();
+		static private db2vutlx.MethodTrace InitTrace = new db2vutlx.MethodTrace();
+		static private db2vutlx.MethodTrace GetHasMoreReportsTrace = new db2vutlx.MethodTrace();
+		static private db2vutlx.MethodTrace GetActiveSessionTrace = new db2vutlx.MethodTrace();
+		static private db2vutlx.MethodTrace ConnectTrace = new db2vutlx.MethodTrace();
+		static private db2vutlx.MethodTrace GetReportTrace = new db2vutlx.MethodTrace();
+		static private db2vutlx.MethodTrace SendTrace = new db2vutlx.MethodTrace();
+		static private db2vutlx.MethodTrace InitSessionTrace = new db2vutlx.MethodTrace();
+		static private db2vutlx.MethodTrace KillSessionTrace = new db2vutlx.MethodTrace();
+		static private db2vutlx.MethodTrace CloseTrace = new db2vutlx.MethodTrace();
 		#endregion
 
 		#region Members
@@ -78,7 +78,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 		public CommandManager (DebuggingSettings debuggingSettings)
 		{
 			CommandManagerCtorTrace.SRC_FileName1(DBGR.FILE_ID, 
-				DBGR_ASSERT.L_ID__CommandManagerUD_cs__CommandManager__DebuggingSettings__, db2vutlx.d.a.DBGR_TRACEAREAID);
+				DBGR_ASSERT.L_ID__CommandManagerUD_cs__CommandManager__DebuggingSettings__, db2vutlx.MethodTrace.Area.DBGR_TRACEAREAID);
 			Initialize (debuggingSettings);
 			CommandManagerCtorTrace.SRC_MsgL_InNN(
 				DBGR_ASSERT.L_ID__CommandManagerUD_cs__CommandManager__DebuggingSettings__, 0);
@@ -95,7 +95,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 		private void Initialize (DebuggingSettings debuggingSettings)
 		{
 		  InitTrace.SRC_FileName1(DBGR.FILE_ID, 
-				       DBGR_ASSERT.L_ID__CommandManagerUD_cs__CommandManager__DebuggingSettings__Initialize__, db2vutlx.d.a.DBGR_TRACEAREAID);
+				       DBGR_ASSERT.L_ID__CommandManagerUD_cs__CommandManager__DebuggingSettings__Initialize__, db2vutlx.MethodTrace.Area.DBGR_TRACEAREAID);
 
 			InitTrace.SRC_DBG_PreCondX(debuggingSettings != null, "debuggingSettings != null", 
 						DBGR_ASSERT.L_ID__CommandManagerUD_cs__CommandManager__DebuggingSettings__Initialize__);
@@ -138,7 +138,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 			get
 			{
 				GetHasMoreReportsTrace.SRC_FileName1(DBGR.FILE_ID, 
-				DBGR_ASSERT.L_ID__CommandManagerUD_cs__CommandManager__DebuggingSettings__get_hasMoreReports___, db2vutlx.d.a.DBGR_TRACEAREAID);
+				DBGR_ASSERT.L_ID__CommandManagerUD_cs__CommandManager__DebuggingSettings__get_hasMoreReports___, db2vutlx.MethodTrace.Area.DBGR_TRACEAREAID);
 				GetHasMoreReportsTrace.SRC_MsgL_InNB(
 					DBGR_ASSERT.L_ID__CommandManagerUD_cs__CommandManager__DebuggingSettings__get_hasMoreReports___, 
 					(mHasMoreReports) ? 1 : 0);
@@ -151,7 +151,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 			get
 			{
 				GetActiveSessionTrace.SRC_FileName1(DBGR.FILE_ID, 
-									DBGR_ASSERT.L_ID__CommandManagerUD_cs__CommandManager__DebuggingSettings__get_ActiveSession___, db2vutlx.d.a.DBGR_TRACEAREAID);
+									DBGR_ASSERT.L_ID__CommandManagerUD_cs__CommandManager__DebuggingSettings__get_ActiveSession___, db2vutlx.MethodTrace.Area.DBGR_TRACEAREAID);
 				bool activeSession = false;
 				GetActiveSessionTrace.SRC_MsgL_InNN(
 					DBGR_ASSERT.L_ID__CommandManagerUD_cs__CommandManager__DebuggingSettings__get_ActiveSession___, 0);	
@@ -172,7 +172,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 		private void connect ()
 		{
 			ConnectTrace.SRC_FileName1(DBGR.FILE_ID, 
-						   DBGR_ASSERT.L_ID__CommandManagerUD_cs__CommandManager__DebuggingSettings__connect___, db2vutlx.d.a.DBGR_TRACEAREAID);
+						   DBGR_ASSERT.L_ID__CommandManagerUD_cs__CommandManager__DebuggingSettings__connect___, db2vutlx.MethodTrace.Area.DBGR_TRACEAREAID);
 			if (mTransaction == null)
 					throw(new NoConnectionAvailableException());
 			if (mConnection == null)
@@ -190,7 +190,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 		public Payload getReport ()
 		{
 			GetReportTrace.SRC_FileName1(DBGR.FILE_ID, 
-									DBGR_ASSERT.L_ID__CommandManagerUD_cs__CommandManager__DebuggingSettings__getReport___, db2vutlx.d.a.DBGR_TRACEAREAID);
+									DBGR_ASSERT.L_ID__CommandManagerUD_cs__CommandManager__DebuggingSettings__getReport___, db2vutlx.MethodTrace.Area.DBGR_TRACEAREAID);
 			Payload payload = null; // our return value
 			const int db2Return = 0;
 
@@ -266,7 +266,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 		{
 			String xmlString, binString, localCommand;
 			SendTrace.SRC_FileName1(DBGR.FILE_ID, 
-						DBGR_ASSERT.L_ID__CommandManagerUD_cs__CommandManager__DebuggingSettings__send___, db2vutlx.d.a.DBGR_TRACEAREAID);
+						DBGR_ASSERT.L_ID__CommandManagerUD_cs__CommandManager__DebuggingSettings__send___, db2vutlx.MethodTrace.Area.DBGR_TRACEAREAID);
 
 			try
 			{				
@@ -338,7 +338,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 		public void initSession ()
 		{
 			InitSessionTrace.SRC_FileName1(DBGR.FILE_ID, 
-				DBGR_ASSERT.L_ID__CommandManagerUD_cs__CommandManager__DebuggingSettings__initSession___, db2vutlx.d.a.DBGR_TRACEAREAID);
+				DBGR_ASSERT.L_ID__CommandManagerUD_cs__CommandManager__DebuggingSettings__initSession___, db2vutlx.MethodTrace.Area.DBGR_TRACEAREAID);
 			
 			InitSessionTrace.SRC_MsgL_InNN(
 				DBGR_ASSERT.L_ID__CommandManagerUD_cs__CommandManager__DebuggingSettings__initSession___, 0);
@@ -349,7 +349,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 		public void killSession ()
 		{
 			KillSessionTrace.SRC_FileName1(DBGR.FILE_ID, 
-						       DBGR_ASSERT.L_ID__CommandManagerUD_cs__CommandManager__DebuggingSettings__killSession___, db2vutlx.d.a.DBGR_TRACEAREAID);
+						       DBGR_ASSERT.L_ID__CommandManagerUD_cs__CommandManager__DebuggingSettings__killSession___, db2vutlx.MethodTrace.Area.DBGR_TRACEAREAID);
 		
 			KillSessionTrace.SRC_MsgL_InNN(
 				DBGR_ASSERT.L_ID__CommandManagerUD_cs__CommandManager__DebuggingSettings__killSession___, 0);
@@ -360,7 +360,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 		private void close ()
 		{
 			CloseTrace.SRC_FileName1(DBGR.FILE_ID, 
-				DBGR_ASSERT.L_ID__CommandManagerUD_cs__CommandManager__DebuggingSettings__close___, db2vutlx.d.a.DBGR_TRACEAREAID);
+				DBGR_ASSERT.L_ID__CommandManagerUD_cs__CommandManager__DebuggingSettings__close___, db2vutlx.MethodTrace.Area.DBGR_TRACEAREAID);
 		
 			mConnection = null;
 			mTransaction = null;

@@ -22,7 +22,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
    public class RemoteDaemonManager : IBM.Data.Tools.Debugger.Task, IDaemonManager, ILookupDaemonHost {
       
       private const string fileName = "RemoteDaemonManager.cs";
-      private const long traceDebugger = D.TRC_COMPONENT_DEBUGGER;
+      private const long traceDebugger = DebugTrace.TRC_COMPONENT_DEBUGGER;
 
       private VSCommand                                 endSessionManagerCommand;
       private VSCommand                                 lookupSessionManagerCommand;
@@ -59,7 +59,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
          : base(ResourceIDs.StartingSessionManager) {
 
          // Trace
-         D dbg = new D( ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 4, ResourceIDs.Trace_RemoteDaemonManager_RemoteDaemonManager_contructor );
+         DebugTrace dbg = new DebugTrace( ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 4, ResourceIDs.Trace_RemoteDaemonManager_RemoteDaemonManager_contructor );
          dbg.ParamEnter( 0,
                          settings.ToString() );
 
@@ -75,23 +75,23 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
       }
 
       private void CloseConnection() {
-         D dbg = new D( ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 2, ResourceIDs.Trace_RemoteDaemonManager_CloseConnection );
+         DebugTrace dbg = new DebugTrace( ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 2, ResourceIDs.Trace_RemoteDaemonManager_CloseConnection );
 
          if ( m_connection != null && m_connection.DbConnectionInst != null )
          {
             if ( m_connection.DbConnectionInst.State == ConnectionState.Open )
             {
                // Close the connection right away
-               dbg.Text( D.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_closeConnection );
+               dbg.Text( DebugTrace.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_closeConnection );
                m_connection.DbConnectionInst.Close();
-               dbg.Text( D.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_CloseConnection_Closed );
+               dbg.Text( DebugTrace.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_CloseConnection_Closed );
                m_connection.DbConnectionInst = null;
                m_connection = null;
             }
             else if ( ( m_connection.DbConnectionInst.State & ConnectionState.Open ) == ConnectionState.Open )
             {
                // Close the connection once its state changes
-               dbg.Text( D.COMMON_TRACE_POINT_START,
+               dbg.Text( DebugTrace.COMMON_TRACE_POINT_START,
                ResourceIDs.Trace_RemoteDaemonManager_CloseConnection_Closing + m_connection.DbConnectionInst.State.ToString() + ResourceIDs.Trace_RemoteDaemonManager_CloseConnection_Closing2 );
                m_connection.DbConnectionInst.StateChange += DbConnectionInst_StateChange;
             }
@@ -103,7 +103,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
 
       void IDaemonManager.start()
       {
-         D dbg = new D(ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 2, ResourceIDs.Trace_RemoteDaemonManager_Start);
+         DebugTrace dbg = new DebugTrace(ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 2, ResourceIDs.Trace_RemoteDaemonManager_Start);
 
          try
          {
@@ -132,13 +132,13 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
             }
             catch (Exception exc)
             {
-               dbg.Text(D.COMMON_ERROR_GENERAL, exc.ToString(), 0);
+               dbg.Text(DebugTrace.COMMON_ERROR_GENERAL, exc.ToString(), 0);
                throw new Exception(exc.Message);
             }
          }
          catch (Exception exc)
          {
-            dbg.Text(D.COMMON_ERROR_GENERAL, exc.ToString(), 0);
+            dbg.Text(DebugTrace.COMMON_ERROR_GENERAL, exc.ToString(), 0);
             RollbackAndClose();
             throw;
          }
@@ -161,7 +161,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
 
       void IDaemonManager.stop()
       {
-         D dbg = new D(ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 2, ResourceIDs.Trace_RemoteDaemonManager_Stop);
+         DebugTrace dbg = new DebugTrace(ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 2, ResourceIDs.Trace_RemoteDaemonManager_Stop);
          RollbackAndClose();
          // Exit trace and return
          dbg.Exit(0, 0); return;
@@ -169,7 +169,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
 
       bool IDaemonManager.canStart()
       {
-         D dbg = new D( ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 2, ResourceIDs.Trace_RemoteDaemonManager_RemoteDaemonManager_contructor );
+         DebugTrace dbg = new DebugTrace( ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 2, ResourceIDs.Trace_RemoteDaemonManager_RemoteDaemonManager_contructor );
          bool retval = true;
 
          if ( m_connection != null )
@@ -181,13 +181,13 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
 
       private void OpenConnectionAndBeginTransaction()
       {
-         D dbg = new D(ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_OpenConnectionAndBeginTransaction);
+         DebugTrace dbg = new DebugTrace(ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_OpenConnectionAndBeginTransaction);
 
          if (m_connection == null || m_connection.DbConnectionInst == null || m_connection.DbConnectionInst.State != ConnectionState.Open)
          {
-            dbg.Text(D.COMMON_TRACE_POINT_START,
+            dbg.Text(DebugTrace.COMMON_TRACE_POINT_START,
             ResourceIDs.Trace_RemoteDaemonManager_OpenConnectionAndBeginTransaction_CheckingConnection);
-            dbg.Text(D.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_OpenConnectionAndBeginTransaction_CreatingConnection);
+            dbg.Text(DebugTrace.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_OpenConnectionAndBeginTransaction_CreatingConnection);
             m_connection = createConnection();
             m_connection.DbConnectionInst.Open();
             m_transaction = m_connection.DbConnectionInst.BeginTransaction(IsolationLevel.ReadUncommitted);
@@ -198,7 +198,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
 
       
       private VSConnection createConnection() {
-         D dbg = new D( ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_CreateConnection );
+         DebugTrace dbg = new DebugTrace( ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_CreateConnection );
 
          // Prefer the session manager connection string, fall back to the regular one
          string connectionString = m_settings.getSessionManagerConnectionString();
@@ -216,7 +216,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
       }
 
       private void RollbackAndClose() {
-         D dbg = new D( ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_RollbackAndClose );
+         DebugTrace dbg = new DebugTrace( ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_RollbackAndClose );
 
          try
          {
@@ -225,13 +225,13 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
             {
                try
                {
-                  dbg.Text( D.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_RollbackAndClose_rolling );
+                  dbg.Text( DebugTrace.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_RollbackAndClose_rolling );
                   m_transaction.Rollback();
                }
                catch ( Exception exc )
                {
                   // Note the error but do not propagate the exception
-                  dbg.Text( D.COMMON_ERROR_GENERAL, exc.ToString(), System.Runtime.InteropServices.Marshal.GetHRForException(exc) );
+                  dbg.Text( DebugTrace.COMMON_ERROR_GENERAL, exc.ToString(), System.Runtime.InteropServices.Marshal.GetHRForException(exc) );
                }
                m_transaction = null;
             }
@@ -242,7 +242,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
          catch ( DbException exc )
          {
             // Note the error but do not propagate the exception
-            dbg.Text( D.COMMON_ERROR_GENERAL, exc.ToString(), 0 );
+            dbg.Text( DebugTrace.COMMON_ERROR_GENERAL, exc.ToString(), 0 );
          }
 
          // Exit trace and return
@@ -252,7 +252,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
 
       private bool StartSessionManager( string host, int port )
       {
-         D dbg = new D( ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_StartSessionManager );
+         DebugTrace dbg = new DebugTrace( ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_StartSessionManager );
          bool retval = false;
          string reply = null;
 
@@ -274,7 +274,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
          }
          catch (CommandExecutionException)
          {
-            dbg.Text(D.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_StartSessionManager_NotRunning);
+            dbg.Text(DebugTrace.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_StartSessionManager_NotRunning);
          }
 
          if (reply != null && reply.Length != 0)
@@ -285,7 +285,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
                dbg.ParamEnter(0, reply);
                CheckReply(reply);
 
-               dbg.Text(D.COMMON_TRACE_POINT_START, String.Format(ResourceIDs.Trace_RemoteDaemonManager_StartSessionManager_Succeeded, host, port));
+               dbg.Text(DebugTrace.COMMON_TRACE_POINT_START, String.Format(ResourceIDs.Trace_RemoteDaemonManager_StartSessionManager_Succeeded, host, port));
 
                RollbackAndClose();
 
@@ -294,7 +294,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
             }
             catch (DebuggerException dex)
             {
-               dbg.Text(D.COMMON_ERROR_GENERAL, dex.ToString(), 0);
+               dbg.Text(DebugTrace.COMMON_ERROR_GENERAL, dex.ToString(), 0);
 
                // Start the runner thread and wait for it to finish
                StartSessionManagerThread(config);
@@ -302,12 +302,12 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
 
                if (result == 0)
                {
-                  dbg.Text(D.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_StartSessionManager_Started);
+                  dbg.Text(DebugTrace.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_StartSessionManager_Started);
                   retval = true;
                }
                else
                {
-                  dbg.Text(D.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_StartSessionManager_Failed);
+                  dbg.Text(DebugTrace.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_StartSessionManager_Failed);
                   retval = false;
                }
             }
@@ -316,7 +316,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
             return (retval);
          }
 
-         dbg.Text(D.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_StartSessionManager_Starting);
+         dbg.Text(DebugTrace.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_StartSessionManager_Starting);
 
          // The session manager can only be started on the host the connection points to
          try
@@ -372,17 +372,17 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
 
          if (handle == 0)
          {
-            dbg.Text(D.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_StartSessionManager_Started);
+            dbg.Text(DebugTrace.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_StartSessionManager_Started);
             retval = true;
          }
          else if (handle == 1)
          {
-            dbg.Text(D.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_StartSessionManager_Failed);
+            dbg.Text(DebugTrace.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_StartSessionManager_Failed);
             retval = false;
          }
          else
          {
-            dbg.Text(D.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_StartSessionManager_Unexpected);
+            dbg.Text(DebugTrace.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_StartSessionManager_Unexpected);
             retval = false;
          }
 
@@ -391,7 +391,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
       }
 
       private void StartSessionManagerThread( SessionManagerConfig config ) {
-         D dbg = new D( ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_StartSessionManagerThread );
+         DebugTrace dbg = new DebugTrace( ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_StartSessionManagerThread );
 
          System.Threading.Thread thread = new System.Threading.Thread( new ParameterizedThreadStart( RunSessionManagerThread ) );
          thread.IsBackground = true;
@@ -406,7 +406,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
          bool cancelled = false;
          string reply = null;
 
-         D dbg = new D( ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_RunSessionManagerThread );
+         DebugTrace dbg = new DebugTrace( ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_RunSessionManagerThread );
 
          DbTransaction transaction = null;
          DbConnection dbConnection = null;
@@ -422,7 +422,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
             // This is to abort the daemon manager (if not enough time has elapsed)
             int ELAPSED_TIME = 0;
 
-            dbg.Text(D.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_RunSessionManagerThread_OpeningConnection);
+            dbg.Text(DebugTrace.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_RunSessionManagerThread_OpeningConnection);
             VSConnection connection = createConnection();
             dbConnection = connection.DbConnectionInst;
             dbConnection.Open();
@@ -444,7 +444,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
                   if (m_transaction != null && m_transaction.Connection != null)
                   {
                      // Let's check if the session manager is answering
-                     dbg.Text(D.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_RunSessionManagerThread_Pinging);
+                     dbg.Text(DebugTrace.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_RunSessionManagerThread_Pinging);
 
                      string pingReply = null;
                      try
@@ -453,7 +453,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
                      }
                      catch (CommandExecutionException)
                      {
-                        dbg.Text(D.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_RunSessionManagerThread_PingFailed);
+                        dbg.Text(DebugTrace.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_RunSessionManagerThread_PingFailed);
                      }
 
                      if (pingReply != null && pingReply.Length != 0)
@@ -465,13 +465,13 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
 
                            // The session manager was started successfully
                            started = true;
-                           dbg.Text(D.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_RunSessionManagerThread_Started);
+                           dbg.Text(DebugTrace.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_RunSessionManagerThread_Started);
                         }
                         catch (DebuggerProtocolException dex)
                         {
-                           dbg.Text(D.COMMON_TRACE_POINT_START, dex.ToString());
+                           dbg.Text(DebugTrace.COMMON_TRACE_POINT_START, dex.ToString());
 
-                           dbg.Text(D.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_RunSessionManagerThread_Aborting);
+                           dbg.Text(DebugTrace.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_RunSessionManagerThread_Aborting);
 
                            System.Threading.Thread.Sleep(100);
 
@@ -488,7 +488,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
                            throw new Exception(errorMessage);
                         }
 
-                        dbg.Text(D.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_RunSessionManagerThread_Waiting);
+                        dbg.Text(DebugTrace.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_RunSessionManagerThread_Waiting);
 
                         System.Threading.Thread.Sleep(100);
 
@@ -523,14 +523,14 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
             }
             catch (CommandExecutionException excc)
             {
-               dbg.Text(D.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_RunSessionManagerThread_Failed);
-               dbg.Text(D.COMMON_ERROR_GENERAL, excc.ToString(), System.Runtime.InteropServices.Marshal.GetHRForException(excc));
+               dbg.Text(DebugTrace.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_RunSessionManagerThread_Failed);
+               dbg.Text(DebugTrace.COMMON_ERROR_GENERAL, excc.ToString(), System.Runtime.InteropServices.Marshal.GetHRForException(excc));
                throw;
             }
             catch (DebuggerProtocolException exc)
             {
-               dbg.Text(D.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_RunSessionManagerThread_Failed);
-               dbg.Text(D.COMMON_ERROR_GENERAL, exc.ToString(), System.Runtime.InteropServices.Marshal.GetHRForException(exc));
+               dbg.Text(DebugTrace.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_RunSessionManagerThread_Failed);
+               dbg.Text(DebugTrace.COMMON_ERROR_GENERAL, exc.ToString(), System.Runtime.InteropServices.Marshal.GetHRForException(exc));
                throw;
             }
 
@@ -539,7 +539,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
          catch (Exception exc)
          {
             // Set the event so the client will know
-            dbg.Text(D.COMMON_ERROR_GENERAL,exc.ToString(),0);
+            dbg.Text(DebugTrace.COMMON_ERROR_GENERAL,exc.ToString(),0);
             config.sessionManagerFailedEvent.Set();
          }
          finally {
@@ -552,12 +552,12 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
 
                // Close the connection
                if (dbConnection != null) {
-                  dbg.Text( D.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_closeConnection );
+                  dbg.Text( DebugTrace.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_closeConnection );
                   dbConnection.Close();
                   dbConnection = null;
                }
             } catch (Exception exc) {
-               dbg.Text( D.COMMON_ERROR_GENERAL, exc.ToString(),System.Runtime.InteropServices.Marshal.GetHRForException(exc) );
+               dbg.Text( DebugTrace.COMMON_ERROR_GENERAL, exc.ToString(),System.Runtime.InteropServices.Marshal.GetHRForException(exc) );
             }
          }
 
@@ -566,13 +566,13 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
       }
 
       private VSCommand createCommand( String commandText, CommandType commandType ) {
-         D dbg = new D(ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_CreateCommand);
+         DebugTrace dbg = new DebugTrace(ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_CreateCommand);
          VSCommand retval = m_connection.CreateCommand(commandText, commandType);
          dbg.Exit( 0, 0 ); return retval;
       }
 
       private void buildEndSessionManagerCommand() {
-          D dbg = new D(ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_BuildEndSessionManagerCommand);
+          DebugTrace dbg = new DebugTrace(ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_BuildEndSessionManagerCommand);
 
           DebuggerCommandBuilder bld = m_connection.GetDebuggerCommandBuilder();
           if (bld != null)
@@ -585,7 +585,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
 
 
       private void buildLookupSessionManagerCommand() {
-          D dbg = new D(ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_BuildLookupSessionManagerCommand);
+          DebugTrace dbg = new DebugTrace(ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_BuildLookupSessionManagerCommand);
 
           DebuggerCommandBuilder bld = m_connection.GetDebuggerCommandBuilder();
           if (bld == null)
@@ -599,7 +599,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
       }
 
       private void buildPingSessionManagerCommand() {
-          D dbg = new D(ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_BuildPingSessionManagerCommand);
+          DebugTrace dbg = new DebugTrace(ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_BuildPingSessionManagerCommand);
 
           DebuggerCommandBuilder bld = m_connection.GetDebuggerCommandBuilder();
           if (bld != null)
@@ -612,7 +612,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
 
 
       private void buildRunSessionManagerCommand() {
-          D dbg = new D(ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_BuildRunSessionManagerCommand);
+          DebugTrace dbg = new DebugTrace(ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_BuildRunSessionManagerCommand);
 
           DebuggerCommandBuilder bld = m_connection.GetDebuggerCommandBuilder();
           if (bld != null)
@@ -666,7 +666,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
 
       private void ExecuteCommandAndWait( ref VSCommand command, int timeout )
       {
-         D dbg = new D(ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_ExecuteCommandAndWait);
+         DebugTrace dbg = new DebugTrace(ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_ExecuteCommandAndWait);
 
          RuntimeSettingsRoutine settings;
          Task commandTask;
@@ -679,7 +679,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
 
          // Check that we have a valid connection
          if( m_connection == null ) {
-            dbg.Text( D.COMMON_ERROR_GENERAL, ResourceIDs.E_NO_CONNECTION_AVAILABLE, 0 );
+            dbg.Text( DebugTrace.COMMON_ERROR_GENERAL, ResourceIDs.E_NO_CONNECTION_AVAILABLE, 0 );
             throw ( new NoConnectionAvailableException() );
          }
 
@@ -689,7 +689,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
          listener = new SignallingTaskListener(commandTask, eventCompleted);
          commandTask.AddListener(listener);
 
-         dbg.Text( D.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_ExecuteCommandAndWait_Executing + commandTask.GetTaskTitle() );
+         dbg.Text( DebugTrace.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_ExecuteCommandAndWait_Executing + commandTask.GetTaskTitle() );
          commandTask.RunAsync();
 
          // Wait for the completion, a timeout of zero waits without limit
@@ -698,7 +698,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
             command.DbCommandInst.Cancel();
             command = null;
 
-            dbg.Text( D.COMMON_ERROR_GENERAL, ResourceIDs.E_DEBUGGER_COMMAND_TIMEOUT, 0 );
+            dbg.Text( DebugTrace.COMMON_ERROR_GENERAL, ResourceIDs.E_DEBUGGER_COMMAND_TIMEOUT, 0 );
             throw ( new CommandExecutionException() );
          }
 
@@ -713,7 +713,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
 
       private void EndSessionManager(DbTransaction transaction, string host, string port, out string reply)
       {
-         D dbg = new D(ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_EndSessionManager);
+         DebugTrace dbg = new DebugTrace(ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_EndSessionManager);
 
          if (endSessionManagerCommand == null)
          {
@@ -739,7 +739,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
 
 
       public void LookupSessionManager( out string host, out int port ) {
-         D dbg = new D( ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 2, ResourceIDs.Trace_RemoteDaemonManager_LookupSessionManager, 0 );
+         DebugTrace dbg = new DebugTrace( ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 2, ResourceIDs.Trace_RemoteDaemonManager_LookupSessionManager, 0 );
 
          OpenConnectionAndBeginTransaction();
 
@@ -749,7 +749,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
          try
          {
             LookupSessionManager(m_transaction, out host, out port);
-            dbg.Text(D.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_LookupSessionManager_Succeeded + host + ResourceIDs.Trace_RemoteDaemonManager_LookupSessionManager_Port + port.ToString());
+            dbg.Text(DebugTrace.COMMON_TRACE_POINT_START, ResourceIDs.Trace_RemoteDaemonManager_LookupSessionManager_Succeeded + host + ResourceIDs.Trace_RemoteDaemonManager_LookupSessionManager_Port + port.ToString());
          }
          finally
          {
@@ -766,7 +766,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
 
       private void LookupSessionManager(DbTransaction transaction, out string host, out int port)
       {
-         D dbg = new D(ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_LookupSessionManager);
+         DebugTrace dbg = new DebugTrace(ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_LookupSessionManager);
 
          if (lookupSessionManagerCommand == null)
          {
@@ -785,14 +785,14 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
 
          host = (string)lookupSessionManagerCommand.DbCommandInst.Parameters[IBM.Data.Tools.Debugger.Unified.UnifiedDebugger.SMLU_GROUPNAME_PARAM].Value;
          port = (int)lookupSessionManagerCommand.DbCommandInst.Parameters[IBM.Data.Tools.Debugger.Unified.UnifiedDebugger.SMLU_USERNAME_PARAM].Value;
-         dbg.Text(D.COMMON_TRACE_POINT_START, String.Format(ResourceIDs.Trace_RemoteDaemonManager_LookupSessionManager_Result, host, port.ToString()));
+         dbg.Text(DebugTrace.COMMON_TRACE_POINT_START, String.Format(ResourceIDs.Trace_RemoteDaemonManager_LookupSessionManager_Result, host, port.ToString()));
 
          dbg.Exit(0, 0); return;
       }
 
       private void PingSessionManager(DbTransaction transaction, string host, int port, int timeout, out string reply)
       {
-         D dbg = new D(ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_PingSessionManager);
+         DebugTrace dbg = new DebugTrace(ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_PingSessionManager);
 
          try
          {
@@ -810,7 +810,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
             pingSessionManagerCommand.DbCommandInst.Connection = transaction.Connection;
             pingSessionManagerCommand.DbCommandInst.Transaction = transaction;
 
-            dbg.Text(D.COMMON_TRACE_POINT_START, string.Format(ResourceIDs.Trace_RemoteDaemonManager_PingSessionManager_Input, host, port));
+            dbg.Text(DebugTrace.COMMON_TRACE_POINT_START, string.Format(ResourceIDs.Trace_RemoteDaemonManager_PingSessionManager_Input, host, port));
 
             // Execute the command
             ExecuteCommandAndWait(ref pingSessionManagerCommand, timeout);
@@ -849,7 +849,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
 
       private void RunSessionManager(DbTransaction transaction, int port, int timeout, out string reply)
       {
-         D dbg = new D(ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_RunSessionManager);
+         DebugTrace dbg = new DebugTrace(ResourceIDs.BeginGroupTraceGeneric, traceDebugger, 3, ResourceIDs.Trace_RemoteDaemonManager_RunSessionManager);
 
          if (runSessionManagerCommand == null)
          {
@@ -863,7 +863,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client {
          runSessionManagerCommand.DbCommandInst.Connection = transaction.Connection;
          runSessionManagerCommand.DbCommandInst.Transaction = transaction;
 
-         dbg.Text(D.COMMON_TRACE_POINT_START, String.Format(ResourceIDs.Trace_RemoteDaemonManager_PingSessionManager_Input, port));
+         dbg.Text(DebugTrace.COMMON_TRACE_POINT_START, String.Format(ResourceIDs.Trace_RemoteDaemonManager_PingSessionManager_Input, port));
 
          // Execute the command
          ExecuteCommandAndWait(ref runSessionManagerCommand, 10);

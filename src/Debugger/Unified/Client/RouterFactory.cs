@@ -12,10 +12,10 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
    [System.Runtime.InteropServices.ComVisible(false)]
    public class RouterFactory
    {
-      const db2vutlx.d.a traceDebugger = db2vutlx.d.a.i ;
+      const db2vutlx.MethodTrace.Area traceDebugger = db2vutlx.MethodTrace.Area.i ;
       const string fileName = "RouterFactoryUD.cs";
 
-      static d CreateRouterTrace = new d();
+      static MethodTrace CreateRouterTrace = new MethodTrace();
       
       [System.Runtime.InteropServices.ComVisible(false)] 
 		private struct FileMarks 
@@ -43,7 +43,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
       {
          CommandComposer cmdComposer;
 
-         CreateRouterTrace.a("", traceDebugger, 4, "", FileMarks.CreateRouterEnter);
+         CreateRouterTrace.Record("", traceDebugger, 4, "", FileMarks.CreateRouterEnter);
 
          if (debuggingSettings == null)
          {
@@ -57,7 +57,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
             }
             else 
             {
-               CreateRouterTrace.a(0, debuggingSettings.ToString());
+               CreateRouterTrace.Record(0, debuggingSettings.ToString());
                
                cmdComposer = null;;
                try
@@ -66,11 +66,11 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 		  cmdComposer = routingThread.CmdComposer;
 		  routingThread.start();
 		  
-		  CreateRouterTrace.a(FileMarks.CreateRouterExit, (cmdComposer != null ? 1 : 0));
+		  CreateRouterTrace.Record(FileMarks.CreateRouterExit, (cmdComposer != null ? 1 : 0));
                }
                catch (Exception e)
                {
-                  CreateRouterTrace.a(0, e.ToString(), 0);
+                  CreateRouterTrace.Record(0, e.ToString(), 0);
                   throw;
                }
             }

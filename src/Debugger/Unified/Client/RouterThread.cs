@@ -29,7 +29,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 	[ComVisible(false)]
 	public class RouterThread : System.IDisposable
 	{
-		private const db2vutlx.d.a traceDebugger = db2vutlx.d.a.Debugger;
+		private const db2vutlx.MethodTrace.Area traceDebugger = db2vutlx.MethodTrace.Area.Debugger;
 		
 		private const string fileName  = @"RouterThreadUD.cs" ;
 
@@ -108,23 +108,23 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 			ShutdownText2, ShutdownText3
 		}
 		
-		private static     db2vutlx.d RouterThreadCtorTrace = new db2vutlx.d();
-		private static     db2vutlx.d InitTrace = new db2vutlx.d();
-		private static     db2vutlx.d StartTrace = new db2vutlx.d();
-		private static     db2vutlx.d InitSessionTrace = new db2vutlx.d();
-		private static     db2vutlx.d LoopTrace = new db2vutlx.d();
-		private static     db2vutlx.d RunTrace = new db2vutlx.d();
-		private static     db2vutlx.d KillSessionTrace = new db2vutlx.d();
-		private static     db2vutlx.d SendCommandTrace = new db2vutlx.d();
-		private static     db2vutlx.d HandleReportsTrace = new db2vutlx.d();
-		private static     db2vutlx.d GetCmdComposerTrace = new db2vutlx.d();
-		private static     db2vutlx.d GetSessionIsActiveTrace = new db2vutlx.d();
-		private static     db2vutlx.d SuspendTrace = new db2vutlx.d();
-		private static     db2vutlx.d MonitorTrace = new db2vutlx.d();
-		private static     db2vutlx.d AbortTrace = new db2vutlx.d();
-		private static     db2vutlx.d JoinTrace = new db2vutlx.d();
-		private static     db2vutlx.d ShutdownTrace = new db2vutlx.d();
-		private static     db2vutlx.d ResumeTrace = new db2vutlx.d();
+		private static     db2vutlx.MethodTrace RouterThreadCtorTrace = new db2vutlx.MethodTrace();
+		private static     db2vutlx.MethodTrace InitTrace = new db2vutlx.MethodTrace();
+		private static     db2vutlx.MethodTrace StartTrace = new db2vutlx.MethodTrace();
+		private static     db2vutlx.MethodTrace InitSessionTrace = new db2vutlx.MethodTrace();
+		private static     db2vutlx.MethodTrace LoopTrace = new db2vutlx.MethodTrace();
+		private static     db2vutlx.MethodTrace RunTrace = new db2vutlx.MethodTrace();
+		private static     db2vutlx.MethodTrace KillSessionTrace = new db2vutlx.MethodTrace();
+		private static     db2vutlx.MethodTrace SendCommandTrace = new db2vutlx.MethodTrace();
+		private static     db2vutlx.MethodTrace HandleReportsTrace = new db2vutlx.MethodTrace();
+		private static     db2vutlx.MethodTrace GetCmdComposerTrace = new db2vutlx.MethodTrace();
+		private static     db2vutlx.MethodTrace GetSessionIsActiveTrace = new db2vutlx.MethodTrace();
+		private static     db2vutlx.MethodTrace SuspendTrace = new db2vutlx.MethodTrace();
+		private static     db2vutlx.MethodTrace MonitorTrace = new db2vutlx.MethodTrace();
+		private static     db2vutlx.MethodTrace AbortTrace = new db2vutlx.MethodTrace();
+		private static     db2vutlx.MethodTrace JoinTrace = new db2vutlx.MethodTrace();
+		private static     db2vutlx.MethodTrace ShutdownTrace = new db2vutlx.MethodTrace();
+		private static     db2vutlx.MethodTrace ResumeTrace = new db2vutlx.MethodTrace();
 
 		private Thread thread;
 		private ReportHandler reportHandler;
@@ -153,21 +153,21 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 
 		public RouterThread( IController controller, DebuggingSettings debuggingSettings )
 		{
-			RouterThreadCtorTrace.a( fileName, (db2vutlx.d.a) traceDebugger, 
+			RouterThreadCtorTrace.Record( fileName, (db2vutlx.MethodTrace.Area) traceDebugger, 
 				4, fileName,
 				(int) FileMarks.RouterThreadCtorEnter /* Trace Enter */ );
 
 			Initialize( new CommandComposer(this), debuggingSettings, controller );
 
-			RouterThreadCtorTrace.a((int) FileMarks.RouterThreadCtorExit, 0 /* Trace Exit */ );
+			RouterThreadCtorTrace.Record((int) FileMarks.RouterThreadCtorExit, 0 /* Trace Exit */ );
 		}
 
 		private void Initialize( CommandComposer commandComposer, 
 			DebuggingSettings debuggingSettings, IController controller )
 		{
-			InitTrace.a( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 18), (db2vutlx.d.a) traceDebugger, 4, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 18), (int) FileMarks.InitEnter /* Trace Enter */ );
+			InitTrace.Record( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 18), (db2vutlx.MethodTrace.Area) traceDebugger, 4, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 18), (int) FileMarks.InitEnter /* Trace Enter */ );
 
-			InitTrace.a( this.thread == null /* Trace Assert */, (int) FileMarks.InitThreadAssert, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 18) );
+			InitTrace.Record( this.thread == null /* Trace Assert */, (int) FileMarks.InitThreadAssert, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 18) );
 
 			// save the debugging settings
 			this.mDebuggingSettings = debuggingSettings;
@@ -177,7 +177,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 			{
 				// get the ClientID
 				mClientID = mDebuggingSettings.getClientID();
-				InitTrace.c( 0, string.Format( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 18), (object)mClientID ) );
+				InitTrace.Text( 0, string.Format( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 18), (object)mClientID ) );
 			}
 
 			// get the ConnectionID
@@ -185,7 +185,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 			{
 				// get the ConnectionID
 				mConnectionID = mDebuggingSettings.getConnectionID();
-				InitTrace.c( 0, string.Format( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 18), (object)mConnectionID ) );
+				InitTrace.Text( 0, string.Format( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 18), (object)mConnectionID ) );
 			}
 
 			// create stop waitHandle if needed 
@@ -242,28 +242,28 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 
 			thread.Name = this.GetType().Name;
 
-			InitTrace.a( (int) FileMarks.InitExit, 0 /* Trace Exit */ );
+			InitTrace.Record( (int) FileMarks.InitExit, 0 /* Trace Exit */ );
 		}
 		
 		public void start()
 		{
-			StartTrace.a( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 8), (db2vutlx.d.a) traceDebugger, 
+			StartTrace.Record( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 8), (db2vutlx.MethodTrace.Area) traceDebugger, 
 				4, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 8), (int) FileMarks.StartEnter /* Trace Enter */ );
 
 			thread.Start();
 			
-			StartTrace.a( (int) FileMarks.StartExit, 0 /* Trace Exit */ );
+			StartTrace.Record( (int) FileMarks.StartExit, 0 /* Trace Exit */ );
 		}
 		
 		public void initSession()
 		{
-			InitSessionTrace.a( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 10), (db2vutlx.d.a) traceDebugger, 
+			InitSessionTrace.Record( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 10), (db2vutlx.MethodTrace.Area) traceDebugger, 
 				4, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 10), (int) FileMarks.InitSessionEnter /* Trace Enter */ );
 
 			// a session that is already active needs no initialization
 			if ( commandManager.ActiveSession )
 			{	
-				InitSessionTrace.a((int) FileMarks.InitSessionNoActiveSession, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 10), 0 );
+				InitSessionTrace.Record((int) FileMarks.InitSessionNoActiveSession, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 10), 0 );
 			}
 			else
 			{
@@ -277,12 +277,12 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 				}
 				catch( Exception e )
 				{
-					InitSessionTrace.c( (int) FileMarks.InitSessionMessage0, e.ToString()); 
+					InitSessionTrace.Text( (int) FileMarks.InitSessionMessage0, e.ToString()); 
 					throw e;
 				}
 			}
 
-			InitSessionTrace.a( (int) FileMarks.InitSessionExit, 0 /* Trace Exit */ );
+			InitSessionTrace.Record( (int) FileMarks.InitSessionExit, 0 /* Trace Exit */ );
 		}
 		
 		//
@@ -305,7 +305,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 			Request command = null;
 			bool haveMoreCommands = true;
 	
-			LoopTrace.a( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 2), (db2vutlx.d.a) traceDebugger, 
+			LoopTrace.Record( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 2), (db2vutlx.MethodTrace.Area) traceDebugger, 
 				8, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 2), (int) FileMarks.LoopEnter /* Trace Enter */ );
 	
 			// -- Check if there are any commands from client to be executed
@@ -335,7 +335,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 
 			if ( isStopRequested )
 			{
-				LoopTrace.c( (int) FileMarks.LoopText0, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 2) );
+				LoopTrace.Text( (int) FileMarks.LoopText0, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 2) );
 			}
 			else if ( mStopEvent != null )
 			{
@@ -344,11 +344,11 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 
 				if ( isStopRequested )
 				{
-					LoopTrace.c( 0, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 2) );
+					LoopTrace.Text( 0, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 2) );
 				}
 			}
 			
-			LoopTrace.a( (int) FileMarks.LoopExit, isStopRequested?1:0 /* Trace Exit */ );
+			LoopTrace.Record( (int) FileMarks.LoopExit, isStopRequested?1:0 /* Trace Exit */ );
 			return isStopRequested;
 		}
 
@@ -360,7 +360,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 			bool isStopRequested = false;
 			bool shouldExit      = false;
 			
-			RunTrace.a( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 14), (db2vutlx.d.a) traceDebugger, 
+			RunTrace.Record( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 14), (db2vutlx.MethodTrace.Area) traceDebugger, 
 				4, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 14), (int) FileMarks.RunEnter /* Trace Enter */ );
 
 			try
@@ -379,7 +379,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 
 					if ( isStopRequested )
 					{
-						RunTrace.c( 0, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 14) );
+						RunTrace.Text( 0, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 14) );
 					}
 					else
 					{
@@ -390,7 +390,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 			}
 			catch ( ThreadAbortException /* exception */ )
 			{
-				RunTrace.c( (int) FileMarks.RunThreadAbort, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 14) ); 
+				RunTrace.Text( (int) FileMarks.RunThreadAbort, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 14) ); 
 
 				Thread.ResetAbort();		// explicitly reset the abort
 			}
@@ -400,12 +400,12 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 					
 				for (int i = 0; i < 1; i++)
 				{
-					RunTrace.a( (int) FileMarks.RunException4 , i.ToString() + IBM.Data.Tools.Debugger.WaitForEventTask.b("", 14) /* Delimiter */ + e.Errors[i].Message + IBM.Data.Tools.Debugger.WaitForEventTask.b("", 14) /* Delimiter */ + e.Errors[i].NativeError.ToString() + IBM.Data.Tools.Debugger.WaitForEventTask.b("", 14) /* Delimiter */ + e.Errors[i].Source + IBM.Data.Tools.Debugger.WaitForEventTask.b("", 14) /* Delimiter */ + e.Errors[i].SQLState /* Trace Text */, 0 /* Trace Return Code */ );
+					RunTrace.Record( (int) FileMarks.RunException4 , i.ToString() + IBM.Data.Tools.Debugger.WaitForEventTask.b("", 14) /* Delimiter */ + e.Errors[i].Message + IBM.Data.Tools.Debugger.WaitForEventTask.b("", 14) /* Delimiter */ + e.Errors[i].NativeError.ToString() + IBM.Data.Tools.Debugger.WaitForEventTask.b("", 14) /* Delimiter */ + e.Errors[i].Source + IBM.Data.Tools.Debugger.WaitForEventTask.b("", 14) /* Delimiter */ + e.Errors[i].SQLState /* Trace Text */, 0 /* Trace Return Code */ );
 
 					DebugOutput.OutputDebugString( e.Errors[i].Message + IBM.Data.Tools.Debugger.WaitForEventTask.b("", 14));
 				}
 
-				RunTrace.a( (int) FileMarks.RunException5, e.StackTrace /* Trace Text */, 0 /* Trace Return Code */ );
+				RunTrace.Record( (int) FileMarks.RunException5, e.StackTrace /* Trace Text */, 0 /* Trace Return Code */ );
 			}
 			catch (DebuggerProtocolException exc)
 			{
@@ -426,7 +426,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 						DebugOutput.OutputDebugString( ResourceIDs.FatalException + IBM.Data.Tools.Debugger.WaitForEventTask.b("", 14));
 						DebugOutput.OutputDebugString( exc.Message + IBM.Data.Tools.Debugger.WaitForEventTask.b("", 14));
 
-						RunTrace.a( (int) FileMarks.RunException6, exc.ToString(), 0 /* Trace Return Code */ );
+						RunTrace.Record( (int) FileMarks.RunException6, exc.ToString(), 0 /* Trace Return Code */ );
 					}
 				}
 				catch {}
@@ -451,7 +451,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 						DebugOutput.OutputDebugString( ResourceIDs.FatalException + IBM.Data.Tools.Debugger.WaitForEventTask.b("", 14));
 						DebugOutput.OutputDebugString( exc.Message + IBM.Data.Tools.Debugger.WaitForEventTask.b("", 14));
 
-						RunTrace.a( (int) FileMarks.RunException6, exc.ToString(), 0 /* Trace Return Code */ );
+						RunTrace.Record( (int) FileMarks.RunException6, exc.ToString(), 0 /* Trace Return Code */ );
 					}
 				}
 				catch {}
@@ -475,7 +475,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 				}
 				catch ( Exception e )
 				{
-					RunTrace.a( 0, e.ToString(), 0 /* Trace Return Code */ );
+					RunTrace.Record( 0, e.ToString(), 0 /* Trace Return Code */ );
 				}
 			}
 
@@ -490,15 +490,15 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 			if ( mThreadEndEvent != null )
 				mThreadEndEvent.Set();
 			
-			RunTrace.a( (int) FileMarks.RunExit, 0 /* Trace Exit */ );
+			RunTrace.Record( (int) FileMarks.RunExit, 0 /* Trace Exit */ );
 		}
 
 		private void killSession()
 		{
-			KillSessionTrace.c( (int) FileMarks.KillSessionLockingCommandManager0, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 2) /*Trace Locking*/);
+			KillSessionTrace.Text( (int) FileMarks.KillSessionLockingCommandManager0, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 2) /*Trace Locking*/);
 			lock(commandManager)
 			{		
-				KillSessionTrace.c( (int) FileMarks.KillSessionLockedCommandManager0, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 2) /*Trace Locked*/);
+				KillSessionTrace.Text( (int) FileMarks.KillSessionLockedCommandManager0, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 2) /*Trace Locked*/);
 				try
 				{
 					while (commandManager.ActiveSession)
@@ -516,9 +516,9 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 				}
 			}
 			
-			KillSessionTrace.c( (int) FileMarks.KillSessionUnlockedCommandManager0, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 2) /*Trace Unlocked*/);
+			KillSessionTrace.Text( (int) FileMarks.KillSessionUnlockedCommandManager0, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 2) /*Trace Unlocked*/);
 
-			KillSessionTrace.a( 0, 0 /* Trace Exit */);
+			KillSessionTrace.Record( 0, 0 /* Trace Exit */);
 		}
 
 		//
@@ -527,7 +527,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 		//
 		private void sendCommand(Request commandData)
 		{
-			SendCommandTrace.a( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 4), (db2vutlx.d.a) traceDebugger, 
+			SendCommandTrace.Record( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 4), (db2vutlx.MethodTrace.Area) traceDebugger, 
 				4, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 4), (int) FileMarks.SendCommandEnter /* Trace Enter */ );
 
 			try
@@ -536,12 +536,12 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 			}
 			catch (Exception e)
 			{
-				SendCommandTrace.a( 0, e.ToString(), Marshal.GetHRForException(e) /* Trace Return Code */ );
+				SendCommandTrace.Record( 0, e.ToString(), Marshal.GetHRForException(e) /* Trace Return Code */ );
 				throw e;
 			}
 			finally
 			{
-				SendCommandTrace.a( (int) FileMarks.SendCommandExit, 0 /* Trace Exit */ );
+				SendCommandTrace.Record( (int) FileMarks.SendCommandExit, 0 /* Trace Exit */ );
 			}
 		}
 		
@@ -559,7 +559,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 			Payload  atom  = null;
 			bool     ready;
 
-			HandleReportsTrace.a( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 12), (db2vutlx.d.a) traceDebugger, 
+			HandleReportsTrace.Record( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 12), (db2vutlx.MethodTrace.Area) traceDebugger, 
 				8, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 12), (int) FileMarks.HandleReportsEnter /* Trace Enter */ );
 						
 			ready = true;
@@ -585,17 +585,17 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 				}
 			}
 
-			HandleReportsTrace.a( (int) FileMarks.HandleReportsExit, 0 /* Trace Exit */ );
+			HandleReportsTrace.Record( (int) FileMarks.HandleReportsExit, 0 /* Trace Exit */ );
 		}
 
 		public CommandComposer CmdComposer
 		{
 			get
 			{
-				GetCmdComposerTrace.a( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 2), (db2vutlx.d.a) traceDebugger, 
+				GetCmdComposerTrace.Record( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 2), (db2vutlx.MethodTrace.Area) traceDebugger, 
 					4, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 2), (int) FileMarks.GetCmdComposerEnter /* Trace Enter */ );
 
-				GetCmdComposerTrace.a( (int) FileMarks.GetCmdComposerExit, (mCommandComposer != null)?1:0 /* Trace Exit */ );
+				GetCmdComposerTrace.Record( (int) FileMarks.GetCmdComposerExit, (mCommandComposer != null)?1:0 /* Trace Exit */ );
 				return mCommandComposer;
 			}
 		}
@@ -604,7 +604,7 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 		{
 			bool shuttingDown = false;
 
-			ShutdownTrace.a( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 6), (db2vutlx.d.a) traceDebugger, 
+			ShutdownTrace.Record( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 6), (db2vutlx.MethodTrace.Area) traceDebugger, 
 				4, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 6), (int) FileMarks.ShutdownEnter /* Trace Enter */ );
 
 			// atomically set the shutdown flag
@@ -620,12 +620,12 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 
 			if ( shuttingDown )
 			{
-				ShutdownTrace.c( (int) FileMarks.ShutdownText3, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 6) );
+				ShutdownTrace.Text( (int) FileMarks.ShutdownText3, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 6) );
 			}
 			else
 			{
-				ShutdownTrace.c( (int) FileMarks.ShutdownText0, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 6) );
-				ShutdownTrace.c( (int) FileMarks.ShutdownText1, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 6) );
+				ShutdownTrace.Text( (int) FileMarks.ShutdownText0, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 6) );
+				ShutdownTrace.Text( (int) FileMarks.ShutdownText1, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 6) );
 
 				lock( this )
 				{
@@ -643,17 +643,17 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 					mTerminated = true;
 				}
 
-				ShutdownTrace.c( (int) FileMarks.ShutdownText2, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 6) );
+				ShutdownTrace.Text( (int) FileMarks.ShutdownText2, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 6) );
 			}
 
-			ShutdownTrace.a((int) FileMarks.ShutdownExit, 0 /* Trace Exit */ );
+			ShutdownTrace.Record((int) FileMarks.ShutdownExit, 0 /* Trace Exit */ );
 		}
 	
 		private bool join(int waitTime)
 		{
 			bool wait;
 
-			JoinTrace.a( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 8), (db2vutlx.d.a) traceDebugger, 
+			JoinTrace.Record( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 8), (db2vutlx.MethodTrace.Area) traceDebugger, 
 				4, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 8), (int) FileMarks.JoinEnter /* Trace Enter */ );
 
 			wait = true;
@@ -663,25 +663,25 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 				wait = thread.Join(waitTime);
 			}
 
-			JoinTrace.a((int) FileMarks.JoinExit, wait?1:0 /* Trace Exit */ );
+			JoinTrace.Record((int) FileMarks.JoinExit, wait?1:0 /* Trace Exit */ );
 			return wait;
 		}
 	
 		public void abort()
 		{
-			AbortTrace.a( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 2), (db2vutlx.d.a) traceDebugger, 
+			AbortTrace.Record( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 2), (db2vutlx.MethodTrace.Area) traceDebugger, 
 				2, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 2), (int) FileMarks.AbortEnter /* Trace Enter */ );
 			
 			new Thread(new ThreadStart(monitor)).Start();
 
-			AbortTrace.a( (int) FileMarks.AbortExit, 0 /* Trace Exit */ );
+			AbortTrace.Record( (int) FileMarks.AbortExit, 0 /* Trace Exit */ );
 		}
 
 		public void monitor()
 		{
 			Thread localThread;
 			
-			MonitorTrace.a( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 16), (db2vutlx.d.a) traceDebugger, 
+			MonitorTrace.Record( IBM.Data.Tools.Debugger.WaitForEventTask.b("", 16), (db2vutlx.MethodTrace.Area) traceDebugger, 
 				3, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 16), (int) FileMarks.MonitorEnter /* Trace Enter */ );
 
 			localThread = null;
@@ -696,21 +696,21 @@ namespace IBM.Data.Tools.Debugger.Unified.Client
 		
 			if (localThread == null)
 			{
-				MonitorTrace.c( (int) FileMarks.MonitorMessage2, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 16) ); // thread reference is null
+				MonitorTrace.Text( (int) FileMarks.MonitorMessage2, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 16) ); // thread reference is null
 			}
 			else if (localThread.IsAlive)
 			{
-				MonitorTrace.c( (int) FileMarks.MonitorMessage0, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 16) ); // thread is still alive
+				MonitorTrace.Text( (int) FileMarks.MonitorMessage0, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 16) ); // thread is still alive
 			}
 			else
 			{
-				MonitorTrace.c( (int) FileMarks.MonitorMessage1, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 16) ); // thread has already finished
+				MonitorTrace.Text( (int) FileMarks.MonitorMessage1, IBM.Data.Tools.Debugger.WaitForEventTask.b("", 16) ); // thread has already finished
 			};
 	 
 			// tell the session to stop NOW!!
 			killSession();
 			
-			MonitorTrace.a( (int) FileMarks.MonitorExit, 0 /* Trace Exit */ );
+			MonitorTrace.Record( (int) FileMarks.MonitorExit, 0 /* Trace Exit */ );
 		}
 	
 		// --------------------------------------------------------
