@@ -247,7 +247,7 @@ namespace IBM.Data.Tools.Debugger.Unified
             {
               returnCodeText = nodeReturnCode.Value;
               returnCode = Int32.Parse(returnCodeText);
-              if (returnCode != 0 && returnCode != -121)
+              if (returnCode != 0 && returnCode != (int)ErrorCode.CON_TIMEOUT)
               {
                 nodeReturnInfo = doc.SelectSingleNode(Tag.RETURN_INFO);
                 if (nodeReturnInfo != null)
