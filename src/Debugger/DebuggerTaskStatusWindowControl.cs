@@ -16,7 +16,7 @@ namespace IBM.Data.Tools.Debugger
 			this.currentTask.Text = (string)ResourceIDs.TaskStatusNoTaskDescription;
 			this.cancelButton.Text = (string)ResourceIDs.TaskStatusCancelButtonLabel;
 			this.cancelButton.Enabled = false;
-			db2vutlx.MethodTrace.Write("control", (Control)this);
+			db2vutlx.MethodTrace.Write("control", this);
 			db2vcxml.DialogFont.Apply(this);
 		}
 
